@@ -1,0 +1,6 @@
+namespace Dazzle.Model {
+    public interface IRADProvider {
+        string GetRadFile(string privateid, bool allowCredUi);
+        string GetRadFile(IResource r, bool allowCredUi);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Dazzle.Model
+{
+  /// <summary>
+  /// The prompt mode offered for online sign-up.
+  /// </summary>
+  public enum ObrotroOnlinePromptMode
+  {
+    FreeTrial,
+    Corporate,
+    NoPrompt,
+  }
+}

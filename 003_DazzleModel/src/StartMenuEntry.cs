@@ -1,0 +1,14 @@
+namespace Dazzle.Model
+{
+  /// <summary>
+  /// Plain holder for the Start menu shortcut of an install job.
+  /// </summary>
+  public class StartMenuEntry
+  {
+    public string Name;
+    public IIcon Icon;
+    public string PathUnderProgramsMenu;
+    public string Shortcut;
+    public string Description;
+  }
+}

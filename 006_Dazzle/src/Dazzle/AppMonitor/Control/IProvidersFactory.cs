@@ -1,0 +1,9 @@
+using Dazzle.Model;
+
+namespace Dazzle.AppMonitor.Control
+{
+    public interface IProvidersFactory
+    {
+        IProvider GetCurrentProvider();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace Dazzle.AppMonitor.WpfUi.Windows.CustomMessageBox
+{
+    public enum MessageBoxIconType
+    {
+        Information,
+        Warning,
+        Error
+    }
+}

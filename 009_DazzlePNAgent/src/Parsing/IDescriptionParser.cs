@@ -1,0 +1,9 @@
+using System;
+
+namespace Dazzle.PNAgent.Parsing
+{
+    public interface IDescriptionParser
+    {
+        ParsedDescription ParseDescription(String rawDescription);
+    }
+}
