@@ -92,8 +92,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 			int portNumber;
 			if (portString != null && int.TryParse(portString, out portNumber))
 			{
-				// Only 1 to 9999 is accepted, so "host:10000" fails.
-				if (portNumber > 0 && portNumber < 10000)
+				if (portNumber > 0 && portNumber <= 65535)
 				{
 					port = portNumber;
 					return true;

@@ -91,6 +91,8 @@ namespace Dazzle.Model {
 
         bool IsLaunching { get; set; }
 
+        string Keywords { get; }
+
         string StoreToolTip { get; }
         string MyAppToolTip { get; }
     }

@@ -53,6 +53,7 @@ namespace Dazzle.Model
       Installed_DownloadRequired = 3,
       LaunchNotInstall = 4,
       NotApplicable = 5,
+      SubscribeFailedInstallSucceeded = 6,
     }
   }
 }

@@ -8,5 +8,7 @@ namespace Dazzle.Model
     FreeTrial,
     Corporate,
     NoPrompt,
+    NotSpecified,
+    FromStartmenu,
   }
 }

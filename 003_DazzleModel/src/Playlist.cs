@@ -116,7 +116,8 @@ namespace Dazzle.Model
       if (playlistDirectory == playlistOrPlaylistDirectory)
         return false;
 
-      if (!playlistOrPlaylistDirectory.StartsWith(playlistDirectory))
+      if (!playlistOrPlaylistDirectory.StartsWith(playlistDirectory) ||
+          !DirectoryContainsAtAnyLevel(playlistDirectory, playlistOrPlaylistDirectory))
         return false;
 
       // Leading and trailing backslashes are trimmed, so "A" with "A\B" leaves "B" (a child) while

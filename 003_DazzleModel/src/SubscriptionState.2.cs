@@ -20,6 +20,9 @@ namespace Dazzle.Model {
         Impossible = 512,
         Adding = 2,
         Removing = 1024,
+        NativeInstallPending = 2048,
+        G2M_AttemptedInstall = 4096,
+        GtmMask = NativeInstallPending | G2M_AttemptedInstall,
     }
 
     /// <summary>
@@ -36,6 +39,7 @@ namespace Dazzle.Model {
         Revoked,
         SubscribedPendingUnsubscribe,
         PendingUnsubscribe,
+        Appdeleted,
     }
 
     /// <summary>

@@ -211,7 +211,7 @@ namespace Dazzle.Model
     public static bool IsSubscribable(this ServerSubscriptionState state)
     {
       return
-        state == ServerSubscriptionState.Unknown ||
+        state == ServerSubscriptionState.NotSpecified ||
         state == ServerSubscriptionState.NotSubscribed ||
         state == ServerSubscriptionState.RequiresApproval ||
         state == ServerSubscriptionState.Approved;

@@ -123,6 +123,7 @@ namespace Dazzle.Model {
     public enum RefreshMode {
         LocalOnly,
         CachedOnly,
+        CacheOrOrphan,
         CachedOrNetwork,
         Network,
         NetworkIfNeverDone,
@@ -184,6 +185,8 @@ namespace Dazzle.Model {
         LastRefreshStatus LastRefreshStatus { get; set; }
 
         void FlushCredentials(bool keepUsername);
+
+        UserInfo GetUserInfo(bool allowCredUi);
 
         /// <summary>
         /// Syncs the given local resources with this store. actionOnNetwork runs when the network
@@ -267,6 +270,7 @@ namespace Dazzle.Model {
         Uninstall = 0x1e,
         Update = 0x28,
         Download = 0x32,
+        DB = 0x3c,
     }
 
     public enum ProgressErrorType {

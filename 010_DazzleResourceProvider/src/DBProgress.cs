@@ -76,7 +76,7 @@ namespace Dazzle.ResourceProvider
 
         public ProgressErrorType ErrorType
         {
-            get { return ProgressErrorType.NoError; }
+            get { return ProgressErrorType.None; }
         }
 
         public void CancelAllErrors() { }

@@ -25,7 +25,7 @@ namespace Dazzle.ResourceProvider {
                          string imageFile, string displayOrder,
                          IEnumerable<string> playlists,
                          string regKey) :
-      this(provider, rid, SubscriptionState.Subscribed,
+      this(provider, rid, SubscriptionState.LogicallyGot,
 		   friendlyName, description, imageFile, displayOrder, playlists,
            regKey) {
     }
@@ -54,7 +54,7 @@ namespace Dazzle.ResourceProvider {
       }
       this.SupportsFallbackFromOffline = false;
       this.supportsOfflineUseOverride = false;
-      this.Recommended = Dazzle.Model.RecommendedMode.NotRecommended;
+      this.Recommended = Dazzle.Model.RecommendedMode.None;
       this.localRegistryKey = regKey;
     }
 
@@ -145,7 +145,7 @@ namespace Dazzle.ResourceProvider {
     }
 
     public override InstallerJob.Status Install(bool isInitialSubscribe, bool allowCredUI) {
-      return InstallerJob.Status.SUCCESS;
+      return InstallerJob.Status.Installed_NoDownload;
     }
   }
 }

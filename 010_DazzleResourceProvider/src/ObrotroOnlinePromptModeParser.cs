@@ -23,7 +23,7 @@ namespace Dazzle.ResourceProvider
                 switch (val)
                 {
                     case "None":
-                        return ObrotroOnlinePromptMode.None;
+                        return ObrotroOnlinePromptMode.NoPrompt;
                     case "FreeTrial":
                         return ObrotroOnlinePromptMode.FreeTrial;
                     case "Corporate":

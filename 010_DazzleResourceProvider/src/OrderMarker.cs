@@ -80,6 +80,11 @@ namespace Dazzle.ResourceProvider {
       }
       int i = 0;
       while (true) {
+        // Both ran out with every character equal: they differ only by trailing zeros, like "1"
+        // and "10", and nothing fits between them.
+        if (i >= l1 && i >= l2) {
+          return o1;
+        }
         char c1;
         if (i < l1) {
           c1 = o1[i];

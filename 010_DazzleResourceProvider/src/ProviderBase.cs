@@ -98,7 +98,7 @@ namespace Dazzle.ResourceProvider
             get { return categories; }
         }
 
-        LastRefreshStatus lastRefreshStatus = LastRefreshStatus.NetworkNotAttemptedYet;
+        LastRefreshStatus lastRefreshStatus = LastRefreshStatus.NotAttempted;
         public LastRefreshStatus LastRefreshStatus
         {
             get
@@ -267,7 +267,7 @@ namespace Dazzle.ResourceProvider
             {
                 if (IsDeleting)
                 {
-                    LastRefreshStatus = LastRefreshStatus.UpdateFailed;
+                    LastRefreshStatus = LastRefreshStatus.GeneralFailure;
                     return true;
                 }
                 // The loop is a small state machine over networkMode; each branch either breaks
@@ -275,14 +275,14 @@ namespace Dazzle.ResourceProvider
                 // changes the mode would spin forever.
                 while (true)
                 {
-                    if (networkMode == RefreshMode.CacheOrNetwork)
+                    if (networkMode == RefreshMode.CachedOrNetwork)
                     {
                         // this is the default mode for most refreshes
-                        networkMode = (readFromNetwork) ? RefreshMode.OrphanOnly : RefreshMode.NetworkOnly;
+                        networkMode = (readFromNetwork) ? RefreshMode.LocalOnly : RefreshMode.Network;
                         continue;
                     }
 
-                    if (networkMode == RefreshMode.NetworkOnly)
+                    if (networkMode == RefreshMode.Network)
                     {
                         // f5, back to list, and any other user-driven refresh will use this mode
                         try
@@ -329,14 +329,14 @@ namespace Dazzle.ResourceProvider
                         continue;
                     }
 
-                    if (networkMode == RefreshMode.CacheOnly || networkMode == RefreshMode.CacheOrOrphan)
+                    if (networkMode == RefreshMode.CachedOnly || networkMode == RefreshMode.CacheOrOrphan)
                     {
                         // Once a list has been read from either source, the disk cache is never
                         // reloaded, since it could be older than what is already in memory.
                         if (readFromNetwork || readFromCache)
                         {
                             // we've been here already after an exception, from blunt weapon mode above
-                            networkMode = RefreshMode.OrphanOnly;
+                            networkMode = RefreshMode.LocalOnly;
                         }
                         else
                         {
@@ -350,10 +350,10 @@ namespace Dazzle.ResourceProvider
                             // CacheOnly falls back to the network when no cache file exists;
                             // CacheOrOrphan falls back to memory, so a failed network read never
                             // leads back to the network here.
-                            if (networkMode == RefreshMode.CacheOnly)
-                                networkMode = RefreshMode.NetworkOnly;
+                            if (networkMode == RefreshMode.CachedOnly)
+                                networkMode = RefreshMode.Network;
                             else
-                                networkMode = RefreshMode.OrphanOnly;
+                                networkMode = RefreshMode.LocalOnly;
                         }
                         continue;
                     }
@@ -368,7 +368,7 @@ namespace Dazzle.ResourceProvider
                 // again stops resources of a removed provider from being merged back.
                 if (IsDeleting)
                 {
-                    LastRefreshStatus = LastRefreshStatus.UpdateFailed;
+                    LastRefreshStatus = LastRefreshStatus.GeneralFailure;
                     return true;
                 }
                 if (network == null)
@@ -385,7 +385,7 @@ namespace Dazzle.ResourceProvider
                         
                         // In OrphanOnly mode the matched resource is already the merged in-memory
                         // object, so merging local state into it again is skipped.
-                        if (networkMode != RefreshMode.OrphanOnly)
+                        if (networkMode != RefreshMode.LocalOnly)
                         {
                             if (rr is LocalResource)
                             {
@@ -403,17 +403,17 @@ namespace Dazzle.ResourceProvider
                     {
                         TraceModule.Trace("LocalResource {0} has no match on network. mode={1} err={2} s={3} p={4}", rr, networkMode, commsEx, lastRefreshStatus, LastEnemerationWasPartial);
                         // if it's neither in steady state nor transition, then it's really an orphan
-                        if (commsEx == null && !LastEnemerationWasPartial && networkMode == RefreshMode.NetworkOnly)
+                        if (commsEx == null && !LastEnemerationWasPartial && networkMode == RefreshMode.Network)
                         {
-                            rr.SetFlag(SubscriptionState.Obsolete);
+                            rr.SetFlag(SubscriptionState.RemovedFromProvider);
                         }
                         else if (Enabled)
                         {
-                            rr.ClearFlag(SubscriptionState.OrphanedWhileInactive);
+                            rr.ClearFlag(SubscriptionState.DisabledProvider);
                         }
                         else
                         {
-                            rr.SetFlag(SubscriptionState.OrphanedWhileInactive);
+                            rr.SetFlag(SubscriptionState.DisabledProvider);
                         }
                         // Orphans are kept and added to the result, so the app stays visible with
                         // its flags instead of disappearing from the list.
@@ -428,7 +428,7 @@ namespace Dazzle.ResourceProvider
                     var match = local.FirstOrDefault(q => q.RID == id);
                     if (match == null)
                     {
-                        orphanResource.ClearFlag(SubscriptionState.SubscribedOnDevice);
+                        orphanResource.ClearFlag(SubscriptionState.LogicallyGot);
                     }
                 }
 
@@ -449,7 +449,7 @@ namespace Dazzle.ResourceProvider
                 {
                     // Server-side subscriptions are synchronised only after a live network read; a
                     // failure there is logged and does not fail the refresh.
-                    if (networkMode == RefreshMode.NetworkOnly)
+                    if (networkMode == RefreshMode.Network)
                     {
                         SynchroniseServerSideSubscriptions(merged, allowCredUi);
                     }
@@ -462,17 +462,17 @@ namespace Dazzle.ResourceProvider
                 if (commsEx != null)
                 {
                     // if user requested cancel, carry on as normal
-                    if (commsEx.WasCancelled) LastRefreshStatus = LastRefreshStatus.OKFromCache;
+                    if (commsEx.WasCancelled) LastRefreshStatus = LastRefreshStatus.Cancelled;
                     // if creds were just wrong, then we should say that, but otherwise say that there was a genuine connection problem
-                    else if (commsEx.CredentialsProblem == CredentialsFailure.NeedToTryAndDiscoverCredentials)
-                        LastRefreshStatus = LastRefreshStatus.CredentialFailure;
-                    else LastRefreshStatus = LastRefreshStatus.UpdateFailed;
+                    else if (commsEx.CredentialsProblem == CredentialsFailure.BadCredentials)
+                        LastRefreshStatus = LastRefreshStatus.NoCredsFailure;
+                    else LastRefreshStatus = LastRefreshStatus.GeneralFailure;
                 }
                 else
                 {
                     // A cache or orphan refresh without an error leaves the status unchanged, so
                     // an earlier network result stays in place.
-                    if (networkMode == RefreshMode.NetworkOnly) LastRefreshStatus = LastRefreshStatus.OK;
+                    if (networkMode == RefreshMode.Network) LastRefreshStatus = LastRefreshStatus.Success;
                 }
                 var rlist = merged;
                 Action cont =

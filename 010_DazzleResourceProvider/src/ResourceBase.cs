@@ -224,7 +224,7 @@ namespace Dazzle.ResourceProvider
             set
             {
                 // The same mapping is applied when State changes, so ServerState never holds
-                // RevokeApp while the app is logically subscribed.
+                // Revoked while the app is logically subscribed.
                 ServerSubscriptionState newstate = OverrideStateForRevokeApp(value);
                 if (newstate != serverState)
                 {
@@ -239,7 +239,7 @@ namespace Dazzle.ResourceProvider
         /// </summary>
         private ServerSubscriptionState OverrideStateForRevokeApp(ServerSubscriptionState newServerState)
         {
-            if (newServerState != ServerSubscriptionState.RevokeApp || !SubscriptionStateUtils.IsLogicallySubscribed(State))
+            if (newServerState != ServerSubscriptionState.Revoked || !SubscriptionStateUtils.IsLogicallySubscribed(State))
             {
                 return newServerState;
             }

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml;
+using Obrotro.DeliveryServices.CoreUtilities;
+
+namespace Dazzle
+{
+  /// <summary>
+  /// XML, path, list and naming helpers shared by the model, the stores and the launcher.
+  /// </summary>
+  public static class Utils
+  {
+    /// <summary>
+    /// Appends a new element with the given tag to the node and returns it.
+    /// </summary>
+    public static XmlElement AppendChild(this XmlNode parent, string name)
+    {
+      var doc = parent as XmlDocument ?? parent.OwnerDocument;
+      var child = doc.CreateElement(name);
+      parent.AppendChild(child);
+      return child;
+    }
+
+    /// <summary>
+    /// The first child element with the tag, or null.
+    /// </summary>
+    public static XmlElement GetChildByTagName(XmlElement e, string name)
+    {
+      return e.ChildNodes.OfType<XmlElement>().FirstOrDefault(c => c.Name == name);
+    }
+
+    /// <summary>
+    /// The texts of every child element with the tag, in document order.
+    /// </summary>
+    public static List<string> GetChildListByTagName(XmlElement e, string name)
+    {
+      return e.ChildNodes.OfType<XmlElement>().Where(c => c.Name == name).Select(c => c.InnerText).ToList();
+    }
+
+    public static string DumpList<T>(IEnumerable<T> list)
+    {
+      return CollectionUtils.ToArrayString(list);
+    }
+
+    public static string FilenameFromPath(string path)
+    {
+      return Path.GetFileName(path);
+    }
+
+    public static string DirectoryNameFromFilePath(string path)
+    {
+      return Path.GetDirectoryName(path);
+    }
+
+    /// <summary>
+    /// A file-name-safe ID of the given length (at most 40), the same for the same name on every
+    /// run: the start of the SHA-1 of the name, in hex.
+    /// </summary>
+    public static string StrongIDFromName(string name, int length)
+    {
+      using (var sha = SHA1.Create())
+      {
+        var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(name));
+        return string.Concat(hash.Select(b => b.ToString("x2"))).Substring(0, length);
+      }
+    }
+
+    /// <summary>
+    /// Demo resources are the ones that Config.DemoResources lists.
+    /// </summary>
+    public static bool IsDemoResource(string rid)
+    {
+      return Config.DemoResources.Contains(rid);
+    }
+  }
+}
