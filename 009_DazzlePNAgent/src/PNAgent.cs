@@ -89,7 +89,7 @@ public class PNAProviderFactory : IProviderFactory
             {
                 existingSubKeys_lowercased.Add(s.ToLower());
             }
-            while (existingSubKeys_lowercased.Contains(newKeyname))
+            while (existingSubKeys_lowercased.Contains(newKeyname.ToLower()))
             {
                 i++;
                 newKeyname = proposalKeyname + i;
@@ -157,11 +157,11 @@ public class PNAProviderFactory : IProviderFactory
             {
                 if (!Config.SupportPNAStores) // if PNA isn't enabled, config URL must be a PNAgent URL, which is an error
                 {
-                    return ValidateURLStatus.InvalidURL;
+                    return ValidateURLStatus.FormatError;
                 }
 
                 Uri config = ConvertToPNAUrl(configURL);
-                if (config == null) return ValidateURLStatus.InvalidURL;
+                if (config == null) return ValidateURLStatus.FormatError;
                 actualUrlValidated = config.ToString();
 
                 string scheme = config.Scheme.ToLower();
@@ -177,21 +177,21 @@ public class PNAProviderFactory : IProviderFactory
                     }
                     else
                     {
-                        return ValidateURLStatus.InvalidOrUnreachableServer;
+                        return ValidateURLStatus.ComunicationError;
                     }
                 }
                 catch (WebException e)
                 {
                     if (e.Status == WebExceptionStatus.TrustFailure)
                     {
-                        return ValidateURLStatus.WebSSLError;
+                        return ValidateURLStatus.CertificateError;
                     }
-                    return ValidateURLStatus.InvalidOrUnreachableServer;
+                    return ValidateURLStatus.ComunicationError;
                 }
             }
             catch (Exception ) // general error catch - treat as an invalid URL
             {
-                return ValidateURLStatus.InvalidURL;
+                return ValidateURLStatus.FormatError;
             }
             }
         }
@@ -228,7 +228,7 @@ public class PNAProviderFactory : IProviderFactory
             }
             else if (!String.IsNullOrEmpty(uri.AbsolutePath) && uri.AbsolutePath.Equals("/"))
             {
-                return new Uri(uri.Scheme + "://" + uri.Host + PNAUrlSuffix);
+                return new Uri(uri.Scheme + "://" + uri.Authority + PNAUrlSuffix);
             }
             else
             {
@@ -821,14 +821,14 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
             job.ClientTypes = this.clientTypes.ToInstallerClientTypes(this.SupportsOfflineUse);
 
             InstallerJob.Status s1 = InstallAPI.Install(job);
-            if (s1 == InstallerJob.Status.Success || s1 == InstallerJob.Status.SubscribeFailedInstallSucceeded)
+            if (s1 == InstallerJob.Status.Installed_NoDownload || s1 == InstallerJob.Status.SubscribeFailedInstallSucceeded)
             {
                 base.Playlists.Add(base.PendingPlaylist);
                 base.PendingPlaylist = null;
                 base.LocalRegistryKey = job.AddRemoveProgramsRegistryKey;
 
                 // If we were trying to subscribe, we need to record this detail as well
-                bool wasSubscribed = isAlsoSubscribe && s1 == InstallerJob.Status.Success;
+                bool wasSubscribed = isAlsoSubscribe && s1 == InstallerJob.Status.Installed_NoDownload;
                 ResourceSubscriptionStateUtils.MarkSubscriptionSucceeded(this, wasSubscribed);
             }
             else

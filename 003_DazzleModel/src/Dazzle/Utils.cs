@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
@@ -67,6 +68,51 @@ namespace Dazzle
         var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(name));
         return string.Concat(hash.Select(b => b.ToString("x2"))).Substring(0, length);
       }
+    }
+
+    /// <summary>
+    /// The registry key name of a new store: the letters and digits of its name, e.g. "My Store
+    /// (UK)" gives "MyStoreUK"; "Store" when the name has none.
+    /// </summary>
+    public static string StoreIdFromStoreName(string name)
+    {
+      var id = new string((name ?? "").Where(char.IsLetterOrDigit).ToArray());
+      return id.Length == 0 ? "Store" : id;
+    }
+
+    /// <summary>
+    /// Fetches the text at the address, giving up after the timeout with a WebException.
+    /// </summary>
+    public static string TimedWebClientDownloadString(Uri uri, TimeSpan timeout)
+    {
+      var request = WebRequest.Create(uri);
+      request.Timeout = (int)timeout.TotalMilliseconds;
+      UpdateUserAgent(request);
+      using (var response = request.GetResponse())
+      using (var reader = new StreamReader(response.GetResponseStream()))
+      {
+        return reader.ReadToEnd();
+      }
+    }
+
+    /// <summary>
+    /// Joins arguments into a command line, quoting those that hold spaces or quotes (inner quotes
+    /// as \").
+    /// </summary>
+    public static string ToArgList(IEnumerable<string> args)
+    {
+      return string.Join(" ", args.Select(arg => arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0
+        ? arg : "\"" + arg.Replace("\"", "\\\"") + "\""));
+    }
+
+    /// <summary>
+    /// Names the program in the user agent of an HTTP request.
+    /// </summary>
+    public static void UpdateUserAgent(WebRequest request)
+    {
+      var http = request as HttpWebRequest;
+      if (http != null)
+        http.UserAgent = "Dazzle/" + typeof(Utils).Assembly.GetName().Version;
     }
 
     /// <summary>

@@ -9,6 +9,15 @@ namespace Dazzle
   /// The program's settings. Each is read, at every use, from the value of the same name under
   /// HKCU\Software\Obrotro\Dazzle, else it takes its default.
   /// </summary>
+  /// <summary>
+  /// How the ICA client is started: None when it may not be used.
+  /// </summary>
+  public enum ICALaunchMethod
+  {
+    None,
+    ViaFile,
+  }
+
   public static class Config
   {
     public const string RegistryKeyPath = @"Software\Obrotro\Dazzle";
@@ -35,6 +44,22 @@ namespace Dazzle
 
     public static bool TreatOfflineAppsAsOnline => Flag();
 
+    public static bool SupportPNAStores => Flag(true);
+
+    public static TimeSpan ServerTimeoutShort => TimeSpan.FromSeconds(Number(15));
+
+    public static ICALaunchMethod ICALaunchMethod => (ICALaunchMethod)Enum.Parse(typeof(ICALaunchMethod), Text("ViaFile"));
+
+    /// <summary>
+    /// Where the installed apps' icons are written.
+    /// </summary>
+    public static string IconDirectory => Text(Path.Combine(AnthemLocalStoreDirectory, "Icons"));
+
+    /// <summary>
+    /// Dazzle.exe, which the Start-menu entries of the apps start.
+    /// </summary>
+    public static string AppPickerProg => Text(typeof(Config).Assembly.Location);
+
     public static bool DisableCacheOfResourceList => Flag();
 
     public static bool DemoMode => Flag();
@@ -54,13 +79,19 @@ namespace Dazzle
       return Value(name) as string ?? defaultValue;
     }
 
-    static bool Flag([CallerMemberName] string name = null)
+    static int Number(int defaultValue, [CallerMemberName] string name = null)
+    {
+      var value = Value(name);
+      return value is int ? (int)value : defaultValue;
+    }
+
+    static bool Flag(bool defaultValue = false, [CallerMemberName] string name = null)
     {
       var value = Value(name);
       if (value is int)
         return (int)value != 0;
       var text = value as string;
-      return text == "1" || "true".Equals(text, StringComparison.OrdinalIgnoreCase);
+      return text == null ? defaultValue : text == "1" || text.Equals("true", StringComparison.OrdinalIgnoreCase);
     }
   }
 }

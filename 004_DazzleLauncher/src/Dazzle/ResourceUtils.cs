@@ -35,6 +35,15 @@ namespace Dazzle
     }
 
     /// <summary>
+    /// A resource's ID across stores: the store's ID, a dot, and the resource's ID within the
+    /// store, e.g. "MyStore.Word".
+    /// </summary>
+    public static string RIDFromParts(string providerId, string idWithinProvider)
+    {
+      return providerId + "." + idWithinProvider;
+    }
+
+    /// <summary>
     /// The shortcut that stands for a playlist entry, e.g. "Work\Editor" is the shortcut
     /// Editor.lnk in the folder Work of the Programs menu.
     /// </summary>

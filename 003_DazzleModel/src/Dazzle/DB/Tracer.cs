@@ -27,6 +27,8 @@ namespace Dazzle.DB
     public static readonly TraceModule Launch = new TraceModule("Launch");
     public static readonly TraceModule Icon = new TraceModule("Icon");
     public static readonly TraceModule DServices = new TraceModule("DServices");
+    public static readonly TraceModule PNA = new TraceModule("PNA");
+    public static readonly TraceModule Install = new TraceModule("Install");
   }
 
   /// <summary>
