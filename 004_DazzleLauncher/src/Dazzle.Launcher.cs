@@ -22,6 +22,7 @@ using Dazzle.Install;
 using Dazzle.Exchange;
 using Dazzle.LaunchUtils;
 using Dazzle.DeliveryServicesClient;
+using DeliveryServices = Dazzle.DeliveryServicesClient.DeliveryServices;
 
 
 namespace Dazzle.Launcher
@@ -332,7 +333,7 @@ namespace Dazzle.Launcher
                     try
                     {
                         uint loc = 0;
-                        if (AppReceiverDLL.GetNetworkLocationForStore(vpnLaunchHint, ref loc))
+                        if (AppMonitor.Helper.AppReceiverDLL.GetNetworkLocationForStore(vpnLaunchHint, ref loc))
                         {
                             networkLocation = (NetworkLocation)loc;
                         }
@@ -370,7 +371,7 @@ namespace Dazzle.Launcher
 			            try
 			            {
 				            //VPN check on each launch. If the VPN session timeouts before needed, it will be un-successful connectivity check.
-				            VPNStatus connectivityStatus = (VPNStatus)AppReceiverDLL.ConnectivityCheck(true);
+				            VPNStatus connectivityStatus = (VPNStatus)AppMonitor.Helper.AppReceiverDLL.ConnectivityCheck(true);
 				            switch(connectivityStatus)
 				            {
 				            case VPNStatus.AR_STATUS_SUCCESS:
@@ -520,7 +521,7 @@ namespace Dazzle.Launcher
         /// <summary>
         /// Process actual command line arguments passed from explorer.exe
         /// </summary>
-        private static bool ProcessCommandLine(IGlobalState state, IList<string> args, string fullCommandLine, bool silent, out string appCommandLine, out IList<LaunchInfo> launchOrder, out IProvider store, out string obrotroId, out string vpnLaunchHint)
+        internal static bool ProcessCommandLine(IGlobalState state, IList<string> args, string fullCommandLine, bool silent, out string appCommandLine, out IList<LaunchInfo> launchOrder, out IProvider store, out string obrotroId, out string vpnLaunchHint)
         {
             string storeParameter = null;
             launchOrder = new List<LaunchInfo>();
@@ -809,11 +810,7 @@ namespace Dazzle.Launcher
                         url = addArg(url, "source[Receiver]", assemblyName.Version.ToString());
                     }
                 }
-                ProcessStartInfo psi = new ProcessStartInfo(url)
-                {
-                    UseShellExecute = true
-                };
-                Process.Start(psi);
+                Process.Start(Config.WebBrowser, url);
                 return LaunchResult.Success;
             }
 

@@ -67,12 +67,12 @@ namespace Dazzle.Launcher
       if (icaReconnectAction != null)
       {
         var result = icaReconnectAction(true);
-        if (result == ReconnectStatus.Abort)
+        if (result == ReconnectStatus.InteractiveError)
         {
           DB.Tracer.Launch.Trace("Reconnect triggered abort");
           return LaunchResult.Error;
         }
-        else if (result == ReconnectStatus.Cancelled)
+        else if (result == ReconnectStatus.Cancel)
         {
           DB.Tracer.Launch.Trace("Reconnect triggered abort");
           return LaunchResult.Cancelled;
@@ -214,7 +214,7 @@ namespace Dazzle.Launcher
 
       // Marked as cancelled so that Launch returns Cancelled rather than Error when the timeout is
       // reached.
-      throw new CommsError(icastore, "Timed out", CredentialsFailure.Unknown, 
+      throw new CommsError(icastore, "Timed out", CredentialsFailure.None, 
         null,  // innerException
         wasCancelled: true);
     }

@@ -40,7 +40,7 @@ namespace Dazzle.Launcher
     {
       //Get display name
       Delay = TimeSpan.FromSeconds(1.5);
-      var installedApps = from app in Env.Installer.InstalledApps
+      var installedApps = from app in Install.Env.Installer.InstalledApps
                           where app.ObrotroId == obrotroId
                           select app;
       if (installedApps.Count()  == 1)
@@ -70,7 +70,7 @@ namespace Dazzle.Launcher
         {
           try
           {
-            launchBoxId = AppReceiverDLL.ShowProgressNotification(CommonResource.LaunchProgressUI_Show_Contacting_store, string.Format(CommonResource.LaunchBoxMoreInfo, displayName));
+            launchBoxId = AppMonitor.Helper.AppReceiverDLL.ShowProgressNotification(CommonResource.LaunchProgressUI_Show_Contacting_store, string.Format(CommonResource.LaunchBoxMoreInfo, displayName));
           }
           catch (Exception e)
           {
@@ -105,7 +105,7 @@ namespace Dazzle.Launcher
             System.Threading.Thread.Sleep(Delay);
             try
             {
-              AppReceiverDLL.CloseProgressNotification(launchBoxId);
+              AppMonitor.Helper.AppReceiverDLL.CloseProgressNotification(launchBoxId);
               launchBoxId = 0;
             }
             catch (Exception e)
@@ -129,7 +129,7 @@ namespace Dazzle.Launcher
         {
           try
           {
-            AppReceiverDLL.CloseProgressNotification(launchBoxId);
+            AppMonitor.Helper.AppReceiverDLL.CloseProgressNotification(launchBoxId);
           }
           catch (Exception e)
           {

@@ -46,7 +46,7 @@ namespace Dazzle.Launcher
                 // Only a package in the Ready state may be launched; any other status is reported
                 // as NotDownloaded.
                 if (RadeDeployDownloader.Instance
-                    .GetPackageStatusForLaunch(offlineid) != PackageStatus.Ready)
+                    .GetPackageStatusForLaunch(offlineid) != PackageStatus.GotLocalPackage)
                 {
                     Tracer.Launch.Error("App not downloaded");
                     return LaunchResult.NotDownloaded;

@@ -13,6 +13,19 @@ namespace Stubs
   {
     private const string Root = "/Obrotro/PNAgent/";
 
+    /// <summary>POST the address of some content here to get its signed-in address.</summary>
+    public const string SsoPath = Root + "sso.txt";
+
+    /// <summary>The content address with a ticket made from it.</summary>
+    public static string SignedIn(string url)
+    {
+      using (var sha = System.Security.Cryptography.SHA1.Create())
+      {
+        var hash = sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(url));
+        return url + (url.Contains("?") ? "&" : "?") + "ticket=" + BitConverter.ToString(hash, 0, 8).Replace("-", "").ToLowerInvariant();
+      }
+    }
+
     /// <summary>Answer to a GET of path; Document is null for an empty body.</summary>
     public static (int Status, XElement Document) Answer(string dataFile, string path, NameValueCollection query, string baseAddress)
     {

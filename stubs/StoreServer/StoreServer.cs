@@ -74,7 +74,14 @@ namespace Stubs
       string note = "";
       try
       {
-        if (request.HttpMethod != "GET")
+        if (request.HttpMethod == "POST" && request.Url.AbsolutePath == StoreProtocol.SsoPath)
+        {
+          using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+            body = Encoding.UTF8.GetBytes(StoreProtocol.SignedIn(reader.ReadToEnd()));
+          status = 200;
+          response.ContentType = "text/plain; charset=utf-8";
+        }
+        else if (request.HttpMethod != "GET")
         {
           status = 405;
           response.AddHeader("Allow", "GET");

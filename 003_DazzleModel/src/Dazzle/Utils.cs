@@ -96,13 +96,81 @@ namespace Dazzle
     }
 
     /// <summary>
-    /// Joins arguments into a command line, quoting those that hold spaces or quotes (inner quotes
-    /// as \").
+    /// Joins arguments into a command line as Windows programs read it back (see Tokenize):
+    /// an argument with spaces or quotes is quoted, its quotes and the backslashes before them
+    /// escaped with backslashes.
     /// </summary>
     public static string ToArgList(IEnumerable<string> args)
     {
-      return string.Join(" ", args.Select(arg => arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0
-        ? arg : "\"" + arg.Replace("\"", "\\\"") + "\""));
+      return string.Join(" ", args.Select(arg =>
+      {
+        if (arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0)
+          return arg;
+        var quoted = new StringBuilder("\"");
+        int backslashes = 0;
+        foreach (char c in arg)
+        {
+          if (c == '\\')
+          {
+            backslashes++;
+            continue;
+          }
+          quoted.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes).Append(c);
+          backslashes = 0;
+        }
+        return quoted.Append('\\', backslashes * 2).Append('"').ToString();
+      }));
+    }
+
+    /// <summary>
+    /// Splits a command line into its arguments as Windows programs do: spaces separate them
+    /// outside quotes; 2n backslashes before a quote give n and the quote opens or closes, 2n+1
+    /// give n and a literal quote; other backslashes stay as they are.
+    /// </summary>
+    public static string[] Tokenize(string commandLine)
+    {
+      var args = new List<string>();
+      var current = new StringBuilder();
+      bool inQuotes = false, inArg = false;
+      int backslashes = 0;
+      foreach (char c in commandLine)
+      {
+        if (c == '\\')
+        {
+          backslashes++;
+          inArg = true;
+          continue;
+        }
+        current.Append('\\', c == '"' ? backslashes / 2 : backslashes);
+        if (c == '"' && backslashes % 2 == 0)
+          inQuotes = !inQuotes;
+        else if (c != '"' && !inQuotes && char.IsWhiteSpace(c))
+        {
+          if (inArg)
+            args.Add(current.ToString());
+          current.Clear();
+          inArg = false;
+          backslashes = 0;
+          continue;
+        }
+        else
+          current.Append(c);
+        backslashes = 0;
+        inArg = true;
+      }
+      current.Append('\\', backslashes);
+      if (inArg)
+        args.Add(current.ToString());
+      return args.ToArray();
+    }
+
+    /// <summary>
+    /// The index just after the first occurrence of value, or -1 when it does not occur.
+    /// </summary>
+    public static int IndexOfEnd(string s, string value)
+    {
+      int i = s.IndexOf(value, StringComparison.Ordinal);
+      return i < 0 ? -1 : i + value.Length;
     }
 
     /// <summary>

@@ -26,6 +26,114 @@ namespace Dazzle {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The app could not be started.
+        /// </summary>
+        public static string CouldNotStartApp {
+            get {
+                return ResourceManager.GetString("CouldNotStartApp", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} cannot be reached. Check your network connection and try again.
+        /// </summary>
+        public static string FarmUnReachable {
+            get {
+                return ResourceManager.GetString("FarmUnReachable", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Starting {0}.
+        /// </summary>
+        public static string LaunchBoxMoreInfo {
+            get {
+                return ResourceManager.GetString("LaunchBoxMoreInfo", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The app could not be started.
+        /// </summary>
+        public static string LaunchFailed {
+            get {
+                return ResourceManager.GetString("LaunchFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The app could not be started because the certificate of its store is not trusted.
+        /// </summary>
+        public static string LaunchFailedCertificate {
+            get {
+                return ResourceManager.GetString("LaunchFailedCertificate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The app could not be started because its shortcut is not valid.
+        /// </summary>
+        public static string LaunchFailedInternalError {
+            get {
+                return ResourceManager.GetString("LaunchFailedInternalError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Contacting the store.
+        /// </summary>
+        public static string LaunchProgressUI_Show_Contacting_store {
+            get {
+                return ResourceManager.GetString("LaunchProgressUI_Show_Contacting_store", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to This app has been withdrawn and can no longer be started.
+        /// </summary>
+        public static string Launch_AppIsRevoked {
+            get {
+                return ResourceManager.GetString("Launch_AppIsRevoked", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The app could not be started because no credentials were given.
+        /// </summary>
+        public static string NoCredentialsSupplied {
+            get {
+                return ResourceManager.GetString("NoCredentialsSupplied", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No program on this computer can start this app. It needs one of: {0}.
+        /// </summary>
+        public static string NoSuitableClient {
+            get {
+                return ResourceManager.GetString("NoSuitableClient", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The app has not been downloaded yet. Try again when the download is over.
+        /// </summary>
+        public static string NotDownloaded {
+            get {
+                return ResourceManager.GetString("NotDownloaded", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The store of this app is not set up on this computer.
+        /// </summary>
+        public static string StoreNotFound {
+            get {
+                return ResourceManager.GetString("StoreNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Works offline.
         /// </summary>
         public static string ToolTipWorksOffline {

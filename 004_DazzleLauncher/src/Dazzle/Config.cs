@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Dazzle.DB;
 using Microsoft.Win32;
 
 namespace Dazzle
@@ -49,6 +50,52 @@ namespace Dazzle
     public static TimeSpan ServerTimeoutShort => TimeSpan.FromSeconds(Number(15));
 
     public static ICALaunchMethod ICALaunchMethod => (ICALaunchMethod)Enum.Parse(typeof(ICALaunchMethod), Text("ViaFile"));
+
+    /// <summary>
+    /// How long a launch may wait for its launch file, retries included.
+    /// </summary>
+    public static TimeSpan LaunchTimeout => TimeSpan.FromSeconds(Number(60));
+
+    public static bool LaunchRadeViaRadFile => Flag(true);
+
+    public static bool RemoveRadFileOnLaunch => Flag(true);
+
+    /// <summary>
+    /// The program that opens links and content addresses, given the address as its argument;
+    /// by default the Windows shell, which hands it to the default browser.
+    /// </summary>
+    public static string WebBrowser => Text("explorer.exe");
+
+    /// <summary>
+    /// Whether a file opened through an app is first checked for another handler of its type.
+    /// </summary>
+    public static bool EnableFTACheckOnFirstUse => Flag();
+
+    /// <summary>
+    /// Whether the program registers default handlers for the apps' file types.
+    /// </summary>
+    public static bool EnabledDefaultFTAs => Flag();
+
+    /// <summary>
+    /// After the file-type choice was offered, it is not offered again for this long.
+    /// </summary>
+    public static TimeSpan FTALoopPreventionTime => TimeSpan.FromSeconds(Number(30));
+
+    static bool componentsChecked;
+
+    /// <summary>
+    /// Once a run, before the first launch: notes which client programs are missing.
+    /// </summary>
+    public static void CheckForInstalledComponentsWhenNeeded()
+    {
+      if (componentsChecked)
+        return;
+      componentsChecked = true;
+      if (!File.Exists(ObrotroICAPath))
+        Tracer.Launch.Trace("The ICA client is not installed at {0}", ObrotroICAPath);
+      if (ObrotroRadeProg == null || !File.Exists(ObrotroRadeProg))
+        Tracer.Launch.Trace("The streaming client is not installed");
+    }
 
     /// <summary>
     /// Where the installed apps' icons are written.

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Windows.Threading;
 using Dazzle.DB;
+using Dazzle.Model;
 
 namespace Dazzle
 {
@@ -41,6 +43,26 @@ namespace Dazzle
     public static string RIDFromParts(string providerId, string idWithinProvider)
     {
       return providerId + "." + idWithinProvider;
+    }
+
+    /// <summary>
+    /// The resource's ID within its store, e.g. "Word" for "MyStore.Word".
+    /// </summary>
+    public static string IdWithinProviderFromRID(string rid)
+    {
+      return rid.Substring(rid.IndexOf('.') + 1);
+    }
+
+    /// <summary>
+    /// Clears the resource's launching mark on the dispatcher's thread once the delay is over.
+    /// </summary>
+    public static void ClearLaunchAfterDelay(IResource resource, Dispatcher dispatcher, TimeSpan delay)
+    {
+      new DispatcherTimer(delay, DispatcherPriority.Normal, (sender, e) =>
+      {
+        ((DispatcherTimer)sender).Stop();
+        resource.IsLaunching = false;
+      }, dispatcher).Start();
     }
 
     /// <summary>

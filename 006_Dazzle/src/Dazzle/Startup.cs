@@ -9,8 +9,9 @@ using Dazzle.ResourceProvider;
 namespace Dazzle
 {
   /// <summary>
-  /// The start of Dazzle.exe: it builds the state, with the saved stores and the installed apps,
-  /// then opens the UI.
+  /// The start of Dazzle.exe: it builds the state, with the saved stores and the installed apps;
+  /// then "-launch" followed by the launcher's arguments launches an app, and any other start
+  /// opens the UI.
   /// </summary>
   public static class Startup
   {
@@ -18,7 +19,10 @@ namespace Dazzle
     public static void Main(string[] args)
     {
       var state = CreateState();
-      RunUI(state, args);
+      if (args.Length > 0 && args[0] == "-launch")
+        Launcher.Program.Launch(state, args.Skip(1).ToList(), Environment.CommandLine, false, null, null);
+      else
+        RunUI(state, args);
     }
 
     /// <summary>

@@ -12,6 +12,9 @@ namespace Dazzle.DB
   {
     Log = 0x01,
     Resource = 0x02,
+    Verbose = 0x04,
+    Error = 0x08,
+    VPN = 0x10,
   }
 
   /// <summary>
@@ -29,6 +32,8 @@ namespace Dazzle.DB
     public static readonly TraceModule DServices = new TraceModule("DServices");
     public static readonly TraceModule PNA = new TraceModule("PNA");
     public static readonly TraceModule Install = new TraceModule("Install");
+    public static readonly TraceModule FTA = new TraceModule("FTA");
+    public static readonly TraceModule UI = new TraceModule("UI");
   }
 
   /// <summary>
@@ -47,6 +52,11 @@ namespace Dazzle.DB
     public void Trace(string format, params object[] args)
     {
       Write(TraceKind.Log, "", format, args);
+    }
+
+    public void Trace(TraceKind kind, string format, params object[] args)
+    {
+      Write(kind, "", format, args);
     }
 
     public void Trace(TraceKind kind, XmlDocument doc, string title)

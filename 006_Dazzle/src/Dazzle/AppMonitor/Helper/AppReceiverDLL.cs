@@ -175,6 +175,13 @@ namespace Dazzle.AppMonitor.Helper
         internal static extern bool ServiceRecordRemove(
             [MarshalAs(UnmanagedType.LPWStr)]
             string serviceRecordId);
+        /// <summary>
+        /// Checks the network and, when connect is true, starts the VPN; the result is a
+        /// VPNStatus value.
+        /// </summary>
+        [DllImport("ReceiverShim.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.U4)]
+        internal static extern uint ConnectivityCheck(bool connect);
         #endregion
 
         #region Settings Code Imports
