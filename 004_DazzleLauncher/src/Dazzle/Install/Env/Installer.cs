@@ -11,7 +11,6 @@ namespace Dazzle.Install.Env
     public string ObrotroId;
     public string DisplayName;
     public string DisplayIcon;
-    public string LaunchString;
     public string Playlist;
     public string DisplayOrder;
 
@@ -48,7 +47,6 @@ namespace Dazzle.Install.Env
                 ObrotroId = id,
                 DisplayName = key.GetValue("DisplayName") as string,
                 DisplayIcon = key.GetValue("DisplayIcon") as string,
-                LaunchString = key.GetValue("LaunchString") as string,
                 Playlist = key.GetValue("Playlist") as string,
                 DisplayOrder = key.GetValue("DisplayOrder") as string,
                 RegistryKey = UninstallKeyPath + "\\" + name,
