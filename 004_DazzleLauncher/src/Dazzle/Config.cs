@@ -7,10 +7,6 @@ using Microsoft.Win32;
 namespace Dazzle
 {
   /// <summary>
-  /// The program's settings. Each is read, at every use, from the value of the same name under
-  /// HKCU\Software\Obrotro\Dazzle, else it takes its default.
-  /// </summary>
-  /// <summary>
   /// How the ICA client is started: None when it may not be used.
   /// </summary>
   public enum ICALaunchMethod
@@ -19,6 +15,10 @@ namespace Dazzle
     ViaFile,
   }
 
+  /// <summary>
+  /// The program's settings. Each is read, at every use, from the value of the same name under
+  /// HKCU\Software\Obrotro\Dazzle, else it takes its default.
+  /// </summary>
   public static class Config
   {
     public const string RegistryKeyPath = @"Software\Obrotro\Dazzle";

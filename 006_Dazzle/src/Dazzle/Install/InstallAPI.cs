@@ -10,88 +10,88 @@ using Microsoft.Win32;
 
 namespace Dazzle.Install
 {
-  /// <summary>
-  /// Installs subscribed apps for the user: the app's icon, its Start-menu entry, and its entry
-  /// among the installed programs (a key under HKCU\...\Uninstall) whose ObrotroID and
-  /// LaunchString values name the app and the Dazzle.exe command line that launches it.
-  /// </summary>
-  public static class InstallAPI
-  {
-    public static InstallerJob.Status Install(InstallerJob job)
-    {
-      using (Tracer.Install.Block("Install {0}", job.CtxId))
-      {
-        // Without a Start-menu entry of its own yet, the app goes where its subscription put it.
-        var resource = job.Resource as ResourceBase;
-        var playlist = job.ProgramName != null ? Playlist.Create(job.StartMenuEntry.PathUnderProgramsMenu, job.ProgramName)
-          : resource != null && resource.PendingPlaylist != null ? resource.PendingPlaylist : job.Resource.FriendlyName;
-        var name = Playlist.GetName(playlist);
-        var arguments = "-launch " + Utils.ToArgList(LaunchArguments(job));
-
-        string icon = null;
-        if (job.ProgramIcon != null)
-        {
-          job.ProgramIcon.WriteToFile(Config.IconDirectory);
-          icon = job.ProgramIcon.Filename;
-        }
-
-        job.AddRemoveProgramsRegistryKey = Installer.UninstallKeyPath + @"\Dazzle." + Utils.StrongIDFromName(job.CtxId, 20);
-        using (var key = Registry.CurrentUser.CreateSubKey(job.AddRemoveProgramsRegistryKey))
-        {
-          key.SetValue("ObrotroID", job.CtxId);
-          key.SetValue("LaunchString", Utils.ToArgList(new[] { Config.AppPickerProg }) + " " + arguments);
-          key.SetValue("DisplayName", name);
-          key.SetValue("Playlist", playlist);
-          key.SetValue("DisplayOrder", job.DisplayOrder ?? "");
-          if (icon != null)
-            key.SetValue("DisplayIcon", icon);
-          foreach (var property in job.RegPropertiesToAdd)
-            key.SetValue(property.Key, property.Value);
-        }
-
-        try
-        {
-          InstallUtils.AddStartMenuShortcut(Playlist.GetDirectory(playlist), name, Config.AppPickerProg, arguments, icon);
-        }
-        catch (Exception ex)
-        {
-          Tracer.Install.Error(ex, "No Start-menu entry for {0}; it still launches from its launch string", name);
-        }
-        return InstallerJob.Status.Installed_NoDownload;
-      }
-    }
-
     /// <summary>
-    /// True when this machine has a client program for one of the client types.
+    /// Installs subscribed apps for the user: the app's icon, its Start-menu entry, and its entry
+    /// among the installed programs (a key under HKCU\...\Uninstall) whose ObrotroID and
+    /// LaunchString values name the app and the Dazzle.exe command line that launches it.
     /// </summary>
-    public static bool HaveSuitableClient(IList<string> clientTypes)
+    public static class InstallAPI
     {
-      return clientTypes.Any(type =>
-        type == ClientTypes.Ica ? Config.ICALaunchMethod != ICALaunchMethod.None && File.Exists(Config.ObrotroICAPath)
-        : type == ClientTypes.RadeOnline || type == ClientTypes.RadeOffline ? File.Exists(Config.ObrotroRadeProg ?? "")
-        : type == ClientTypes.Content);
-    }
+        public static InstallerJob.Status Install(InstallerJob job)
+        {
+            using (Tracer.Install.Block("Install {0}", job.CtxId))
+            {
+                // Without a Start-menu entry of its own yet, the app goes where its subscription put it.
+                var resource = job.Resource as ResourceBase;
+                var playlist = job.ProgramName != null ? Playlist.Create(job.StartMenuEntry.PathUnderProgramsMenu, job.ProgramName)
+                    : resource != null && resource.PendingPlaylist != null ? resource.PendingPlaylist : job.Resource.FriendlyName;
+                var name = Playlist.GetName(playlist);
+                var arguments = "-launch " + Utils.ToArgList(LaunchArguments(job));
 
-    /// <summary>
-    /// The launcher's arguments: the store, one launch type for each client type in the job's
-    /// order (the launcher tries them in turn), and the app's ID.
-    /// </summary>
-    static List<string> LaunchArguments(InstallerJob job)
-    {
-      var args = new List<string> { "-s", job.Resource.Provider.ID };
-      foreach (var type in job.ClientTypes)
-      {
-        if (type == ClientTypes.Ica)
-          args.AddRange(new[] { "-ica", job.IDForICALaunch });
-        else if (type == ClientTypes.RadeOffline)
-          args.AddRange(new[] { "-offlinerade", job.CtxId });
-        else if (type == ClientTypes.RadeOnline)
-          args.AddRange(new[] { "-onlinerade", job.IDForRadeLaunch });
-        else if (type == ClientTypes.Content)
-          args.AddRange(new[] { "-content", job.ContentAddress });
-      }
-      args.AddRange(new[] { "-ObrotroID", job.CtxId });
-      return args;
+                string icon = null;
+                if (job.ProgramIcon != null)
+                {
+                    job.ProgramIcon.WriteToFile(Config.IconDirectory);
+                    icon = job.ProgramIcon.Filename;
+                }
+
+                job.AddRemoveProgramsRegistryKey = Installer.UninstallKeyPath + @"\Dazzle." + Utils.StrongIDFromName(job.CtxId, 20);
+                using (var key = Registry.CurrentUser.CreateSubKey(job.AddRemoveProgramsRegistryKey))
+                {
+                    key.SetValue("ObrotroID", job.CtxId);
+                    key.SetValue("LaunchString", Utils.ToArgList(new[] { Config.AppPickerProg }) + " " + arguments);
+                    key.SetValue("DisplayName", name);
+                    key.SetValue("Playlist", playlist);
+                    key.SetValue("DisplayOrder", job.DisplayOrder ?? "");
+                    if (icon != null)
+                        key.SetValue("DisplayIcon", icon);
+                    foreach (var property in job.RegPropertiesToAdd)
+                        key.SetValue(property.Key, property.Value);
+                }
+
+                try
+                {
+                    InstallUtils.AddStartMenuShortcut(Playlist.GetDirectory(playlist), name, Config.AppPickerProg, arguments, icon);
+                }
+                catch (Exception ex)
+                {
+                    Tracer.Install.Error(ex, "No Start-menu entry for {0}; it still launches from its launch string", name);
+                }
+                return InstallerJob.Status.Installed_NoDownload;
+            }
+        }
+
+        /// <summary>
+        /// True when this machine has a client program for one of the client types.
+        /// </summary>
+        public static bool HaveSuitableClient(IList<string> clientTypes)
+        {
+            return clientTypes.Any(type =>
+                type == ClientTypes.Ica ? Config.ICALaunchMethod != ICALaunchMethod.None && File.Exists(Config.ObrotroICAPath)
+                : type == ClientTypes.RadeOnline || type == ClientTypes.RadeOffline ? File.Exists(Config.ObrotroRadeProg ?? "")
+                : type == ClientTypes.Content);
+        }
+
+        /// <summary>
+        /// The launcher's arguments: the store, one launch type for each client type in the job's
+        /// order (the launcher tries them in turn), and the app's ID.
+        /// </summary>
+        static List<string> LaunchArguments(InstallerJob job)
+        {
+            var args = new List<string> { "-s", job.Resource.Provider.ID };
+            foreach (var type in job.ClientTypes)
+            {
+                if (type == ClientTypes.Ica)
+                    args.AddRange(new[] { "-ica", job.IDForICALaunch });
+                else if (type == ClientTypes.RadeOffline)
+                    args.AddRange(new[] { "-offlinerade", job.CtxId });
+                else if (type == ClientTypes.RadeOnline)
+                    args.AddRange(new[] { "-onlinerade", job.IDForRadeLaunch });
+                else if (type == ClientTypes.Content)
+                    args.AddRange(new[] { "-content", job.ContentAddress });
+            }
+            args.AddRange(new[] { "-ObrotroID", job.CtxId });
+            return args;
+        }
     }
-  }
 }
