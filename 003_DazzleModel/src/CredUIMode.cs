@@ -8,5 +8,6 @@ namespace Dazzle.Model
     Disallow,
     OnlyIfAppPickerIsOpen,
     Allow,
+    None,
   }
 }

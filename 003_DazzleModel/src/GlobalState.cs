@@ -138,16 +138,46 @@ namespace Dazzle.Model {
 
         public bool HasDownloads => Resources.Any(r => r.Progress.Job == JobType.Download && r.Progress.InProgress);
 
-        public RefreshInProgress IsRefreshInProgress { get; set; }
-        public bool Busy { get; set; }
-        public bool Initializing { get; set; }
+        RefreshInProgress isRefreshInProgress;
+        bool busy, initializing, startInStore;
+        UIState currentUiState;
+        string initialSearch;
+
+        public RefreshInProgress IsRefreshInProgress {
+            get { return isRefreshInProgress; }
+            set { isRefreshInProgress = value; NotifyPropertyChanged(); }
+        }
+
+        public bool Busy {
+            get { return busy; }
+            set { busy = value; NotifyPropertyChanged(); }
+        }
+
+        public bool Initializing {
+            get { return initializing; }
+            set { initializing = value; NotifyPropertyChanged(); }
+        }
+
         public bool SecondaryDialogOpen { get; set; }
-        public UIState CurrentUiState { get; set; }
+
+        public UIState CurrentUiState {
+            get { return currentUiState; }
+            set { currentUiState = value; NotifyPropertyChanged(); }
+        }
+
         public IDispatcher Dispatcher { get; set; }
         public IProgressInfo GlobalProgress { get; set; } = NullProgressInfo.Singleton;
         public IStatusMessage StatusMessage { get; } = new StatusMessageChannel();
-        public string InitialSearch { get; set; }
-        public bool StartInStore { get; set; }
+
+        public string InitialSearch {
+            get { return initialSearch; }
+            set { initialSearch = value; NotifyPropertyChanged(); }
+        }
+
+        public bool StartInStore {
+            get { return startInStore; }
+            set { startInStore = value; NotifyPropertyChanged(); }
+        }
 
         /// <summary>
         /// The model may prompt the user only while some screen of the program is showing.

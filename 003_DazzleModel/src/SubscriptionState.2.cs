@@ -23,6 +23,7 @@ namespace Dazzle.Model {
         NativeInstallPending = 2048,
         G2M_AttemptedInstall = 4096,
         GtmMask = NativeInstallPending | G2M_AttemptedInstall,
+        LocallyUnsubscribed = 8192,
     }
 
     /// <summary>

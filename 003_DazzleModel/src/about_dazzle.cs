@@ -127,6 +127,7 @@ namespace Dazzle.Model {
         CachedOrNetwork,
         Network,
         NetworkIfNeverDone,
+        GlobalRefreshOnRefreshButtonOnly,
     }
 
     /// <summary>
@@ -181,7 +182,13 @@ namespace Dazzle.Model {
         bool Enabled { get; }
         bool EnabledByAdmin { get; set; }
         bool? EnabledUserOverride { get; set; }
-        bool ConfiguredByAdministator { get; }
+        /// <summary>
+        /// Who configured the store: "False" for the user, "True" or "MS" for the Merchandising
+        /// Server, "adm", "gpfx" or "cli" for an administrator's policy.
+        /// </summary>
+        string ConfiguredByAdministator { get; set; }
+        StoreType StoreType { get; }
+        ProviderSettings Settings { get; }
         LastRefreshStatus LastRefreshStatus { get; set; }
 
         void FlushCredentials(bool keepUsername);

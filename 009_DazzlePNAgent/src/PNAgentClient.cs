@@ -38,7 +38,7 @@ namespace Dazzle.PNAgent
         string configURL;
         bool enabledByAdmin = true;
         bool? enabledUserOverride;
-        bool configuredByAdministrator;
+        string configuredByAdministrator;
         string enumerationURL;
         string detailsURL;
         string launchURL;
@@ -60,7 +60,7 @@ namespace Dazzle.PNAgent
             enabledByAdmin = (int)key.GetValue("EnabledByAdmin", 1) != 0;
             var userOverride = key.GetValue("EnabledUserOverride");
             enabledUserOverride = userOverride is int ? (int)userOverride != 0 : (bool?)null;
-            configuredByAdministrator = (int)key.GetValue("ConfiguredByAdministrator", 0) != 0;
+            configuredByAdministrator = key.GetValue("ConfiguredByAdministrator", "False").ToString();
         }
 
         internal static IProvider LoadPNAgentClient(IGlobalState mstate, RegistryKey key)
@@ -73,7 +73,7 @@ namespace Dazzle.PNAgent
             key.SetValue("type", PNAProviderFactory.PROVIDER_TYPE);
             key.SetValue("FriendlyName", name);
             key.SetValue("ConfigURL", config.ToString());
-            key.SetValue("ConfiguredByAdministrator", fromMerchandisingServer ? 1 : 0);
+            key.SetValue("ConfiguredByAdministrator", fromMerchandisingServer.ToString());
             return new PNAgentClient(mstate, key);
         }
 
@@ -134,15 +134,17 @@ namespace Dazzle.PNAgent
             }
         }
 
-        public override bool ConfiguredByAdministator
+        public override string ConfiguredByAdministator
         {
             get { return configuredByAdministrator; }
             set
             {
-                Save("ConfiguredByAdministrator", value ? 1 : 0);
+                Save("ConfiguredByAdministrator", value);
                 configuredByAdministrator = value;
             }
         }
+
+        public override StoreType StoreType => StoreType.PNAgent;
 
         public override void FlushCredentials(bool keepUsername)
         {

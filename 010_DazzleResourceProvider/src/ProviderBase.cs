@@ -39,7 +39,11 @@ namespace Dazzle.ResourceProvider
 
         public abstract bool? EnabledUserOverride { get; set; }
 
-        public abstract bool ConfiguredByAdministator { get; set; }
+        public abstract string ConfiguredByAdministator { get; set; }
+
+        public abstract StoreType StoreType { get; }
+
+        public ProviderSettings Settings { get; } = new ProviderSettings();
 
         public abstract void FlushCredentials(bool keepUsername);
 

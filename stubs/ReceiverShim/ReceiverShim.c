@@ -1,8 +1,10 @@
 /* Stand-in for ReceiverShim, the receiver's native library, which is not available here. It
    shows no notices and starts no VPN: it numbers the launch notices, tells a store's network
    location from its address (loopback and private addresses are the LAN), reports the VPN as
-   connected, and records every call, one line each, in the file that RECEIVER_SHIM_LOG names
-   (else /tmp/ReceiverShim.log). Strings come as UTF-16, as the program's imports pass them. */
+   connected, takes every store configuration and account change it is given, names as its
+   primary store the one that RECEIVER_SHIM_PRIMARY_STORE names (else none), and records every
+   call, one line each, in the file that RECEIVER_SHIM_LOG names (else /tmp/ReceiverShim.log).
+   Strings come as UTF-16, as the program's imports pass them. */
 #include <stdarg.h>
 #include <stdbool.h>
 #include <stdint.h>
@@ -92,4 +94,37 @@ unsigned int ConnectivityCheck(int connect)
 {
     record("connectivity %s", connect ? "connect" : "check");
     return connect ? STATUS_VPN_CONNECTED : STATUS_NETWORK_ALIVE;
+}
+
+bool EnableAccount(const uint16_t *accountId, int enable)
+{
+    char id[512];
+    to_utf8(accountId, id, sizeof id);
+    record("account %s %s", id, enable ? "enable" : "disable");
+    return true;
+}
+
+void GetPrimaryStore(uint16_t *primaryStoreId, int size)
+{
+    const char *primary = getenv("RECEIVER_SHIM_PRIMARY_STORE");
+    int n = 0;
+    for (; primary && primary[n] && n + 1 < size; n++)
+        primaryStoreId[n] = (unsigned char)primary[n];
+    if (size > 0)
+        primaryStoreId[n] = 0;
+    record("primary %s", primary ? primary : "");
+}
+
+bool ServiceRecordUpdate(const uint16_t *serviceRecord)
+{
+    char text[2048];
+    to_utf8(serviceRecord, text, sizeof text);
+    record("store %s", text);
+    return true;
+}
+
+int SendNotificationToClients(void)
+{
+    record("notify");
+    return 1;
 }

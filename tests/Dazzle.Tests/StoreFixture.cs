@@ -43,7 +43,7 @@ namespace Dazzle.Tests
     /// </summary>
     public GlobalState Start(bool addStore = false)
     {
-      var state = Startup.CreateState();
+      var state = Startup.CreateState(new GlobalState());
       if (addStore)
         state.AddProvider(PNAgent.PNAProviderFactory.Static, "Test Store", ConfigUrl, false);
       return state;

@@ -54,7 +54,7 @@ namespace Dazzle.Tests
 
       Assert.Equal("teststore", first.ID, StringComparer.OrdinalIgnoreCase);
       Assert.Equal("teststore1", second.ID, StringComparer.OrdinalIgnoreCase);
-      Assert.True(first.MayChangeNameOrConfig && !first.ConfiguredByAdministator && second.ConfiguredByAdministator);
+      Assert.True(first.MayChangeNameOrConfig && first.ConfiguredByAdministator == "False" && second.ConfiguredByAdministator == "True");
 
       var restarted = store.Start();
       Assert.Equal(new[] { first.ID, second.ID }, restarted.Providers.Select(p => p.ID).OrderBy(id => id));

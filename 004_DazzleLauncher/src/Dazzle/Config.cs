@@ -16,6 +16,16 @@ namespace Dazzle
   }
 
   /// <summary>
+  /// Whether the user may add and remove stores: not at all, as the administrators allow, or freely.
+  /// </summary>
+  public enum AllowAddStore
+  {
+    none,
+    admins,
+    enabled,
+  }
+
+  /// <summary>
   /// The program's settings. Each is read, at every use, from the value of the same name under
   /// HKCU\Software\Obrotro\Dazzle, else it takes its default.
   /// </summary>
@@ -108,6 +118,23 @@ namespace Dazzle
     public static string AppPickerProg => Text(typeof(Config).Assembly.Location);
 
     public static bool DisableCacheOfResourceList => Flag();
+
+    public static AllowAddStore AllowAddStore => (AllowAddStore)Enum.Parse(typeof(AllowAddStore), Text("enabled"));
+
+    /// <summary>
+    /// Whether the Merchandising Server configures the stores, so that the stores it added stay.
+    /// </summary>
+    public static bool ConfiguredByMerchandisingServer => Flag();
+
+    /// <summary>
+    /// Whether the settings program manages the stores; adding a store then waits for the flow to end.
+    /// </summary>
+    public static bool IsNewSettingsUIEnabled => Flag();
+
+    /// <summary>
+    /// Bit 1 keeps the user from editing the stores that an administrator's policy added.
+    /// </summary>
+    public static int SelfServiceFlags => Number(0);
 
     public static bool DemoMode => Flag();
 

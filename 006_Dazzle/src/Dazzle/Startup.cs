@@ -1,5 +1,11 @@
 using System;
 using System.Linq;
+using System.Windows;
+using Dazzle.AppMonitor;
+using Dazzle.AppMonitor.Control;
+using Dazzle.AppMonitor.Helper;
+using Dazzle.AppMonitor.Helper.StoresUi;
+using Dazzle.AppMonitor.WpfUi;
 using Dazzle.Install.Env;
 using Dazzle.Model;
 using Dazzle.Model.Authentication;
@@ -18,11 +24,10 @@ namespace Dazzle
         [STAThread]
         public static void Main(string[] args)
         {
-            var state = CreateState();
             if (args.Length > 0 && args[0] == "-launch")
-                Launcher.Program.Launch(state, args.Skip(1).ToList(), Environment.CommandLine, false, null, null);
+                Launcher.Program.Launch(CreateState(new GlobalState()), args.Skip(1).ToList(), Environment.CommandLine, false, null, null);
             else
-                RunUI(state, args);
+                RunUI();
         }
 
         /// <summary>
@@ -30,10 +35,9 @@ namespace Dazzle
         /// connection, the saved stores loaded, and each installed app of a store standing in its
         /// list until the store's own list is read.
         /// </summary>
-        internal static GlobalState CreateState()
+        internal static T CreateState<T>(T state) where T : GlobalState
         {
             PNAProviderFactory.InitStaticReference(AuthManager.CreateConnection());
-            var state = new GlobalState();
             state.ProviderFactories.Add(PNAProviderFactory.Static);
             state.LoadProviders();
             foreach (var app in Installer.InstalledApps)
@@ -47,10 +51,33 @@ namespace Dazzle
         }
 
         /// <summary>
-        /// The UI: the later parts of the program open it here.
+        /// The UI: the state, made as for a launch, with the UI's members, in the hands of
+        /// Controller; the main window, which adds stores when Controller is asked to; and the
+        /// service that the settings program talks to, while the window is open.
         /// </summary>
-        static void RunUI(GlobalState state, string[] args)
+        static void RunUI()
         {
+            var app = new Application();
+            using (var state = CreateState(new WritableGlobalState()))
+            {
+                Controller.State = state;
+                var window = new WpfAppPicker();
+                state.MainWindow = window;
+                ConfigureStoresUi.Instance.ActiveUi = window;
+                Controller.TriggerAddAccount = window.AddStore;
+                Controller.SetCurrentProvider(true);
+                state.CurrentUiState = UIState.Picker_PostSplash;
+                SettingsIpcServer.Instance.Start();
+                try
+                {
+                    app.Run(window);
+                }
+                finally
+                {
+                    SettingsIpcServer.Instance.Stop();
+                    state.CurrentUiState = UIState.Idle;
+                }
+            }
         }
     }
 }

@@ -62,6 +62,60 @@ namespace Dazzle.Install
         }
 
         /// <summary>
+        /// Puts the app's Start-menu entries back, running the launch string of its installed-program
+        /// entry; nothing when it has no such entry.
+        /// </summary>
+        public static void EnableFTA(IResource resource)
+        {
+            string launchString = null, icon = null;
+            if (resource.LocalRegistryKey != null)
+                using (var key = Registry.CurrentUser.OpenSubKey(resource.LocalRegistryKey))
+                {
+                    launchString = key?.GetValue("LaunchString") as string;
+                    icon = key?.GetValue("DisplayIcon") as string;
+                }
+            if (launchString == null)
+                return;
+            var command = Utils.Tokenize(launchString);
+            foreach (var playlist in resource.Playlists)
+            {
+                try
+                {
+                    InstallUtils.AddStartMenuShortcut(Playlist.GetDirectory(playlist), Playlist.GetName(playlist),
+                        command[0], Utils.ToArgList(command.Skip(1)), icon);
+                }
+                catch (Exception ex)
+                {
+                    Tracer.FTA.Error(ex, "No Start-menu entry for {0}", playlist);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes the app's Start-menu entries away; its installed-program entry stays.
+        /// </summary>
+        public static void DisableFTA(IResource resource)
+        {
+            foreach (var playlist in resource.Playlists)
+            {
+                var shortcut = ResourceUtils.PlaylistToShortcut(playlist);
+                if (File.Exists(shortcut))
+                    File.Delete(shortcut);
+            }
+        }
+
+        /// <summary>
+        /// Removes what installing the app made on this machine: its Start-menu entries and its
+        /// installed-program entry.
+        /// </summary>
+        public static void Uninstall(IResource resource)
+        {
+            DisableFTA(resource);
+            if (resource.LocalRegistryKey != null)
+                Registry.CurrentUser.DeleteSubKeyTree(resource.LocalRegistryKey, false);
+        }
+
+        /// <summary>
         /// True when this machine has a client program for one of the client types.
         /// </summary>
         public static bool HaveSuitableClient(IList<string> clientTypes)

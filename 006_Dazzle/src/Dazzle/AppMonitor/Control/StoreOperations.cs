@@ -722,7 +722,7 @@ namespace Dazzle.AppMonitor.Control
             try
             {
                 var resourceInfo = Application.GetResourceStream(
-                    new Uri("pack://application:,,,/SelfService;component/WpfUi/Images/Win48.png"));
+                    new Uri("pack://application:,,,/Dazzle;component/WpfUi/Images/Win48.png"));
                 if (resourceInfo?.Stream == null)
                 {
                     return string.Empty;

@@ -164,9 +164,9 @@ namespace Dazzle.AppMonitor.Helper
                 return Error("UpdateStore: invalid or missing store ID in payload.");
 
             var result = _storeOperations.UpdateStore(info);
-            // Any outcome other than Updated is reported as a failure, with the result name in the
+            // Any outcome other than Success is reported as a failure, with the result name in the
             // message.
-            if (result != StoreUpdateResult.Updated)
+            if (result != StoreUpdateResult.Success)
                 return Error($"UpdateStore failed: {result}");
 
             // On success Data holds the enum name as plain text, not JSON.

@@ -1,0 +1,38 @@
+using System;
+using System.Threading.Tasks;
+using Dazzle.Install;
+using Dazzle.Logger;
+using Dazzle.Model;
+
+namespace Dazzle.AppMonitor.Control
+{
+    public static class SubscriptionsController
+    {
+        /// <summary>
+        /// Unsubscribes from the app on this machine only, without telling its store: on a worker
+        /// thread its Start-menu entries and installed-program entry are removed, then the app is
+        /// marked not subscribed on the UI thread.
+        /// </summary>
+        public static void UnsubscribeLocallyInBackground(IResource resource)
+        {
+            resource.MarkRequestedUnsubscription();
+            Task.Run(() =>
+            {
+                try
+                {
+                    InstallAPI.Uninstall(resource);
+                }
+                catch (Exception ex)
+                {
+                    Tracer.Install.Error(ex, "Uninstalling {0} failed", resource.RID);
+                }
+                Controller.SafeWpfDispatcherInvoke(() =>
+                {
+                    resource.MarkNotSubscribed();
+                    resource.ClearFlag(SubscriptionState.Removing);
+                    resource.LocalRegistryKey = null;
+                });
+            });
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dazzle.AppMonitor.Control
+{
+    /// <summary>
+    /// The user's answer to a question of a subscription workflow.
+    /// </summary>
+    public class WorkflowQuestionResponse
+    {
+    }
+}

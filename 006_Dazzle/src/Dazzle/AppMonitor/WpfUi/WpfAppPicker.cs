@@ -1,0 +1,178 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Dazzle.AppMonitor.Control;
+using Dazzle.AppMonitor.Helper.StoresUi;
+using Dazzle.Model;
+
+namespace Dazzle.AppMonitor.WpfUi
+{
+    /// <summary>
+    /// The main window: the user's stores, the page of the current store, and the add-store flow
+    /// that asks for a store's address.
+    /// </summary>
+    public class WpfAppPicker : Window, IStoresUi
+    {
+        private readonly ListBox stores = new ListBox { DisplayMemberPath = "FriendlyName", MinWidth = 160 };
+        private readonly ContentControl storePage = new ContentControl();
+        private readonly StackPanel addStorePanel = new StackPanel { Visibility = Visibility.Collapsed, Margin = new Thickness(8) };
+        private readonly TextBox address = new TextBox();
+        private readonly TextBlock addStoreError = new TextBlock();
+        private Action closed;
+
+        public WpfAppPicker()
+        {
+            Title = "Dazzle";
+            Width = 900;
+            Height = 600;
+            stores.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Providers") { Source = Controller.State });
+            stores.SelectionChanged += (sender, e) => Controller.ChangeProvider(stores.SelectedItem as IProvider);
+
+            var add = new Button { Content = "Add", IsDefault = true, Margin = new Thickness(0, 4, 4, 0) };
+            add.Click += async (sender, e) => await AddEnteredStore();
+            var cancel = new Button { Content = "Cancel", Margin = new Thickness(0, 4, 4, 0) };
+            cancel.Click += (sender, e) => FinishAddStore("AddAccountFlowFinished");
+            var buttons = new StackPanel { Orientation = Orientation.Horizontal };
+            buttons.Children.Add(add);
+            buttons.Children.Add(cancel);
+            addStorePanel.Children.Add(new TextBlock { Text = "Store address:" });
+            addStorePanel.Children.Add(address);
+            addStorePanel.Children.Add(buttons);
+            addStorePanel.Children.Add(addStoreError);
+
+            var addStore = new Button { Content = "Add store", Margin = new Thickness(4) };
+            addStore.Click += (sender, e) => AddStore(false);
+            var left = new DockPanel();
+            DockPanel.SetDock(addStore, Dock.Bottom);
+            left.Children.Add(addStore);
+            left.Children.Add(stores);
+
+            var root = new DockPanel();
+            DockPanel.SetDock(addStorePanel, Dock.Top);
+            DockPanel.SetDock(left, Dock.Left);
+            root.Children.Add(addStorePanel);
+            root.Children.Add(left);
+            root.Children.Add(storePage);
+            Content = root;
+
+            Controller.State.PropertyChanged += OnStateChanged;
+            ShowStorePage();
+        }
+
+        /// <summary>
+        /// The add-store flow: asks for the store's address, activating the window first when asked.
+        /// </summary>
+        public void AddStore(bool activate)
+        {
+            if (activate)
+            {
+                Show();
+                Activate();
+            }
+            address.Text = "";
+            addStoreError.Text = "";
+            addStorePanel.Visibility = Visibility.Visible;
+            address.Focus();
+        }
+
+        /// <summary>
+        /// Shows no store page until another store is made the current one.
+        /// </summary>
+        public void CloseStorePage()
+        {
+            storePage.Content = null;
+        }
+
+        /// <summary>
+        /// The first store factory that takes the address checks it with its server; a store it
+        /// accepts is added, made the current one and refreshed. AddAccountFlowFinished tells
+        /// that the flow ended, LoginFailed that the address was refused.
+        /// </summary>
+        private async Task AddEnteredStore()
+        {
+            var state = (GlobalState)Controller.State;
+            var url = address.Text.Trim();
+            var factory = state.ProviderFactories.FirstOrDefault(f => f.ValidateURLFormat(url));
+            string validatedUrl = null;
+            var status = factory == null ? ValidateURLStatus.FormatError
+                : await Task.Run(() => factory.ValidateURLEnteredByUser(url, out validatedUrl));
+            var provider = status == ValidateURLStatus.Success
+                ? state.AddProvider(factory, new Uri(validatedUrl).Host, validatedUrl, false) : null;
+            if (provider == null)
+            {
+                addStoreError.Text = "The store at this address cannot be added: " + status;
+                FinishAddStore("LoginFailed");
+                return;
+            }
+            addStorePanel.Visibility = Visibility.Collapsed;
+            stores.SelectedItem = provider;
+            Controller.Refresh(RefreshMode.Network, CredUIMode.Allow, null, UserIntent.AddAccount, provider);
+            Controller.AMLSetStoreConfiguration();
+            FinishAddStore("AddAccountFlowFinished");
+        }
+
+        private void FinishAddStore(string outcome)
+        {
+            if (outcome == "AddAccountFlowFinished")
+                addStorePanel.Visibility = Visibility.Collapsed;
+            Shared.EventManager.Raise(outcome, this);
+        }
+
+        private void OnStateChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(IWritableGlobalState.CurrentProvider))
+                Dispatcher.Invoke(ShowStorePage);
+        }
+
+        /// <summary>
+        /// Shows the page of the current store.
+        /// </summary>
+        private void ShowStorePage()
+        {
+            var current = Controller.State.CurrentProvider;
+            stores.SelectedItem = current;
+            storePage.Content = current == null ? null : new TextBlock { Text = current.FriendlyName + "\n" + current.ConfigURL, Margin = new Thickness(8) };
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            Controller.State.PropertyChanged -= OnStateChanged;
+            base.OnClosed(e);
+            closed?.Invoke();
+        }
+
+        bool IStoresUi.IsOpen => IsVisible;
+
+        void IStoresUi.Open() => Show();
+
+        void IStoresUi.Activate() => Activate();
+
+        void IStoresUi.ActivateAndRefresh()
+        {
+            Activate();
+            Refresh();
+        }
+
+        /// <summary>
+        /// Shows the stores and the current store's page as they are now.
+        /// </summary>
+        public void Refresh()
+        {
+            Dispatcher.Invoke(() =>
+            {
+                stores.Items.Refresh();
+                ShowStorePage();
+            });
+        }
+
+        event Action IStoresUi.Closed
+        {
+            add { closed += value; }
+            remove { closed -= value; }
+        }
+    }
+}

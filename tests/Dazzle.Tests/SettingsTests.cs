@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Pipes;
+using Dazzle.AppMonitor.Control;
+using Dazzle.AppMonitor.Helper;
+using Dazzle.AppMonitor.WpfUi.Windows.EditFarms;
+using Dazzle.Model;
+using Dazzle.PNAgent;
+using Newtonsoft.Json;
+using Shared.Settings;
+using Xunit;
+
+namespace Dazzle.Tests
+{
+  public class SettingsTests
+  {
+    /// <summary>
+    /// The settings program's side: answers as the test sets them.
+    /// </summary>
+    class Operations : IStoreOperations
+    {
+      public StoreUpdateResult UpdateResult;
+      public IReadOnlyList<StoreInfo> GetStores() => new[] { new StoreInfo { Id = "Sales", Name = "Sales" } };
+      public void AddStore() { }
+      public void RemoveStore(string storeId) { }
+      public StoreUpdateResult UpdateStore(StoreInfo editedStoreInfo) => UpdateResult;
+      public IReadOnlyList<ResourceInfo> GetSubscribedResources(string storeId) => new ResourceInfo[0];
+      public void SetStoreEnabled(string storeId, bool enabled) { }
+      public bool CanAddStore() => false;
+    }
+
+    [Fact]
+    public void ThePipeAnswersRequests()
+    {
+      var server = new SettingsIpcServer(new Operations());
+      server.Start();
+      try
+      {
+        using (var pipe = new NamedPipeClientStream(".", "SspToSettingsNamedPipe-3F7A2B1C-8D4E-4F90-A5B6-C7D8E9F01234", PipeDirection.InOut))
+        {
+          pipe.Connect(5000);
+          var writer = new StreamWriter(pipe) { AutoFlush = true };
+          writer.WriteLine("{\"Command\":\"GetStores\"}");
+          var response = JsonConvert.DeserializeObject<SettingsResponse>(new StreamReader(pipe).ReadLine());
+          Assert.True(response.Success);
+          Assert.Equal("Sales", JsonConvert.DeserializeObject<List<StoreInfo>>(response.Data)[0].Name);
+        }
+      }
+      finally
+      {
+        server.Stop();
+      }
+    }
+
+    [Fact]
+    public void BadRequestsAndFailedUpdatesAreRefused()
+    {
+      var operations = new Operations();
+      var server = new SettingsIpcServer(operations);
+
+      Assert.StartsWith("Invalid settings IPC request JSON", server.ProcessRequest("{\"Command\":").ErrorMessage);
+      Assert.Equal("Unknown settings IPC command: 99.", server.ProcessRequest("{\"Command\":99}").ErrorMessage);
+      Assert.False(server.ProcessRequest("{\"Command\":\"UpdateStore\"}").Success);
+
+      var update = "{\"Command\":\"UpdateStore\",\"Payload\":\"{\\\"Id\\\":\\\"Sales\\\",\\\"Name\\\":\\\"Sales\\\"}\"}";
+      operations.UpdateResult = StoreUpdateResult.DuplicateName;
+      Assert.Equal("UpdateStore failed: DuplicateName", server.ProcessRequest(update).ErrorMessage);
+      operations.UpdateResult = StoreUpdateResult.Success;
+      Assert.True(server.ProcessRequest(update).Success);
+    }
+
+    static ConfigUiStore Store(string configuredBy, bool isPrimary = false)
+    {
+      var provider = new PNAgentClient(new GlobalState(), null) { ConfiguredByAdministator = configuredBy };
+      return new ConfigUiStore(provider, isPrimary);
+    }
+
+    [Fact]
+    public void StorePoliciesFollowTheSettings()
+    {
+      Assert.True(StorePolicyRules.IsDeletable(Store("False")));
+      Assert.False(StorePolicyRules.IsDeletable(Store("adm")));
+      Assert.False(StorePolicyRules.IsDeletable(Store("MS")));
+      Assert.True(StorePolicyRules.IsDeletable(Store("True", isPrimary: true)));
+      using (new Settings().Set("ConfiguredByMerchandisingServer", 1))
+        Assert.False(StorePolicyRules.IsDeletable(Store("True", isPrimary: true)));
+      using (new Settings().Set("AllowAddStore", "none"))
+        Assert.False(StorePolicyRules.IsDeletable(Store("False")));
+
+      var enforced = Store("False");
+      enforced.NameEnforcedByAdmin = "true";
+      Assert.True(StorePolicyRules.IsNameReadOnly(enforced) && !StorePolicyRules.IsDescriptionReadOnly(enforced));
+      Assert.False(StorePolicyRules.IsNameReadOnly(Store("ADM")));
+      using (new Settings().Set("SelfServiceFlags", 1))
+      {
+        Assert.True(StorePolicyRules.IsNameReadOnly(Store("ADM")) && StorePolicyRules.IsDescriptionReadOnly(Store("ADM")));
+        Assert.False(StorePolicyRules.IsDescriptionReadOnly(Store("adm")));
+      }
+    }
+  }
+}
