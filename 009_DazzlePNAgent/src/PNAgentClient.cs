@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Xml;
 using Dazzle.DB;
+using Dazzle.DeliveryServicesClient.DeliveryServices;
+using Dazzle.DeliveryServicesClient.DeliveryServices.Requests;
 using Dazzle.Model;
 using Dazzle.PNAgent.Parsing;
 using Dazzle.ResourceProvider;
@@ -308,48 +309,16 @@ namespace Dazzle.PNAgent
         }
 
         /// <summary>
-        /// Sends a request through the sign-in connection, which may change the address and add
-        /// headers, and tells it how the request went.
+        /// Sends a request through the sign-in connection; an answer other than OK is a CommsError.
         /// </summary>
         string Fetch(string url)
         {
-            var auth = PNAProviderFactory.AuthConnection;
-            using (var context = auth == null ? null : auth.CreateRequestContext(url, friendlyName, AuthenticationFlags.None))
-            {
-                if (context != null)
-                {
-                    if (context.Prepare() != AuthenticationResult.Success)
-                        throw new CommsError(this, "Not signed in to " + url, CredentialsFailure.BadCredentials);
-                    url = context.GetTranslatedUrl();
-                }
-                try
-                {
-                    var request = WebRequest.Create(url);
-                    request.Timeout = (int)Config.ServerTimeoutShort.TotalMilliseconds;
-                    Utils.UpdateUserAgent(request);
-                    if (context != null)
-                        foreach (var header in context.GetHeaders())
-                            request.Headers.Add(header);
-                    using (var response = request.GetResponse())
-                    using (var reader = new StreamReader(response.GetResponseStream()))
-                    {
-                        var text = reader.ReadToEnd();
-                        if (context != null)
-                            context.ReportHttpResponse(200, response.Headers.AllKeys.Select(name => name + ": " + response.Headers[name]));
-                        return text;
-                    }
-                }
-                catch (WebException ex)
-                {
-                    if (context != null)
-                        context.ReportHttpFailure(HttpFailureReason.ConnectionFailed);
-                    throw new CommsError(this, ex.Message, CredentialsFailure.None, ex)
-                    {
-                        WasCertificateError = ex.Status == WebExceptionStatus.TrustFailure,
-                        ShowAsCouldNotContactStore = ex.Response == null,
-                    };
-                }
-            }
+            var service = new AuthenticatingDeliveryWebService(PNAProviderFactory.AuthConnection, new BasicDeliveryWebService());
+            var response = service.SendAndReceive(new DSWebRequest(new Uri(url)), true, friendlyName, configURL);
+            if (response.Status != HttpStatusCode.OK)
+                throw new CommsError(this, "The store answered " + response.Status + " to " + url);
+            using (var reader = new StreamReader(new MemoryStream(response.Content)))
+                return reader.ReadToEnd();
         }
 
         static string Location(XmlDocument doc, string request)

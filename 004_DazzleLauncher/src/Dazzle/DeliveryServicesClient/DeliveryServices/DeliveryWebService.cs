@@ -30,6 +30,7 @@ namespace Dazzle.DeliveryServicesClient.DeliveryServices
     {
       var http = (HttpWebRequest)WebRequest.Create(request.Uri);
       http.Method = request.Method.ToString().ToUpperInvariant();
+      http.Timeout = (int)Config.ServerTimeoutShort.TotalMilliseconds;
       Utils.UpdateUserAgent(http);
       foreach (var header in request.Headers)
         http.Headers.Add(header);
@@ -47,7 +48,11 @@ namespace Dazzle.DeliveryServicesClient.DeliveryServices
       catch (WebException ex)
       {
         if (ex.Response == null)
-          throw new CommsError(request.Uri, ex.Message, CredentialsFailure.None, ex) { ShowAsCouldNotContactStore = true };
+          throw new CommsError(request.Uri, ex.Message, CredentialsFailure.None, ex)
+          {
+            ShowAsCouldNotContactStore = true,
+            WasCertificateError = ex.Status == WebExceptionStatus.TrustFailure,
+          };
         return Read((HttpWebResponse)ex.Response);
       }
     }
