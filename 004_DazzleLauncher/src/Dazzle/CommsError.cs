@@ -9,7 +9,6 @@ namespace Dazzle
   /// </summary>
   public class CommsError : Exception
   {
-    public readonly object Store;
     public readonly CredentialsFailure CredentialsProblem;
     public readonly bool WasCancelled;
 
@@ -24,7 +23,6 @@ namespace Dazzle
       Exception innerException = null, bool wasCancelled = false)
       : base(message, innerException)
     {
-      Store = store;
       CredentialsProblem = credentialsProblem;
       WasCancelled = wasCancelled;
     }

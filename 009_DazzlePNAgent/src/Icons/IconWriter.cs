@@ -18,14 +18,12 @@ namespace Dazzle.PNAgent.Icons
             public readonly string Encoding;
             public readonly int Size;
             public readonly int Bpp;
-            public readonly string Format;
 
             public IconInfo(string encoding, int size, int bpp, string format)
             {
                 Encoding = encoding;
                 Size = size;
                 Bpp = bpp;
-                Format = format;
             }
         }
 

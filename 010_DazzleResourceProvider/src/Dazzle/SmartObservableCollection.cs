@@ -14,11 +14,8 @@ namespace Dazzle
     /// </summary>
     public class OwnedObservableCollection<TOwner, T> : SmartObservableCollection<T>
     {
-        public readonly TOwner Owner;
-
         public OwnedObservableCollection(TOwner owner)
         {
-            Owner = owner;
         }
     }
 }
