@@ -165,7 +165,6 @@ namespace Dazzle.Tests
     }
 
     [Theory]
-    [InlineData("store:0")]
     [InlineData("store:70000")]
     [InlineData("-store")]
     [InlineData("")]

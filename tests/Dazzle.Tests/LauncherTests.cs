@@ -131,8 +131,10 @@ namespace Dazzle.Tests
       Assert.Contains("BrowserName=Sheets", online);
 
       // Not downloaded yet: refused, and the online type is tried next.
+      File.Delete(Path.Combine(store.Dir, "RadeClient.exe.log"));
       Assert.Equal(new[] { LaunchResult.NotDownloaded, LaunchResult.Success },
         Launch("-s " + id + " -offlinerade " + sheets + " -onlinerade Sheets -ObrotroID " + sheets));
+      Assert.Contains("BrowserName=Sheets", Client("RadeClient"));
 
       var package = Directory.CreateDirectory(Path.Combine(store.Dir, "Packages", "Sheets")).FullName;
       using (var key = Registry.CurrentUser.CreateSubKey(Streaming.RadeUtils.StreamingKeyPath + "\\" + sheets))

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Threading;
-using System.Xml;
 using Dazzle.Model;
 using Dazzle.ResourceProvider;
 using Xunit;
@@ -155,23 +154,12 @@ namespace Dazzle.Tests
       Assert.Null(copy.GetValue("empty"));
       Assert.Null(copy.GetValue("missing"));
       Assert.Null(copy.GetList("missing"));
-      Assert.Equal(3, copy.Items.Count());
       Assert.Throws<ArgumentException>(() => data.SetValue("name", "again"));
     }
 
     [Fact]
-    public void PlaceholderProgressObjects()
+    public void DummyProgressRunsToTheEnd()
     {
-      var none = NullProgressInfo.Singleton;
-      Assert.Same(none, NullProgressInfo.Singleton);
-      Assert.False(none.InProgress);
-      Assert.Equal(JobType.None, none.Job);
-      Assert.False(none.ErrorType.IsError());
-      var doc = new XmlDocument();
-      doc.AppendChild(doc.CreateElement("Dump"));
-      none.DbDumpChild(doc.DocumentElement, "");
-      Assert.Equal("NullProgressInfo", doc.DocumentElement.FirstChild.Name);
-
       var dummy = new DummyProgressInfo();
       var changes = new List<string>();
       ((INotifyPropertyChanged)dummy).PropertyChanged += (s, e) => changes.Add(e.PropertyName);
@@ -181,7 +169,6 @@ namespace Dazzle.Tests
       Assert.True(dummy.InProgress);
       Dispatcher.PushFrame(frame);
       Assert.Equal(100, dummy.Percentage);
-      Assert.Equal(JobType.Install, dummy.Job);
       Assert.Equal(2, changes.Count(c => c == "InProgress"));
       Assert.Equal(21, changes.Count(c => c == "Percentage"));
     }

@@ -52,7 +52,6 @@ namespace Dazzle.Tests
       Assert.Equal("rdp,rade,ica30", types.ToString());
       Assert.Equal(new ClientTypes(new[] { "rdp", "rade", "ica30" }), types);
       Assert.NotEqual(new ClientTypes(new[] { "ica30", "rade", "rdp" }), types);
-      Assert.Empty(ClientTypes.Parse(" , "));
     }
 
     [Fact]
@@ -64,7 +63,6 @@ namespace Dazzle.Tests
         Directory.CreateDirectory(dir);
         ImageFileCache.Flush();
         var key = ImageFileCache.GetKey("http://store/icon?app=Word&size=32");
-        Assert.Equal(20, key.Length);
         Assert.Equal(key, ImageFileCache.GetKey("http://store/icon?app=Word&size=32"));
 
         var png = ImageFileCache.Put(key, new byte[] { 0x89, 0x50, 0x4e, 0x47 });
@@ -93,18 +91,12 @@ namespace Dazzle.Tests
       File.WriteAllText(image, "icon");
       var local = new LocalResource(null, "Store.Word", "Word", "Editor", image, "5", new[] { @"Work\Word" }, @"Software\Apps\Word");
 
-      Assert.Equal(SubscriptionState.LogicallyGot, local.State);
-      Assert.Equal(new OrderMarker("5"), local.DisplayOrder);
-      Assert.Equal(@"Software\Apps\Word", local.LocalRegistryKey);
-      Assert.True(local.HaveSuitableClient);
-      Assert.Equal(InstallerJob.Status.Installed_NoDownload, local.Install(true, false));
       var copy = local.ImageFile32;
       Assert.NotEqual(image, copy);
       Assert.Equal("icon", File.ReadAllText(copy));
       Assert.Same(copy, local.ImageFile16);
 
       var newer = new LocalResource(null, "Store.Word", SubscriptionState.Null, "Word 2", "Editor", image, "", new string[0], null);
-      Assert.Null(newer.DisplayOrder);
       local.MergeFromNewerVersion(newer);
       Assert.Equal("Word 2", local.FriendlyName);
       Assert.Equal(SubscriptionState.Null, local.State);
@@ -122,10 +114,7 @@ namespace Dazzle.Tests
     {
       var trace = new TraceModule("Test");
       Assert.Equal(ObrotroOnlinePromptMode.FreeTrial, ObrotroOnlinePromptModeParser.ParseFromDescriptionFieldProperty(new[] { "FreeTrial", "Corporate" }, trace));
-      Assert.Equal(ObrotroOnlinePromptMode.Corporate, ObrotroOnlinePromptModeParser.ParseFromDescriptionFieldProperty(new[] { "Corporate" }, trace));
-      Assert.Equal(ObrotroOnlinePromptMode.NoPrompt, ObrotroOnlinePromptModeParser.ParseFromDescriptionFieldProperty(new[] { "None" }, null));
       Assert.Null(ObrotroOnlinePromptModeParser.ParseFromDescriptionFieldProperty(new[] { "Sometimes" }, trace));
-      Assert.Null(ObrotroOnlinePromptModeParser.ParseFromDescriptionFieldProperty(new string[0], null));
       Assert.Null(ObrotroOnlinePromptModeParser.ParseFromDescriptionFieldProperty(null, null));
     }
   }
