@@ -821,15 +821,15 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
             job.ClientTypes = this.clientTypes.ToInstallerClientTypes(this.SupportsOfflineUse);
 
             InstallerJob.Status s1 = InstallAPI.Install(job);
-            if (s1 == InstallerJob.Status.Installed_NoDownload || s1 == InstallerJob.Status.SubscribeFailedInstallSucceeded)
+            if (s1 == InstallerJob.Status.Installed_NoDownload || s1 == InstallerJob.Status.Installed_DownloadRequired || s1 == InstallerJob.Status.SubscribeFailedInstallSucceeded)
             {
                 base.Playlists.Add(base.PendingPlaylist);
                 base.PendingPlaylist = null;
                 base.LocalRegistryKey = job.AddRemoveProgramsRegistryKey;
 
-                // If we were trying to subscribe, we need to record this detail as well
-                bool wasSubscribed = isAlsoSubscribe && s1 == InstallerJob.Status.Installed_NoDownload;
-                ResourceSubscriptionStateUtils.MarkSubscriptionSucceeded(this, wasSubscribed);
+                // A download is marked required only when the install says so
+                bool downloadRequired = s1 == InstallerJob.Status.Installed_DownloadRequired;
+                ResourceSubscriptionStateUtils.MarkSubscriptionSucceeded(this, downloadRequired);
             }
             else
             {

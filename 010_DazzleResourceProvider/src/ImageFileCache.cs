@@ -144,7 +144,8 @@ namespace Dazzle.ResourceProvider
                     // updated.
                     File.Delete(filenamePNG);
                 }
-                data.Save(filenamePNG, ImageFormat.Png);
+                using (var file = File.Create(filenamePNG))
+                    data.Save(file, ImageFormat.Png);
                 cache[key] = filenamePNG;
                 return filenamePNG;
 

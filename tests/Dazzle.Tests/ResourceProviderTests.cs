@@ -68,8 +68,10 @@ namespace Dazzle.Tests
         var png = ImageFileCache.Put(key, new byte[] { 0x89, 0x50, 0x4e, 0x47 });
         Assert.Equal(new byte[] { 0x89, 0x50, 0x4e, 0x47 }, File.ReadAllBytes(png));
         var missing = ImageFileCache.Put("missing", (byte[])null);
-        using (var placeholder = new Bitmap(missing))
+        using (var placeholder = new Bitmap(new MemoryStream(File.ReadAllBytes(missing))))
           Assert.Equal(new Size(1, 1), placeholder.Size);
+        // Both are files of the cache's folder, where a later start finds them.
+        Assert.Equal(new[] { key + ".png", "missing.png" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
 
         string found;
         Assert.True(ImageFileCache.Get(key, out found));

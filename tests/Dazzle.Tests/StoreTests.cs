@@ -130,7 +130,7 @@ namespace Dazzle.Tests
       store.Settings.Set("AppPickerProg", exe);
 
       Assert.Equal(InstallerJob.Status.Installed_NoDownload, word.Install(true, false));
-      Assert.True(word.State.IsLogicallySubscribed());
+      Assert.Equal(TestSubscriptionState.Subscribed, word.State);
       Assert.Equal(new[] { @"Office\Word" }, word.Playlists);
       var launch = "\"" + exe + "\" -launch -s " + provider.ID + " -ica Word -ObrotroID " + word.RID;
       Assert.Equal(launch, word.LaunchCommandLine);

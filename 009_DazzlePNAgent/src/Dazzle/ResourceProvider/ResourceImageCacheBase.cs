@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
 using System.Xml;
 using Dazzle.DB;
 
@@ -78,11 +76,7 @@ namespace Dazzle.ResourceProvider
         /// </summary>
         protected void CacheImage(Details type, Image image)
         {
-            using (var png = new MemoryStream())
-            {
-                image.Save(png, ImageFormat.Png);
-                ImageFileCache.Put(iconKey(type), png.ToArray());
-            }
+            ImageFileCache.Put(iconKey(type), image);
             NoteDetailsGot(type);
             NotifyPropertyChanged("ImageFile" + type.ToString().Substring("Icon".Length));
         }
