@@ -7,7 +7,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 	/// <summary>
 	/// Null-preserving clone helpers: a null input always yields null, never an empty collection.
 	/// </summary>
-	public class CopyUtilities
+	public static class CopyUtilities
 	{
 		/// <summary>
 		/// Clones a ICloneable object.
@@ -32,7 +32,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 		/// <typeparam name="T"></typeparam>
 		/// <param name="values"></param>
 		/// <returns></returns>
-		public static List<T> CloneList<T>(IEnumerable<T> values) where T : ICloneable
+		public static List<T> CloneList<T>(this IEnumerable<T> values) where T : ICloneable
 		{
 			// Each item goes through Clone, so null items stay null instead of throwing.
 			return CloneList(values, Clone);
