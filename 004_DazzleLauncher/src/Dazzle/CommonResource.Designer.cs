@@ -44,6 +44,69 @@ namespace Dazzle {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Modified {0} at {1}.
+        /// </summary>
+        public static string FileFolderLastModified {
+            get {
+                return ResourceManager.GetString("FileFolderLastModified", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Modified {0} at {1}.
+        /// </summary>
+        public static string FileFolderLastModifiedTooltip {
+            get {
+                return ResourceManager.GetString("FileFolderLastModifiedTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Date modified unknown.
+        /// </summary>
+        public static string FileFolderLastModifiedUnknown {
+            get {
+                return ResourceManager.GetString("FileFolderLastModifiedUnknown", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0:0.0} MB.
+        /// </summary>
+        public static string FileFolderSizeMB {
+            get {
+                return ResourceManager.GetString("FileFolderSizeMB", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} {1}{2}Size: {3}.
+        /// </summary>
+        public static string FileFolderTooltip {
+            get {
+                return ResourceManager.GetString("FileFolderTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Modified by: {0}.
+        /// </summary>
+        public static string FileLastModifiedByTooltip {
+            get {
+                return ResourceManager.GetString("FileLastModifiedByTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Created by: {0}.
+        /// </summary>
+        public static string FolderCreatedByTooltip {
+            get {
+                return ResourceManager.GetString("FolderCreatedByTooltip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Starting {0}.
         /// </summary>
         public static string LaunchBoxMoreInfo {
@@ -121,6 +184,15 @@ namespace Dazzle {
         public static string NotDownloaded {
             get {
                 return ResourceManager.GetString("NotDownloaded", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Shared by {0}.
+        /// </summary>
+        public static string SharedOwnerFormat {
+            get {
+                return ResourceManager.GetString("SharedOwnerFormat", resourceCulture);
             }
         }
         

@@ -520,10 +520,15 @@ namespace Dazzle.FMD.Shim
             return CallMethodThatReturnsString(m_launchFile, args);
         }
 
+        /// <summary>
+        /// Returns the path of the downloaded file, or null when the download fails, so that an
+        /// error text is never taken for a path.
+        /// </summary>
         public string Download(string fileID)
         {
             object[] args = new object[] { fileID };
-            return CallMethodThatReturnsString(m_download, args);
+            string localPath = CallMethodThatReturnsString(m_download, args);
+            return File.Exists(localPath) ? localPath : null;
         }
 
         public string DeleteFile(string fileID)

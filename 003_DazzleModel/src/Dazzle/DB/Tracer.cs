@@ -34,6 +34,7 @@ namespace Dazzle.DB
     public static readonly TraceModule Install = new TraceModule("Install");
     public static readonly TraceModule FTA = new TraceModule("FTA");
     public static readonly TraceModule UI = new TraceModule("UI");
+    public static readonly TraceModule FMD = new TraceModule("FMD");
   }
 
   /// <summary>
