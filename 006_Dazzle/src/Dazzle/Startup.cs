@@ -61,6 +61,7 @@ namespace Dazzle
             using (var state = CreateState(new WritableGlobalState()))
             {
                 Controller.State = state;
+                FMD.FmdSetup.s_mainState = state;
                 var window = new WpfAppPicker();
                 state.MainWindow = window;
                 ConfigureStoresUi.Instance.ActiveUi = window;
