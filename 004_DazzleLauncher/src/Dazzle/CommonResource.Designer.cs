@@ -116,6 +116,15 @@ namespace Dazzle {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Obrotro.
+        /// </summary>
+        public static string LauncherPublisher {
+            get {
+                return ResourceManager.GetString("LauncherPublisher", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The app could not be started.
         /// </summary>
         public static string LaunchFailed {
@@ -184,6 +193,15 @@ namespace Dazzle {
         public static string NotDownloaded {
             get {
                 return ResourceManager.GetString("NotDownloaded", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The client could not be restarted to start the app.
+        /// </summary>
+        public static string RestartFailed {
+            get {
+                return ResourceManager.GetString("RestartFailed", resourceCulture);
             }
         }
         

@@ -136,6 +136,11 @@ namespace Dazzle
     /// </summary>
     public static int SelfServiceFlags => Number(0);
 
+    /// <summary>
+    /// Whether the windows draw without the graphics card.
+    /// </summary>
+    public static bool UseSoftwareOnlyRendering => Flag();
+
     public static bool DemoMode => Flag();
 
     public static string[] DemoResources => Value(nameof(DemoResources)) as string[] ?? new string[0];

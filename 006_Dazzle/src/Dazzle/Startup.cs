@@ -6,6 +6,7 @@ using Dazzle.AppMonitor.Control;
 using Dazzle.AppMonitor.Helper;
 using Dazzle.AppMonitor.Helper.StoresUi;
 using Dazzle.AppMonitor.WpfUi;
+using Dazzle.AppMonitor.WpfUi.WpfUtils;
 using Dazzle.Install.Env;
 using Dazzle.Model;
 using Dazzle.Model.Authentication;
@@ -63,6 +64,7 @@ namespace Dazzle
                 Controller.State = state;
                 FMD.FmdSetup.s_mainState = state;
                 var window = new WpfAppPicker();
+                WpfRenderer.Init(window);
                 state.MainWindow = window;
                 ConfigureStoresUi.Instance.ActiveUi = window;
                 Controller.TriggerAddAccount = window.AddStore;
