@@ -173,6 +173,12 @@ namespace Dazzle.Model {
         string FriendlyName { get; set; }
         string Description { get; set; }
         string ConfigURL { get; set; }
+
+        /// <summary>
+        /// The store's address, which addresses relative to the store are resolved against.
+        /// </summary>
+        System.Uri GetStoreURL();
+
         string ServiceRecordId { get; set; }
 
         /// <summary>
@@ -194,6 +200,14 @@ namespace Dazzle.Model {
         void FlushCredentials(bool keepUsername);
 
         UserInfo GetUserInfo(bool allowCredUi);
+
+        /// <summary>
+        /// Sends a request of the store page (method, headers and body as given) through the store's
+        /// connection and saves the body of the answer under the name saveAsFile, with the extension
+        /// of the file that uri names, in the store page's folder. An answer other than OK fails the
+        /// task.
+        /// </summary>
+        System.Threading.Tasks.Task SendAndReceiveAsync(bool allowCredUi, System.Uri uri, Dictionary<string, string> headers, string body, string method, string saveAsFile);
 
         /// <summary>
         /// Syncs the given local resources with this store. actionOnNetwork runs when the network

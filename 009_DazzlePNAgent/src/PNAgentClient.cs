@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Threading.Tasks;
 using System.Xml;
+using Dazzle.AppMonitor.WpfUi.Web;
 using Dazzle.DB;
 using Dazzle.DeliveryServicesClient.DeliveryServices;
 using Dazzle.DeliveryServicesClient.DeliveryServices.Requests;
+using Dazzle.DeliveryServicesClient.DeliveryServices.Responses;
 using Dazzle.Model;
 using Dazzle.PNAgent.Parsing;
 using Dazzle.ResourceProvider;
@@ -310,17 +314,34 @@ namespace Dazzle.PNAgent
             }
         }
 
+        public override Task SendAndReceiveAsync(bool allowCredUi, Uri uri, Dictionary<string, string> headers, string body, string method, string saveAsFile)
+        {
+            var request = new DSWebRequest(uri)
+            {
+                Method = (HttpMethod)Enum.Parse(typeof(HttpMethod), method, true),
+                Content = string.IsNullOrEmpty(body) ? null : body,
+                Headers = headers.Select(header => header.Key + ": " + header.Value).ToArray(),
+            };
+            return Task.Run(() => File.WriteAllBytes(
+                ScriptHostHelper.ToStashedFileName(saveAsFile, Path.GetExtension(uri.AbsolutePath)), Send(request).Content));
+        }
+
+        string Fetch(string url)
+        {
+            using (var reader = new StreamReader(new MemoryStream(Send(new DSWebRequest(new Uri(url))).Content)))
+                return reader.ReadToEnd();
+        }
+
         /// <summary>
         /// Sends a request through the sign-in connection; an answer other than OK is a CommsError.
         /// </summary>
-        string Fetch(string url)
+        DSWebResponse Send(DSWebRequest request)
         {
             var service = new AuthenticatingDeliveryWebService(PNAProviderFactory.AuthConnection, new BasicDeliveryWebService());
-            var response = service.SendAndReceive(new DSWebRequest(new Uri(url)), true, friendlyName, configURL);
+            var response = service.SendAndReceive(request, true, friendlyName, configURL);
             if (response.Status != HttpStatusCode.OK)
-                throw new CommsError(this, "The store answered " + response.Status + " to " + url);
-            using (var reader = new StreamReader(new MemoryStream(response.Content)))
-                return reader.ReadToEnd();
+                throw new CommsError(this, "The store answered " + response.Status + " to " + request.Uri);
+            return response;
         }
 
         static string Location(XmlDocument doc, string request)
@@ -364,7 +385,11 @@ namespace Dazzle.PNAgent
     }
 }
 
-// PNAgent.cs opens this namespace; the program has no type of its own in it.
+// PNAgent.cs opens these namespaces; the program has no type of its own in them.
 namespace Dazzle.Model.Credentials
+{
+}
+
+namespace Dazzle.Model.Util
 {
 }

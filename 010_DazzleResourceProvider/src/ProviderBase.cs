@@ -35,6 +35,13 @@ namespace Dazzle.ResourceProvider
 
         public abstract string ConfigURL { get; set; }
 
+        public Uri GetStoreURL()
+        {
+            return new Uri(ConfigURL);
+        }
+
+        public abstract System.Threading.Tasks.Task SendAndReceiveAsync(bool allowCredUi, Uri uri, Dictionary<string, string> headers, string body, string method, string saveAsFile);
+
         public abstract bool EnabledByAdmin { get; set; }
 
         public abstract bool? EnabledUserOverride { get; set; }

@@ -7,6 +7,7 @@ using Dazzle.Install.Env;
 using Dazzle.Model;
 using Dazzle.ResourceProvider;
 using Microsoft.Win32;
+using Directory = System.IO.Directory;
 
 namespace Dazzle.Tests
 {

@@ -145,6 +145,70 @@ namespace Dazzle
 
     public static string[] DemoResources => Value(nameof(DemoResources)) as string[] ?? new string[0];
 
+    /// <summary>
+    /// Which engine shows the store page: Chromium when on, else the IE engine.
+    /// </summary>
+    public enum PwaSupportCapability
+    {
+      off,
+      on,
+    }
+
+    public static PwaSupportCapability PwaSupport => (PwaSupportCapability)Enum.Parse(typeof(PwaSupportCapability), Text("off"));
+
+    /// <summary>
+    /// The program's folder, with the browser's helper program and the web modules.
+    /// </summary>
+    public static string AnthemInstallDirectory => Text(Path.GetDirectoryName(typeof(Config).Assembly.Location));
+
+    public static string SelfServiceAppDataFolder => Text(AnthemLocalStoreDirectory);
+
+    /// <summary>
+    /// The store page's own files, and the answers saved for it.
+    /// </summary>
+    public static string WebStoreDirectory => Text(Path.Combine(AnthemLocalStoreDirectory, "WebStore"));
+
+    public static string CefSharpLogName => Text("cef.log");
+
+    public static string PWACacheDirectoryName => Text("PWACache");
+
+    public static string CefSharpBrowserProcessName => Text("CefSharp.BrowserSubprocess.exe");
+
+    /// <summary>
+    /// The port of the browser's remote debugging; none when empty.
+    /// </summary>
+    public static string RemoteDebuggingPort => Text(null);
+
+    /// <summary>
+    /// Whether the traces are verbose.
+    /// </summary>
+    public static bool AutoTrace => Flag();
+
+    /// <summary>
+    /// Whether the browser takes switches from the command line, for test automation.
+    /// </summary>
+    public static bool AutomationSupport => Flag();
+
+    /// <summary>
+    /// Whether the browser sends the program's own user agent, defaultUseragent.
+    /// </summary>
+    public static bool UserAgentController => Flag();
+
+    /// <summary>
+    /// The user agent, from the Chrome version, the program's version (with a leading space) and
+    /// the Windows version.
+    /// </summary>
+    public static string defaultUseragent => Text("Mozilla/5.0 ({2}) AppleWebKit/537.36 (KHTML, like Gecko) {0} Safari/537.36{1}");
+
+    /// <summary>
+    /// Added to the user agent when set.
+    /// </summary>
+    public static string CustomUserAgent => Text(null);
+
+    public static string Version => Text(typeof(Config).Assembly.GetName().Version.ToString());
+
+    public static string detailedWinVersion => Text("Windows NT " + Environment.OSVersion.Version.Major + "." + Environment.OSVersion.Version.Minor);
+
     static object Value(string name)
     {
       using (var key = Registry.CurrentUser.OpenSubKey(RegistryKeyPath))

@@ -6,6 +6,7 @@ using Dazzle.AppMonitor.Control;
 using Dazzle.AppMonitor.Helper;
 using Dazzle.AppMonitor.Helper.StoresUi;
 using Dazzle.AppMonitor.WpfUi;
+using Dazzle.AppMonitor.WpfUi.WebCef;
 using Dazzle.AppMonitor.WpfUi.WpfUtils;
 using Dazzle.Install.Env;
 using Dazzle.Model;
@@ -53,12 +54,15 @@ namespace Dazzle
 
         /// <summary>
         /// The UI: the state, made as for a launch, with the UI's members, in the hands of
-        /// Controller; the main window, which adds stores when Controller is asked to; and the
+        /// Controller; the main window, which shows the current store's page (in Chromium when
+        /// PwaSupport is on, set up first) and adds stores when Controller is asked to; and the
         /// service that the settings program talks to, while the window is open.
         /// </summary>
         static void RunUI()
         {
             var app = new Application();
+            if (Config.PwaSupport == Config.PwaSupportCapability.on)
+                CefSharpController.Initialize(Config.AnthemInstallDirectory);
             using (var state = CreateState(new WritableGlobalState()))
             {
                 Controller.State = state;

@@ -36,6 +36,7 @@ namespace Dazzle.DB
     public static readonly TraceModule UI = new TraceModule("UI");
     public static readonly TraceModule Controller = new TraceModule("Controller");
     public static readonly TraceModule FMD = new TraceModule("FMD");
+    public static readonly TraceModule Web = new TraceModule("Web");
   }
 
   /// <summary>
@@ -74,6 +75,14 @@ namespace Dazzle.DB
     public void Error(Exception ex, string format, params object[] args)
     {
       Write(TraceKind.Log, "Error: ", Format(format, args) + ": " + ex);
+    }
+
+    /// <summary>
+    /// A failure that ends the work it happened in.
+    /// </summary>
+    public void FatalError(Exception ex, string format, params object[] args)
+    {
+      Write(TraceKind.Log, "Fatal error: ", Format(format, args) + ": " + ex);
     }
 
     public void UninterestingError(Exception ex, string format, params object[] args)

@@ -15,6 +15,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
+using Env = Dazzle.Install.Env;
 
 namespace Dazzle.AppMonitor
 {

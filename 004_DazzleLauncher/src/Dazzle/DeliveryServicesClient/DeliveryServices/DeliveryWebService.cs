@@ -33,7 +33,13 @@ namespace Dazzle.DeliveryServicesClient.DeliveryServices
       http.Timeout = (int)Config.ServerTimeoutShort.TotalMilliseconds;
       Utils.UpdateUserAgent(http);
       foreach (var header in request.Headers)
-        http.Headers.Add(header);
+      {
+        // The request takes its Accept header through its property only.
+        if (header.StartsWith("Accept:", StringComparison.OrdinalIgnoreCase))
+          http.Accept = header.Substring("Accept:".Length).Trim();
+        else
+          http.Headers.Add(header);
+      }
       if (request.Content != null)
       {
         var body = Encoding.UTF8.GetBytes(request.Content);

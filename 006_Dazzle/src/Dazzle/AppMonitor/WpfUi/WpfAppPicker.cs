@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Dazzle.AppMonitor.Control;
 using Dazzle.AppMonitor.Helper.StoresUi;
+using Dazzle.AppMonitor.WpfUi.Web;
 using Dazzle.Model;
 
 namespace Dazzle.AppMonitor.WpfUi
@@ -22,6 +23,7 @@ namespace Dazzle.AppMonitor.WpfUi
         private readonly StackPanel addStorePanel = new StackPanel { Visibility = Visibility.Collapsed, Margin = new Thickness(8) };
         private readonly TextBox address = new TextBox();
         private readonly TextBlock addStoreError = new TextBlock();
+        private CtxWebBrowser browser;
         private Action closed;
 
         public WpfAppPicker()
@@ -80,10 +82,12 @@ namespace Dazzle.AppMonitor.WpfUi
         }
 
         /// <summary>
-        /// Shows no store page until another store is made the current one.
+        /// Closes the browser of the store page; the next store made the current one gets a new one.
         /// </summary>
         public void CloseStorePage()
         {
+            browser?.CloseBrowser();
+            browser = null;
             storePage.Content = null;
         }
 
@@ -129,13 +133,24 @@ namespace Dazzle.AppMonitor.WpfUi
         }
 
         /// <summary>
-        /// Shows the page of the current store.
+        /// Loads the page of the current store into the browser, or closes it when no store is
+        /// the current one.
         /// </summary>
         private void ShowStorePage()
         {
             var current = Controller.State.CurrentProvider;
             stores.SelectedItem = current;
-            storePage.Content = current == null ? null : new TextBlock { Text = current.FriendlyName + "\n" + current.ConfigURL, Margin = new Thickness(8) };
+            if (current == null)
+            {
+                CloseStorePage();
+                return;
+            }
+            if (browser == null)
+            {
+                browser = new CTXBrowserFactory().GetBrowser();
+                storePage.Content = browser.GetUIElement;
+            }
+            browser.LoadURL(current.ConfigURL);
         }
 
         protected override void OnClosed(EventArgs e)

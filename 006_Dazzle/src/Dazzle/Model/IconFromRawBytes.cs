@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 
-namespace Dazzle.Model.Util
+namespace Dazzle.Model
 {
     /// <summary>
     /// An icon held as the bytes of an .ico file, written as "name.ico".

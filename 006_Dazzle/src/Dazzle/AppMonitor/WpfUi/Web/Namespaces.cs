@@ -1,0 +1,57 @@
+// The web files (CTXBrowserFactory.cs, IEBrowser.cs, IWebControl.cs, Handlers/LifespanHandler.cs)
+// and JumpListAPIs.cs open these namespaces; the program has no type of its own in them.
+namespace designer_mode
+{
+}
+
+namespace ConfigMgrCommunication
+{
+}
+
+namespace LaunchUtils
+{
+}
+
+namespace PNAClient
+{
+}
+
+namespace SelfService.Popup
+{
+}
+
+namespace Dazzle.AppMonitor.Helpers
+{
+}
+
+namespace Dazzle.AppMonitor.WpfUi.Model
+{
+}
+
+namespace Dazzle.AppMonitor.WpfUi.Popup
+{
+}
+
+namespace Dazzle.AppMonitor.WpfUi.Utility
+{
+}
+
+namespace Dazzle.Browsers
+{
+}
+
+namespace Dazzle.LaunchHandler
+{
+}
+
+namespace Dazzle.Launcher.Model
+{
+}
+
+namespace Dazzle.ServiceModel.RPC
+{
+}
+
+namespace Dazzle.Sharefile.Model
+{
+}
