@@ -30,6 +30,17 @@ namespace Dazzle
     }
 
     /// <summary>
+    /// Sets the field and raises PropertyChanged, when the value changes.
+    /// </summary>
+    protected void SetProperty<T>(ref T field, T value, [CallerMemberName] string name = null)
+    {
+      if (EqualityComparer<T>.Default.Equals(field, value))
+        return;
+      field = value;
+      NotifyPropertyChanged(name);
+    }
+
+    /// <summary>
     /// Adds name to the block unless it is there already, then lets the subclass add the names
     /// that derive from it.
     /// </summary>

@@ -59,7 +59,7 @@ namespace Dazzle
         static void RunUI()
         {
             var app = new Application();
-            using (var state = CreateState(new WritableGlobalState()))
+            using (var state = CreateState(new MainState()))
             {
                 Controller.State = state;
                 FMD.FmdSetup.s_mainState = state;

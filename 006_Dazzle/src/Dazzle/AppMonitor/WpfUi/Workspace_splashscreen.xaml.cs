@@ -1,4 +1,4 @@
-using Dazzle.DB.Tracer;
+using static Dazzle.DB.Tracer;
 using System;
 using System.Diagnostics;
 using System.Drawing;

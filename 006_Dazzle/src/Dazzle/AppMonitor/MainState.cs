@@ -8,7 +8,7 @@ namespace Dazzle.AppMonitor
     /// The state of the UI: the program's state with the main window, the current store and the
     /// flags of the screens, each raising PropertyChanged when it is set.
     /// </summary>
-    public class WritableGlobalState : GlobalState, IWritableGlobalState
+    public class MainState : GlobalState, IWritableGlobalState
     {
         Window mainWindow;
         IProvider currentProvider;
