@@ -63,7 +63,7 @@ namespace Dazzle
             var app = new Application();
             if (Config.PwaSupport == Config.PwaSupportCapability.on)
                 CefSharpController.Initialize(Config.AnthemInstallDirectory);
-            using (var state = CreateState(new WritableGlobalState()))
+            using (var state = CreateState(new MainState()))
             {
                 Controller.State = state;
                 FMD.FmdSetup.s_mainState = state;

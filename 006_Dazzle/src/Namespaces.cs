@@ -1,5 +1,12 @@
-// The web files (CTXBrowserFactory.cs, IEBrowser.cs, IWebControl.cs, Handlers/LifespanHandler.cs)
-// and JumpListAPIs.cs open these namespaces; the program has no type of its own in them.
+// Files of 006 open these namespaces; the program has no type of its own in them.
+namespace Dazzle.Helper
+{
+}
+
+namespace Dazzle.AppMonitor.WpfUi.ViewModels
+{
+}
+
 namespace designer_mode
 {
 }
