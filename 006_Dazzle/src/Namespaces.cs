@@ -6,3 +6,15 @@ namespace Dazzle.Helper
 namespace Dazzle.AppMonitor.WpfUi.ViewModels
 {
 }
+
+namespace Dazzle.BaseClassLibrary.IO
+{
+}
+
+namespace Dazzle.Sharefile
+{
+}
+
+namespace Dazzle.AppMonitor.WpfUi.Windows.G2M
+{
+}

@@ -69,6 +69,14 @@ namespace Dazzle.AppMonitor.WpfUi
         /// command shows the same text in every language.
         /// </summary>
         private static readonly RoutedUICommand selectAllStoresCommand = new RoutedUICommand("SelectAllStores", "SelectAllStores", typeof(UiCommands));
+        /// <summary>
+        /// The commands of the documents' context menu take their text from the menu's items.
+        /// </summary>
+        private static readonly RoutedUICommand openDocCommand = new RoutedUICommand(Resource.ResourceContextMenu_OpenDoc, "open_doc", typeof(UiCommands));
+        private static readonly RoutedUICommand copyLinkDocCommand = new RoutedUICommand(Resource.ResourceContextMenu_CopyLinkDoc, "copy_link_doc", typeof(UiCommands));
+        private static readonly RoutedUICommand sendFileDocCommand = new RoutedUICommand(Resource.ResourceContextMenu_SendFileDoc, "send_file_doc", typeof(UiCommands));
+        private static readonly RoutedUICommand sendFolderDocCommand = new RoutedUICommand(Resource.ResourceContextMenu_SendFolderDoc, "send_folder_doc", typeof(UiCommands));
+        private static readonly RoutedUICommand shareFolderDocCommand = new RoutedUICommand(Resource.ResourceContextMenu_ShareFolderDoc, "share_folder_doc", typeof(UiCommands));
 
 
         /// <summary>
@@ -330,6 +338,46 @@ namespace Dazzle.AppMonitor.WpfUi
             // The display text and the Name are both "SelectAllStores", so UI that shows the
             // command's Text displays this identifier as it stands.
             get { return selectAllStoresCommand; }
+        }
+
+        /// <summary>
+        ///     Gets the command to open a document.
+        /// </summary>
+        public static RoutedUICommand OpenDoc
+        {
+            get { return openDocCommand; }
+        }
+
+        /// <summary>
+        ///     Gets the command to copy the link of a document.
+        /// </summary>
+        public static RoutedUICommand CopyLinkDoc
+        {
+            get { return copyLinkDocCommand; }
+        }
+
+        /// <summary>
+        ///     Gets the command to send a file.
+        /// </summary>
+        public static RoutedUICommand SendFileDoc
+        {
+            get { return sendFileDocCommand; }
+        }
+
+        /// <summary>
+        ///     Gets the command to send a folder.
+        /// </summary>
+        public static RoutedUICommand SendFolderDoc
+        {
+            get { return sendFolderDocCommand; }
+        }
+
+        /// <summary>
+        ///     Gets the command to share a folder.
+        /// </summary>
+        public static RoutedUICommand ShareFolderDoc
+        {
+            get { return shareFolderDocCommand; }
         }
     }
 }

@@ -28,7 +28,8 @@ namespace Dazzle.AppMonitor.WpfUi
     public enum ViewType
     {
         Apps,
-        Desktops
+        Desktops,
+        Docs
     }
 
     /// <summary>

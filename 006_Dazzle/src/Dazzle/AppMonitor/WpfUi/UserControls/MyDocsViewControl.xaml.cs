@@ -58,6 +58,13 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
             ClearDesignTimeData();
             this.Loaded += new RoutedEventHandler(MyDocsViewControl_Loaded);
             this.LayoutUpdated += new EventHandler(MyDocsViewControl_LayoutUpdated);
+
+            // The commands of the documents' context menu act on the document that they are given.
+            CommandBindings.Add(new CommandBinding(UiCommands.OpenDoc, (_, e) => OpenFile((DM.IFileOrFolder)e.Parameter)));
+            CommandBindings.Add(new CommandBinding(UiCommands.CopyLinkDoc, (_, e) => ((DM.IFileOrFolder)e.Parameter).CopyLink()));
+            CommandBindings.Add(new CommandBinding(UiCommands.SendFileDoc, (_, e) => ((DM.IFileOrFolder)e.Parameter).Send(ViewModel.Window)));
+            CommandBindings.Add(new CommandBinding(UiCommands.SendFolderDoc, (_, e) => ((DM.IFileOrFolder)e.Parameter).Send(ViewModel.Window)));
+            CommandBindings.Add(new CommandBinding(UiCommands.ShareFolderDoc, (_, e) => ((DM.IFileOrFolder)e.Parameter).InviteToFolder(ViewModel.Window)));
         }
 
         /// <summary>

@@ -26,6 +26,69 @@ namespace Dazzle.AppMonitor.WpfUi.WpfAppPickerRes {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Do you want to delete {0}?.
+        /// </summary>
+        public static string MyDocsViewControl_DeleteMessage {
+            get {
+                return ResourceManager.GetString("MyDocsViewControl_DeleteMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Delete.
+        /// </summary>
+        public static string MyDocsViewControl_DeleteTitle {
+            get {
+                return ResourceManager.GetString("MyDocsViewControl_DeleteTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The file could not be opened..
+        /// </summary>
+        public static string MyDocsViewControl_FileNotFoundGeneral {
+            get {
+                return ResourceManager.GetString("MyDocsViewControl_FileNotFoundGeneral", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to File not found.
+        /// </summary>
+        public static string MyDocsViewControl_FileNotFoundTitle {
+            get {
+                return ResourceManager.GetString("MyDocsViewControl_FileNotFoundTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The file is not on this computer yet. Try again once it has been synchronized..
+        /// </summary>
+        public static string MyDocsViewControl_NotSyncedMessage {
+            get {
+                return ResourceManager.GetString("MyDocsViewControl_NotSyncedMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you want to stop synchronizing the folder {0}? It stays in your account..
+        /// </summary>
+        public static string MyDocsViewControl_UnsubscribeMessage {
+            get {
+                return ResourceManager.GetString("MyDocsViewControl_UnsubscribeMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remove folder.
+        /// </summary>
+        public static string MyDocsViewControl_UnsubscribeTitle {
+            get {
+                return ResourceManager.GetString("MyDocsViewControl_UnsubscribeTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Cancel.
         /// </summary>
         public static string ResourceContextMenu_Cancel {
@@ -35,11 +98,56 @@ namespace Dazzle.AppMonitor.WpfUi.WpfAppPickerRes {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Copy link.
+        /// </summary>
+        public static string ResourceContextMenu_CopyLinkDoc {
+            get {
+                return ResourceManager.GetString("ResourceContextMenu_CopyLinkDoc", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Open.
+        /// </summary>
+        public static string ResourceContextMenu_OpenDoc {
+            get {
+                return ResourceManager.GetString("ResourceContextMenu_OpenDoc", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Remove.
         /// </summary>
         public static string ResourceContextMenu_Remove {
             get {
                 return ResourceManager.GetString("ResourceContextMenu_Remove", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Send file.
+        /// </summary>
+        public static string ResourceContextMenu_SendFileDoc {
+            get {
+                return ResourceManager.GetString("ResourceContextMenu_SendFileDoc", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Send folder.
+        /// </summary>
+        public static string ResourceContextMenu_SendFolderDoc {
+            get {
+                return ResourceManager.GetString("ResourceContextMenu_SendFolderDoc", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Share folder.
+        /// </summary>
+        public static string ResourceContextMenu_ShareFolderDoc {
+            get {
+                return ResourceManager.GetString("ResourceContextMenu_ShareFolderDoc", resourceCulture);
             }
         }
         
