@@ -62,3 +62,15 @@ namespace Dazzle.ServiceModel.RPC
 namespace Dazzle.Sharefile.Model
 {
 }
+
+namespace Dazzle.BaseClassLibrary.IO
+{
+}
+
+namespace Dazzle.Sharefile
+{
+}
+
+namespace Dazzle.AppMonitor.WpfUi.Windows.G2M
+{
+}
