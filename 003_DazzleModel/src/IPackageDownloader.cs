@@ -2,7 +2,12 @@ using System.Collections.Generic;
 
 namespace Dazzle.Model {
     public enum PackageStatus {
-        NotApplicable, NoLocalPackage, GotLocalPackage, Pending, Error
+        NotApplicable, NoLocalPackage, GotLocalPackage, Pending, Error,
+
+        // The names that the GoToMeeting downloader and the aggregator of downloaders give the
+        // same statuses.
+        None = NotApplicable, Nothing = NotApplicable,
+        Available = GotLocalPackage, NotAvailable = NoLocalPackage, Downloading = Pending,
     }
 
     /// <summary>

@@ -93,6 +93,16 @@ namespace Dazzle.Model {
 
         string Keywords { get; }
 
+        /// <summary>
+        /// Whether the app's entry goes on the desktop too.
+        /// </summary>
+        bool ShowOnDesktop { get; }
+
+        /// <summary>
+        /// Identifies what the app's installed entries are made from, so that a change shows.
+        /// </summary>
+        string GetThumbprint();
+
         string StoreToolTip { get; }
         string MyAppToolTip { get; }
     }

@@ -54,6 +54,12 @@ namespace Dazzle.Model
       LaunchNotInstall = 4,
       NotApplicable = 5,
       SubscribeFailedInstallSucceeded = 6,
+
+      // The names that the app installers (IAppInstaller) give the same results.
+      Success = Installed_NoDownload,
+      Pending = Installed_DownloadRequired,
+      Failure = Error,
+      NOT_AVAILABLE = NotApplicable,
     }
   }
 }

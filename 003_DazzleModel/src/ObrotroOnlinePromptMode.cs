@@ -10,5 +10,9 @@ namespace Dazzle.Model
     NoPrompt,
     NotSpecified,
     FromStartmenu,
+
+    // The names that the GoToMeeting installer and prompt give the same modes.
+    CorporateAccount = Corporate,
+    Block = NoPrompt,
   }
 }

@@ -10,5 +10,13 @@ namespace Dazzle.Model
     public string PathUnderProgramsMenu;
     public string Shortcut;
     public string Description;
+    public string DesktopName;
+    public string PathUnderDesktop;
+
+    public string StartMenuName
+    {
+      get { return Name; }
+      set { Name = value; }
+    }
   }
 }

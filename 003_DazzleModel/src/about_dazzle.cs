@@ -278,12 +278,16 @@ namespace Dazzle.Model {
         Update = 0x28,
         Download = 0x32,
         DB = 0x3c,
+        NativeAppGotoMeetingInstaller = 0x46,
     }
 
     public enum ProgressErrorType {
         None = 0x00,
         Temporary = 0x0a,
         Permanent = 0x14,
+        DownloadFailed = 0x1e,
+        Generic = 0x28,
+        NoError = None,
     }
 
     /// <summary>

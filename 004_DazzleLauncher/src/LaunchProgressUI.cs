@@ -40,7 +40,7 @@ namespace Dazzle.Launcher
     {
       //Get display name
       Delay = TimeSpan.FromSeconds(1.5);
-      var installedApps = from app in Install.Env.Installer.InstalledApps
+      var installedApps = from app in Env.Installer.InstalledApps
                           where app.ObrotroId == obrotroId
                           select app;
       if (installedApps.Count()  == 1)

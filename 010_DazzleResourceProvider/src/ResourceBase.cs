@@ -727,6 +727,17 @@ namespace Dazzle.ResourceProvider
             }
         }
 
+        public bool ShowOnDesktop { get; set; }
+
+        /// <summary>
+        /// The same for as long as what the app's entries are made from (its name, description and
+        /// client types) stays the same.
+        /// </summary>
+        public string GetThumbprint()
+        {
+            return Utils.StrongIDFromName(FriendlyName + "|" + Description + "|" + ExtensionClientTypes, 20);
+        }
+
         #endregion
         /// <summary>
         /// Default for resources without server-side subscription: returns empty data and makes no

@@ -37,7 +37,7 @@ namespace Dazzle.Tests
       state = store.Start(addStore: true);
       id = state.Providers.Single().ID;
       StoreFixture.Refresh(state, state.Providers.Single());
-      foreach (var app in state.Resources.Where(r => r.FriendlyName != "Help").ToList())
+      foreach (var app in state.Resources.Where(r => r.FriendlyName == "Word" || r.FriendlyName == "Sheets").ToList())
         app.Install(true, false);
     }
 

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using Dazzle.Install.Env;
+using Installer = Dazzle.Install.Env.Installer;
 using Dazzle.Model;
 using Dazzle.ResourceProvider;
 using Microsoft.Win32;

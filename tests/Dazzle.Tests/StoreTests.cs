@@ -71,7 +71,7 @@ namespace Dazzle.Tests
       var provider = state.Providers.Single();
       StoreFixture.Refresh(state, provider);
 
-      Assert.Equal(new[] { "Help", "Sheets", "Word" }, state.Resources.Select(r => r.FriendlyName).OrderBy(n => n));
+      Assert.Equal(new[] { "Help", "Meeting", "Sheets", "Word" }, state.Resources.Select(r => r.FriendlyName).OrderBy(n => n));
       var word = App(state, "Word");
       Assert.Equal(provider.ID + ".Word", word.RID);
       Assert.Equal("Edits documents", word.Description);
@@ -88,7 +88,7 @@ namespace Dazzle.Tests
       var offline = restarted.Providers.Single();
       Assert.Throws<CommsError>(() => StoreFixture.Refresh(restarted, offline));
       Assert.Equal(LastRefreshStatus.GeneralFailure, offline.LastRefreshStatus);
-      Assert.Equal(new[] { "Help", "Sheets", "Word" }, restarted.Resources.Select(r => r.FriendlyName).OrderBy(n => n));
+      Assert.Equal(new[] { "Help", "Meeting", "Sheets", "Word" }, restarted.Resources.Select(r => r.FriendlyName).OrderBy(n => n));
       Assert.Equal(new[] { "rade", "ica30" }, App(restarted, "Sheets").clientTypes);
       Assert.Equal("Office;", App(restarted, "Word").Keywords);
     }

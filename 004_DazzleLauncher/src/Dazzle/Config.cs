@@ -26,6 +26,15 @@ namespace Dazzle
   }
 
   /// <summary>
+  /// Whether the program is installed for the user alone or for all users of the machine.
+  /// </summary>
+  public enum InstallScope
+  {
+    PerUser,
+    AllUsers,
+  }
+
+  /// <summary>
   /// The program's settings. Each is read, at every use, from the value of the same name under
   /// HKCU\Software\Obrotro\Dazzle, else it takes its default.
   /// </summary>
@@ -116,6 +125,24 @@ namespace Dazzle
     /// Dazzle.exe, which the Start-menu entries of the apps start.
     /// </summary>
     public static string AppPickerProg => Text(typeof(Config).Assembly.Location);
+
+    /// <summary>
+    /// The file that holds the program's icon.
+    /// </summary>
+    public static string DazzleIconPath => Text(AppPickerProg);
+
+    public static InstallScope InstallScope => (InstallScope)Enum.Parse(typeof(InstallScope), Text("PerUser"));
+
+    /// <summary>
+    /// The Programs-menu folder where older versions put the program's own entries.
+    /// </summary>
+    public static string StartMenuRootUnderPrograms => Text("Dazzle");
+
+    /// <summary>
+    /// Whether no launcher programs are made, so that apps that need one (GoToMeeting) are not
+    /// installed.
+    /// </summary>
+    public static bool DisableStubCreation => Flag();
 
     public static bool DisableCacheOfResourceList => Flag();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using Dazzle.AppMonitor;
@@ -18,14 +19,18 @@ namespace Dazzle
     /// <summary>
     /// The start of Dazzle.exe: it builds the state, with the saved stores and the installed apps;
     /// then "-launch" followed by the launcher's arguments launches an app, and any other start
-    /// opens the UI.
+    /// opens the UI. A launcher that InstallUtils.CreateLauncherExe made (a copy of Dazzle.exe)
+    /// starts its recorded target instead.
     /// </summary>
     public static class Startup
     {
         [STAThread]
         public static void Main(string[] args)
         {
-            if (args.Length > 0 && args[0] == "-launch")
+            var launcher = InstallUtils.LauncherStartInfo(typeof(Startup).Assembly.Location, args);
+            if (launcher != null)
+                Process.Start(launcher);
+            else if (args.Length > 0 && args[0] == "-launch")
                 Launcher.Program.Launch(CreateState(new GlobalState()), args.Skip(1).ToList(), Environment.CommandLine, false, null, null);
             else
                 RunUI();
@@ -70,6 +75,7 @@ namespace Dazzle
                 Controller.TriggerAddAccount = window.AddStore;
                 Controller.SetCurrentProvider(true);
                 state.CurrentUiState = UIState.Picker_PostSplash;
+                AppPickerShortcut.CreateOnFirstUse();
                 SettingsIpcServer.Instance.Start();
                 try
                 {

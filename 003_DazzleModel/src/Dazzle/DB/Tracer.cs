@@ -36,6 +36,7 @@ namespace Dazzle.DB
     public static readonly TraceModule UI = new TraceModule("UI");
     public static readonly TraceModule Controller = new TraceModule("Controller");
     public static readonly TraceModule FMD = new TraceModule("FMD");
+    public static readonly TraceModule G2M = new TraceModule("G2M");
   }
 
   /// <summary>

@@ -629,8 +629,7 @@ namespace Dazzle.AppMonitor
             // name.
             if (job.StartMenuEntry.StartMenuName != null)
             {
-                string fullPathToShortcutFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Programs),
-                                                               job.StartMenuEntry.PathUnderProgramsMenu);
+                string fullPathToShortcutFolder = Path.Combine(Config.ProgramsDirectory, job.StartMenuEntry.PathUnderProgramsMenu);
                 EnsureDirectoryExists(fullPathToShortcutFolder);
                 string shortcutFilepath = Path.Combine(fullPathToShortcutFolder, job.StartMenuEntry.StartMenuName) + ".lnk";
                 IShortcut myShortcut = Env.Shortcuts.CreateOrOpen(shortcutFilepath);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Dazzle.AppMonitor;
 using Dazzle.DB;
 using Dazzle.Install.Env;
 using Dazzle.Model;
@@ -13,10 +14,13 @@ namespace Dazzle.Install
     /// <summary>
     /// Installs subscribed apps for the user: the app's icon, its Start-menu entry, and its entry
     /// among the installed programs (a key under HKCU\...\Uninstall) whose ObrotroID and
-    /// LaunchString values name the app and the Dazzle.exe command line that launches it.
+    /// LaunchString values name the app and the Dazzle.exe command line that launches it. An app
+    /// that needs a client program of its own goes to the app installer that can install it.
     /// </summary>
     public static class InstallAPI
     {
+        static readonly IAppInstaller[] AppInstallers = { new GoToMeetingInstaller() };
+
         public static InstallerJob.Status Install(InstallerJob job)
         {
             using (Tracer.Install.Block("Install {0}", job.CtxId))
@@ -26,6 +30,16 @@ namespace Dazzle.Install
                 var playlist = job.ProgramName != null ? Playlist.Create(job.StartMenuEntry.PathUnderProgramsMenu, job.ProgramName)
                     : resource != null && resource.PendingPlaylist != null ? resource.PendingPlaylist : job.Resource.FriendlyName;
                 var name = Playlist.GetName(playlist);
+
+                var installer = AppInstallerFor(job);
+                if (installer != null)
+                {
+                    job.ProgramName = name;
+                    job.StartMenuEntry.StartMenuName = name;
+                    job.StartMenuEntry.PathUnderProgramsMenu = Playlist.GetDirectory(playlist);
+                    return installer.Install(job);
+                }
+
                 var arguments = "-launch " + Utils.ToArgList(LaunchArguments(job));
 
                 string icon = null;
@@ -110,9 +124,32 @@ namespace Dazzle.Install
         /// </summary>
         public static void Uninstall(IResource resource)
         {
+            if (AppInstallers.Any(installer => installer.Uninstall(resource)))
+                return;
             DisableFTA(resource);
             if (resource.LocalRegistryKey != null)
                 Registry.CurrentUser.DeleteSubKeyTree(resource.LocalRegistryKey, false);
+        }
+
+        /// <summary>
+        /// The app installer that can install the job's app, with the client type that the app's
+        /// keywords imply put first among the job's; null when none can.
+        /// </summary>
+        static IAppInstaller AppInstallerFor(InstallerJob job)
+        {
+            var keywords = (job.Resource.Keywords ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var installer in AppInstallers)
+            {
+                var implied = installer.ImpliedClientTypeFromKeywords(keywords);
+                var clientTypes = implied == null || job.ClientTypes.Contains(implied) ? job.ClientTypes
+                    : new[] { implied }.Concat(job.ClientTypes).ToList();
+                if (installer.CanInstall(job.Resource, clientTypes))
+                {
+                    job.ClientTypes = clientTypes;
+                    return installer;
+                }
+            }
+            return null;
         }
 
         /// <summary>

@@ -3,23 +3,6 @@ using Microsoft.Win32;
 
 namespace Dazzle.Install.Env
 {
-  /// <summary>
-  /// An app that InstallAPI installed, as its entry among the installed programs tells.
-  /// </summary>
-  public class InstalledApp
-  {
-    public string ObrotroId;
-    public string DisplayName;
-    public string DisplayIcon;
-    public string Playlist;
-    public string DisplayOrder;
-
-    /// <summary>
-    /// The entry's key, under HKEY_CURRENT_USER.
-    /// </summary>
-    public string RegistryKey;
-  }
-
   public static class Installer
   {
     public const string UninstallKeyPath = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
@@ -27,7 +10,7 @@ namespace Dazzle.Install.Env
     /// <summary>
     /// The installed programs of the user that carry an ObrotroID, i.e. the installed apps.
     /// </summary>
-    public static IEnumerable<InstalledApp> InstalledApps
+    public static IEnumerable<InstalledAppData> InstalledApps
     {
       get
       {
@@ -42,13 +25,17 @@ namespace Dazzle.Install.Env
               var id = key.GetValue("ObrotroID") as string;
               if (id == null)
                 continue;
-              yield return new InstalledApp
+              var target = key.GetValue("Target") as string;
+              yield return new InstalledAppData
               {
                 ObrotroId = id,
                 DisplayName = key.GetValue("DisplayName") as string,
                 DisplayIcon = key.GetValue("DisplayIcon") as string,
                 Playlist = key.GetValue("Playlist") as string,
                 DisplayOrder = key.GetValue("DisplayOrder") as string,
+                AppType = key.GetValue("AppType") as string,
+                ShortcutTarget = target,
+                InstalledFiles = target == null ? new string[0] : new[] { target },
                 RegistryKey = UninstallKeyPath + "\\" + name,
               };
             }
