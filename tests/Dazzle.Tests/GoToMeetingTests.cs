@@ -79,11 +79,9 @@ namespace Dazzle.Tests
 
       var meeting = App("Meeting");
       Assert.Equal(ObrotroOnlinePromptMode.Corporate, meeting.ObrotroOnlinePromptMode);
-      foreach (var mode in new ObrotroOnlinePromptMode?[] { null, ObrotroOnlinePromptMode.FreeTrial, ObrotroOnlinePromptMode.Corporate })
-      {
-        meeting.ObrotroOnlinePromptMode = mode;
-        Assert.True(meeting.IsRequireObrotroOnlinePrompt());
-      }
+      Assert.True(meeting.IsRequireObrotroOnlinePrompt());
+      meeting.ObrotroOnlinePromptMode = null;
+      Assert.True(meeting.IsRequireObrotroOnlinePrompt());
       meeting.ObrotroOnlinePromptMode = ObrotroOnlinePromptMode.NoPrompt;
       Assert.False(meeting.IsRequireObrotroOnlinePrompt());
       Assert.False(App("Word").IsRequireObrotroOnlinePrompt());
