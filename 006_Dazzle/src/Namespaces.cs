@@ -71,6 +71,3 @@ namespace Dazzle.Sharefile
 {
 }
 
-namespace Dazzle.AppMonitor.WpfUi.Windows.G2M
-{
-}

@@ -37,6 +37,7 @@ namespace Dazzle.DB
     public static readonly TraceModule Controller = new TraceModule("Controller");
     public static readonly TraceModule FMD = new TraceModule("FMD");
     public static readonly TraceModule Web = new TraceModule("Web");
+    public static readonly TraceModule G2M = new TraceModule("G2M");
   }
 
   /// <summary>

@@ -15,7 +15,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
-using Env = Dazzle.Install.Env;
 
 namespace Dazzle.AppMonitor
 {
