@@ -43,6 +43,12 @@ namespace Dazzle.Model {
 
         string LaunchCommandLine { get; }
 
+        /// <summary>
+        /// The address that powers off the machine that the app runs on; null when the store
+        /// gives none.
+        /// </summary>
+        Uri PoweroffUrl { get; }
+
         ObservableCollection<string> PublishedCategories { get; }
         RecommendedMode Recommended { get; }
         /// <summary>

@@ -244,6 +244,12 @@ namespace Dazzle.Model {
         /// </summary>
         bool CheckForUpdatedDiscoveryDocument(ref string discoveryDoc, bool allowCredUi);
 
+        /// <summary>
+        /// Asks the store to power off the machine of an app at its power-off address, and returns
+        /// the store's answer, e.g. "success", "no-machine" or "in-maintenance-mode".
+        /// </summary>
+        string PerformMachinePowerOff(System.Uri powerOffUrl);
+
     }
 
 

@@ -171,6 +171,21 @@ namespace Dazzle.Launcher
     }
 
     /// <summary>
+    /// Shows the error on the receiver's notice of the launch with the transaction id.
+    /// </summary>
+    public static void NotifyLaunchError(string transactionId, string errorMessage)
+    {
+      try
+      {
+        AppMonitor.Helper.AppReceiverDLL.NotifyLaunchError(transactionId, errorMessage);
+      }
+      catch (Exception e)
+      {
+        DB.Tracer.Launch.Error(e, "AppReceiverDLL.NotifyLaunchError exception");
+      }
+    }
+
+    /// <summary>
     /// Used for the 'using' paradigm to allow this ui to be destroyed when done
     /// </summary>
     public void Dispose()

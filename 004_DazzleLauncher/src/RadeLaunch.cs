@@ -22,7 +22,14 @@ namespace Dazzle.Launcher
         Error,
         Cancelled,
         NotDownloaded,
-        CertificateError
+        CertificateError,
+        // The results of a failed launch remedy (RemedyHandler)
+        EC_APP_LAUNCH_FAILED,
+        EC_APP_MAINTENANCE_MODE,
+        EC_MACHINE_POWER_OP_INPROGRESS,
+        EC_MACHINE_POWER_OP_NO_MACHINE,
+        EC_APP_GET_CWA_RESTART_FAILED,
+        EC_APP_MACHINE_POWER_OP_REMEDIATION_FAILED
     }
     
     internal static class RadeLaunch

@@ -62,3 +62,7 @@ namespace Dazzle.ServiceModel.RPC
 namespace Dazzle.Sharefile.Model
 {
 }
+
+namespace Dazzle.Resources
+{
+}

@@ -340,6 +340,8 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
 
         Utils.AppendChild(e, "ContentAddress").InnerText = contentAddress;
 
+        Utils.AppendChild(e, "PowerOff").InnerText = poweroffAddress;
+
         Utils.AppendChild(e, "ClientTypes").InnerText = this.clientTypes.ToString();
 
         Utils.AppendChild(e, "RadeLicenseType").InnerText = RadeLicenseType;
@@ -381,6 +383,7 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
 
         inName = Utils.GetChildByTagName(e, "inName").InnerText;
         contentAddress = Utils.GetChildByTagName(e, "ContentAddress").InnerText;
+        poweroffAddress = Utils.GetChildByTagName(e, "PowerOff")?.InnerText;
         clientTypes = ClientTypes.Parse(Utils.GetChildByTagName(e, "ClientTypes").InnerText);
         RadeLicenseType = Utils.GetChildByTagName(e, "RadeLicenseType").InnerText;
         RadeOfflineMode = Utils.GetChildByTagName(e, "RadeOfflineMode").InnerText;
@@ -777,6 +780,7 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
             }
 
             this.contentAddress = newPnaResource.contentAddress;
+            this.poweroffAddress = newPnaResource.poweroffAddress;
 
             // if we don't support offline now, but will afterwards, those attributes are still false from the prior server, but we need to use them! What a mess.
             if (this.SupportsOfflineUse != newPnaResource.SupportsOfflineUse)
@@ -842,6 +846,11 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
             ResourceSubscriptionStateUtils.MarkSubscriptionFailed(this);
             throw;
         }
+    }
+
+    public override Uri PoweroffUrl
+    {
+        get { return String.IsNullOrEmpty(poweroffAddress) ? null : new Uri(poweroffAddress); }
     }
 
     public override IEnumerable<String> FileExtensions
@@ -925,6 +934,7 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
 
     string inName;
     internal String contentAddress;
+    internal String poweroffAddress;
     internal String RadeLicenseType;
     internal String RadeOfflineMode;
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
 using Dazzle.AppMonitor.WpfUi.Web;
@@ -23,7 +24,8 @@ namespace Dazzle.PNAgent
     /// config document at ConfigURL. The documents it reads:
     /// - config: PNAgentConfiguration/Request/{Enumeration, Details, Launch}/Location;
     /// - app list (Enumeration): Apps/App[@id] with Name, Description, Folder*, ClientType*,
-    ///   Content, Rade[@license, @mode] and Icon (the base64 of an image file);
+    ///   Content, Rade[@license, @mode], Icon (the base64 of an image file) and PowerOff (the
+    ///   address that a POST asks to power off the app's machine, answered with a status text);
     /// - details (Details?id=): App with Icon[@size, @bpp, @format]* (raw icons) and
     ///   FileType[@name, @description, @parameters] with Ext*;
     /// - launch (Launch?id=[&amp;type=rad][&amp;retryKey=]): Launch with File (the launch file),
@@ -208,6 +210,7 @@ namespace Dazzle.PNAgent
                 foreach (var clientType in Utils.GetChildListByTagName(app, "ClientType"))
                     r.AddClientType(clientType);
                 r.contentAddress = Text(app, "Content");
+                r.poweroffAddress = Text(app, "PowerOff");
                 var rade = Utils.GetChildByTagName(app, "Rade");
                 if (rade != null)
                 {
@@ -287,6 +290,15 @@ namespace Dazzle.PNAgent
             if (error != null)
                 throw new CommsError(this, error.InnerText) { ErrorId = error.GetAttribute("id") };
             return Text(launch, "File");
+        }
+
+        /// <summary>
+        /// The store's answer, as text, to powering off the machine of an app.
+        /// </summary>
+        public override string PerformMachinePowerOff(Uri powerOffUrl)
+        {
+            var answer = Send(new DSWebRequest(powerOffUrl) { Method = HttpMethod.Post, Content = "" });
+            return Encoding.UTF8.GetString(answer.Content).Trim();
         }
 
         /// <summary>

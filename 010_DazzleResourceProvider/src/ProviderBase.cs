@@ -58,6 +58,8 @@ namespace Dazzle.ResourceProvider
 
         public abstract ReconnectStatus ReconnectUserSessions(bool allowCredUi);
 
+        public abstract string PerformMachinePowerOff(Uri powerOffUrl);
+
         public enum SessionState
         {
             SessionStateActive,

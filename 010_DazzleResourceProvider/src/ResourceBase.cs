@@ -40,6 +40,11 @@ namespace Dazzle.ResourceProvider
         public abstract IEnumerable<string> FileExtensions { get; }
         public abstract InstallerJob.Status Install(bool isInitialSubscribe, bool allowCredUI);
 
+        /// <summary>
+        /// Only the store of an app that runs on a machine gives a power-off address.
+        /// </summary>
+        public virtual Uri PoweroffUrl => null;
+
         #region IResourceViewModel/Browser Settings
 
         public string LocalRegistryKey

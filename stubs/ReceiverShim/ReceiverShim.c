@@ -1,6 +1,7 @@
 /* Stand-in for ReceiverShim, the receiver's native library, which is not available here. It
-   shows no notices and starts no VPN: it numbers the launch notices, tells a store's network
-   location from its address (loopback and private addresses are the LAN), reports the VPN as
+   shows no notices, starts no VPN and restarts no client: it numbers the launch notices, tells a
+   store's network location from its address (loopback and private addresses are the LAN; none
+   without a host), takes every restart-and-launch of a named app, reports the VPN as
    connected, takes every store configuration and account change it is given, names as its
    primary store the one that RECEIVER_SHIM_PRIMARY_STORE names (else none), and records every
    call, one line each, in the file that RECEIVER_SHIM_LOG names (else /tmp/ReceiverShim.log).
@@ -72,7 +73,8 @@ void CloseProgressNotification(unsigned int id, const uint16_t *transactionId)
     record("close %u", id);
 }
 
-/* The host of the address decides: loopback, 10/8, 172.16/12 and 192.168/16 are the LAN. */
+/* The host of the address decides: loopback, 10/8, 172.16/12 and 192.168/16 are the LAN. An
+   address without a host has no location yet. */
 bool GetNetworkLocationForStore(const uint16_t *store, unsigned int *location)
 {
     char url[1024], host[256];
@@ -81,6 +83,10 @@ bool GetNetworkLocationForStore(const uint16_t *store, unsigned int *location)
     start = start ? start + 3 : url;
     size_t n = strcspn(start, ":/");
     snprintf(host, sizeof host, "%.*s", (int)n, start);
+    if (n == 0) {
+        record("location %s none", url);
+        return false;
+    }
     int second = 0;
     bool lan = strcmp(host, "localhost") == 0 || strncmp(host, "127.", 4) == 0 || strncmp(host, "10.", 3) == 0 ||
                strncmp(host, "192.168.", 8) == 0 ||
@@ -88,6 +94,24 @@ bool GetNetworkLocationForStore(const uint16_t *store, unsigned int *location)
     *location = lan ? LOCATION_LAN : LOCATION_OUTSIDE;
     record("location %s %u", url, *location);
     return true;
+}
+
+void NotifyLaunchError(const uint16_t *transactionId, const uint16_t *errorMessage)
+{
+    char id[256], text[1024];
+    to_utf8(transactionId, id, sizeof id);
+    to_utf8(errorMessage, text, sizeof text);
+    record("error %s %s", id, text);
+}
+
+/* Takes the restart of any app it is named. */
+bool RestartCwaAndLaunchResource(const uint16_t *resourceName, const uint16_t *transactionId)
+{
+    char name[512], id[256];
+    to_utf8(resourceName, name, sizeof name);
+    to_utf8(transactionId, id, sizeof id);
+    record("restart %s %s", name, id);
+    return name[0] != 0;
 }
 
 unsigned int ConnectivityCheck(int connect)

@@ -16,6 +16,21 @@ namespace Stubs
     /// <summary>POST the address of some content here to get its signed-in address.</summary>
     public const string SsoPath = Root + "sso.txt";
 
+    /// <summary>POST here, with the app's id, to power off the machine that the app runs on.</summary>
+    public const string PowerOffPath = Root + "poweroff.txt";
+
+    /// <summary>
+    /// The status of powering off the machine of the app: "no-machine" when the app names none,
+    /// "in-maintenance-mode" when its machine is in maintenance, else "success"; null for no app.
+    /// </summary>
+    public static string PowerOff(string dataFile, string id)
+    {
+      var app = Find(Load(dataFile), id ?? "");
+      if (app == null) return null;
+      if (Attr(app, "machine").Length == 0) return "no-machine";
+      return Attr(app, "maintenance") == "true" ? "in-maintenance-mode" : "success";
+    }
+
     /// <summary>The content address with a ticket made from it.</summary>
     public static string SignedIn(string url)
     {
@@ -34,7 +49,7 @@ namespace Stubs
         case Root + "config.xml":
           return (200, Config(baseAddress));
         case Root + "apps.xml":
-          return (200, AppList(Load(dataFile)));
+          return (200, AppList(Load(dataFile), baseAddress));
         case Root + "app.xml":
           var app = Find(Load(dataFile), query["id"]);
           return app == null ? (404, null) : (200, Details(app));
@@ -68,7 +83,7 @@ namespace Stubs
           Request("Launch", "launch.xml")));
     }
 
-    private static XElement AppList(XElement store)
+    private static XElement AppList(XElement store, string baseAddress)
     {
       return new XElement("Apps", store.Elements("App").Select(app =>
       {
@@ -82,7 +97,8 @@ namespace Stubs
           content.Length > 0 ? new XElement("Content", content) : null,
           license.Length + mode.Length > 0
             ? new XElement("Rade", new XAttribute("license", license), new XAttribute("mode", mode)) : null,
-          icon != null ? new XElement("Icon", Convert.ToBase64String(Icons.Png(32, Icons.Color(icon)))) : null);
+          icon != null ? new XElement("Icon", Convert.ToBase64String(Icons.Png(32, Icons.Color(icon)))) : null,
+          new XElement("PowerOff", baseAddress + PowerOffPath + "?id=" + Uri.EscapeDataString(Attr(app, "id"))));
       }));
     }
 

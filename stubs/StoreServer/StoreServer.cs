@@ -81,6 +81,13 @@ namespace Stubs
           status = 200;
           response.ContentType = "text/plain; charset=utf-8";
         }
+        else if (request.HttpMethod == "POST" && request.Url.AbsolutePath == StoreProtocol.PowerOffPath)
+        {
+          var answer = StoreProtocol.PowerOff(dataFile, request.QueryString["id"]);
+          status = answer == null ? 404 : 200;
+          body = Encoding.UTF8.GetBytes(answer ?? "");
+          response.ContentType = "text/plain; charset=utf-8";
+        }
         else if (request.HttpMethod != "GET")
         {
           status = 405;

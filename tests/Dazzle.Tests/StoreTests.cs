@@ -91,6 +91,7 @@ namespace Dazzle.Tests
       Assert.Equal(new[] { "Help", "Sheets", "Word" }, restarted.Resources.Select(r => r.FriendlyName).OrderBy(n => n));
       Assert.Equal(new[] { "rade", "ica30" }, App(restarted, "Sheets").clientTypes);
       Assert.Equal("Office;", App(restarted, "Word").Keywords);
+      Assert.Equal(App(state, "Word").PoweroffUrl, App(restarted, "Word").PoweroffUrl);
     }
 
     [Fact]
@@ -171,6 +172,22 @@ namespace Dazzle.Tests
       Assert.Equal("UnknownResource", Assert.Throws<CommsError>(() => provider.GetICAFile("Nothing", null, true, out url)).ErrorId);
       store.Server.Stop();
       Assert.True(Assert.Throws<CommsError>(() => provider.GetICAFile("Word", retry.retryKey, true, out url)).ShowAsCouldNotContactStore);
+    }
+
+    /// <summary>
+    /// The store gives each app its power-off address and answers from the app's machine.
+    /// </summary>
+    [Fact]
+    public void MachinesArePoweredOffThroughTheStore()
+    {
+      var state = store.Start(addStore: true);
+      var provider = state.Providers.Single();
+      StoreFixture.Refresh(state, provider);
+
+      Assert.Equal("success", provider.PerformMachinePowerOff(App(state, "Word").PoweroffUrl));
+      Assert.Equal("in-maintenance-mode", provider.PerformMachinePowerOff(App(state, "Sheets").PoweroffUrl));
+      Assert.Equal("no-machine", provider.PerformMachinePowerOff(App(state, "Help").PoweroffUrl));
+      Assert.Throws<CommsError>(() => provider.PerformMachinePowerOff(new Uri(store.BaseUrl + "Obrotro/PNAgent/poweroff.txt?id=Nothing")));
     }
 
     [Fact]

@@ -152,6 +152,42 @@ namespace Dazzle {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The machine of {0} could not be restarted.
+        /// </summary>
+        public static string LaunchFailedMachineRestart {
+            get {
+                return ResourceManager.GetString("LaunchFailedMachineRestart", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} could not be started because its machine is in maintenance. Try again later.
+        /// </summary>
+        public static string LaunchFailedMaintenanceMode {
+            get {
+                return ResourceManager.GetString("LaunchFailedMaintenanceMode", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No machine is available to start {0}.
+        /// </summary>
+        public static string LaunchFailedNoMachine {
+            get {
+                return ResourceManager.GetString("LaunchFailedNoMachine", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The machine of {0} is being restarted. Try again in a few minutes.
+        /// </summary>
+        public static string LaunchFailedPowerOperationInProgress {
+            get {
+                return ResourceManager.GetString("LaunchFailedPowerOperationInProgress", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Contacting the store.
         /// </summary>
         public static string LaunchProgressUI_Show_Contacting_store {

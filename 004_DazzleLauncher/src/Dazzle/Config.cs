@@ -141,6 +141,11 @@ namespace Dazzle
     /// </summary>
     public static bool UseSoftwareOnlyRendering => Flag();
 
+    /// <summary>
+    /// The shortest time between two sends of the app-protection telemetry, in seconds: a week.
+    /// </summary>
+    public static int LasTelemetryUploadIntervalSeconds => Number(7 * 24 * 60 * 60);
+
     public static bool DemoMode => Flag();
 
     public static string[] DemoResources => Value(nameof(DemoResources)) as string[] ?? new string[0];

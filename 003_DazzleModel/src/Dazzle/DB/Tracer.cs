@@ -15,6 +15,7 @@ namespace Dazzle.DB
     Verbose = 0x04,
     Error = 0x08,
     VPN = 0x10,
+    AppMonitor = 0x20,
   }
 
   /// <summary>
@@ -37,6 +38,7 @@ namespace Dazzle.DB
     public static readonly TraceModule Controller = new TraceModule("Controller");
     public static readonly TraceModule FMD = new TraceModule("FMD");
     public static readonly TraceModule Web = new TraceModule("Web");
+    public static readonly TraceModule StartmenuActions = new TraceModule("StartmenuActions");
   }
 
   /// <summary>

@@ -186,7 +186,7 @@ namespace Dazzle.AppMonitor
         {
             try
             {
-                return IconUtility.GetIcon(iconUrl, ".svg");
+                return JumplistStartmenuIcons.GetIcon(iconUrl, ".svg");
             }
             catch (Exception e)
             {

@@ -286,13 +286,13 @@ namespace Dazzle.Remedy
                     // event. The other out values are not used.
                     var tokens = Utils.Tokenize(resource.LaunchCommandLine);
                     string cmdLine;
-                    IList<LaunchInfo> launchInfos;
+                    IList<Program.LaunchInfo> launchInfos;
                     IProvider provider;
                     string obrotroId;
                     string launchParam;
-                    bool isIcaFileTobeSaved;
-                    bool isCallFromStorebrowse;
-                    Program.ProcessCommandLine(Controller.State, tokens, true, resource.IsFromWebCache, out cmdLine, out launchInfos, out provider, out obrotroId, out launchParam, out isIcaFileTobeSaved, out isCallFromStorebrowse);
+                    bool isIcaFileTobeSaved = false;
+                    bool isCallFromStorebrowse = false;
+                    Program.ProcessCommandLine(Controller.State, tokens, resource.LaunchCommandLine, true, out cmdLine, out launchInfos, out provider, out obrotroId, out launchParam);
 
                     var launchContext = new LaunchContext
                     {
@@ -312,7 +312,7 @@ namespace Dazzle.Remedy
                 // Without a resource there is nothing to show the error against, so only the
                 // progress UI is told, with the restart-failed text.
                 Tracer.Launch.Trace("Resource is null, cannot display launch error or send launch failure to CAS");
-                LaunchProgressUI.NotifyLaunchError(transactionId, CommonResource.RestartFailed, string.Empty, "", "", "");
+                LaunchProgressUI.NotifyLaunchError(transactionId, CommonResource.RestartFailed);
             }
         }
 

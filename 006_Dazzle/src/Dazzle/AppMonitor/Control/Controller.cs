@@ -129,6 +129,18 @@ namespace Dazzle.AppMonitor.Control
         }
 
         /// <summary>
+        /// Launches an app as a start with "-launch" does, from the words of its launch string
+        /// (Dazzle.exe, "-launch" and the launcher's arguments) or from the launcher's arguments
+        /// alone; the transaction id is the one of the launch that this one carries on.
+        /// </summary>
+        public static void Launch(IList<string> args, IResource resource, bool silent, string rawCommandLine, Dazzle.Launcher.Program.ReconnectAction icaReconnectAction, string transactionId)
+        {
+            Tracer.Controller.Trace("Launch {0} for transaction {1}", resource, transactionId);
+            var launcherArgs = args.Skip(args.IndexOf("-launch") + 1).ToList();
+            Dazzle.Launcher.Program.Launch(State, launcherArgs, rawCommandLine, silent, resource, icaReconnectAction);
+        }
+
+        /// <summary>
         /// Hands the stores' configuration to the receiver: a service record per store, then a
         /// notice to the receiver's clients that it changed.
         /// </summary>

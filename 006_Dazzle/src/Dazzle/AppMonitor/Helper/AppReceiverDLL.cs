@@ -153,6 +153,18 @@ namespace Dazzle.AppMonitor.Helper
             string errorMessage);
 
         /// <summary>
+        /// Restarts the client and then launches the app under the same transaction id; true when
+        /// the receiver took the request.
+        /// </summary>
+        [DllImport("ReceiverShim.dll", CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal static extern bool RestartCwaAndLaunchResource(
+            [MarshalAs(UnmanagedType.LPWStr)]
+            string resourceName,
+            [MarshalAs(UnmanagedType.LPWStr)]
+            string transactionId);
+
+        /// <summary>
         /// Gets the GUID associated with the registered AppMonitor window
         /// </summary>
         [DllImport("ReceiverShim.dll", CallingConvention = CallingConvention.Cdecl)]

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using Dazzle.BaseClassLibrary.Shims;
 using Dazzle.Logger;
+using TraceKind = Dazzle.DB.TraceKind;
 
 namespace Dazzle.AppMonitor.Helper
 {
