@@ -1,5 +1,6 @@
 // Stand-in for the analytics services that launch failures are reported to, which are not
-// available here: it appends each event, with the time, to the file <temp>/Analytics.log.
+// available here: it appends each event, with the time, to the file Analytics.log of the program's
+// temporary folder (Config.TempDirectory).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,8 +13,6 @@ namespace Dazzle.BaseClassLibrary.SessionLaunchEvent
   internal class AnalyticsEventSender
   {
     public static readonly AnalyticsEventSender Instance = new AnalyticsEventSender();
-
-    public readonly string FileName = Path.Combine(Path.GetTempPath(), "Analytics.log");
 
     public void SendLaunchFailureEventsToGA(List<LaunchResult> results)
     {
@@ -30,7 +29,7 @@ namespace Dazzle.BaseClassLibrary.SessionLaunchEvent
     {
       lock (this)
       {
-        File.AppendAllText(FileName, string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1}{2}", DateTime.Now, line, Environment.NewLine));
+        File.AppendAllText(Path.Combine(Config.TempDirectory, "Analytics.log"), string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1}{2}", DateTime.Now, line, Environment.NewLine));
       }
     }
   }

@@ -21,16 +21,21 @@ namespace Dazzle.Tests
   /// </summary>
   public class AppMonitorHelpersTests : IDisposable
   {
-    readonly string shimLog = Path.Combine(Path.GetTempPath(), "dazzle-test-" + Guid.NewGuid().ToString("N") + ".log");
+    readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dazzle-test-" + Guid.NewGuid().ToString("N"))).FullName;
+    readonly Settings settings = new Settings();
+    readonly string shimLog;
 
     public AppMonitorHelpersTests()
     {
+      shimLog = Path.Combine(dir, "ReceiverShim.log");
       Environment.SetEnvironmentVariable("RECEIVER_SHIM_LOG", shimLog);
+      settings.Set("TempDirectory", dir);
     }
 
     public void Dispose()
     {
-      File.Delete(shimLog);
+      settings.Dispose();
+      Directory.Delete(dir, true);
       Registry.CurrentUser.DeleteSubKeyTree(@"Software\Obrotro\Dazzle\Telemetry", false);
     }
 
@@ -130,20 +135,12 @@ namespace Dazzle.Tests
     [Fact]
     public void MalformedRemediesEndInLaunchFailed()
     {
-      var analytics = Analytics();
-      var before = File.Exists(analytics) ? File.ReadAllLines(analytics).Length : 0;
-
       RemedyHandler.ProcessRemedyDetails("not json", "t-malformed");
       RemedyHandler.ProcessRemedyDetails(@"{ ""remedyType"": ""RestartCWA"" }", "t-noapp");
 
       Assert.Equal(new[] { "error t-malformed " + CommonResource.RestartFailed, "error t-noapp " + CommonResource.RestartFailed },
         File.ReadAllLines(shimLog).Where(line => line.StartsWith("error ")));
-      Assert.Equal(2, File.ReadAllLines(analytics).Skip(before).Count(line => line.EndsWith("GA launch failure EC_APP_LAUNCH_FAILED")));
-    }
-
-    static string Analytics()
-    {
-      return Path.Combine(Path.GetTempPath(), "Analytics.log");
+      Assert.Equal(2, File.ReadAllLines(Path.Combine(dir, "Analytics.log")).Count(line => line.EndsWith("GA launch failure EC_APP_LAUNCH_FAILED")));
     }
   }
 }
