@@ -71,3 +71,6 @@ namespace Dazzle.Sharefile
 {
 }
 
+namespace Dazzle.Resources
+{
+}

@@ -15,6 +15,7 @@ namespace Dazzle.DB
     Verbose = 0x04,
     Error = 0x08,
     VPN = 0x10,
+    AppMonitor = 0x20,
   }
 
   /// <summary>
@@ -38,6 +39,7 @@ namespace Dazzle.DB
     public static readonly TraceModule FMD = new TraceModule("FMD");
     public static readonly TraceModule Web = new TraceModule("Web");
     public static readonly TraceModule G2M = new TraceModule("G2M");
+    public static readonly TraceModule StartmenuActions = new TraceModule("StartmenuActions");
   }
 
   /// <summary>
