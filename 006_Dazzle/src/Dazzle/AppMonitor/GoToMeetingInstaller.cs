@@ -101,9 +101,14 @@ namespace Dazzle.AppMonitor
             }
         }
 
+        /// <summary>
+        /// The GoTo app whose entry is under the key (a path under HKEY_CURRENT_USER); null when
+        /// the key holds no GoTo app.
+        /// </summary>
         public Dazzle.Install.InstalledAppData LoadAppFromRegKey(string regkey)
         {
-            return null;    // Not implemented
+            return GoToMeetingInstallHelper.GetInstalledAppEntries()
+                .FirstOrDefault(app => string.Equals(app.RegistryKey, regkey, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
