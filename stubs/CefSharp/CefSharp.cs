@@ -1,8 +1,7 @@
 // Stand-in for the embedded Chromium browser library (CefSharp), which no package registry here
-// serves: it is a renderer. It declares the types and members that the program uses, and holds what
-// it is given; no browser process is started, so no page is ever shown (see Wpf.cs).
+// serves: it is a renderer. It declares the types and members that the program uses; no browser
+// process is started, so no page is ever shown (see Wpf.cs).
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace CefSharp
@@ -90,10 +89,8 @@ namespace CefSharp
     void OnBeforeClose(IWebBrowser browserControl, IBrowser browser);
   }
 
-  [Flags]
   public enum CefEventFlags
   {
-    None = 0,
   }
 
   public enum KeyType
@@ -175,19 +172,13 @@ namespace CefSharp
     /// <summary>
     /// Whether the bound members are seen by scripts in camel case.
     /// </summary>
-    public bool CamelCaseJavascriptNames { get; set; } = true;
+    public bool CamelCaseJavascriptNames { get; set; }
   }
 
-  /// <summary>
-  /// The host objects that page scripts may call, by the name they are bound under.
-  /// </summary>
   public class JavascriptObjectRepository
   {
-    readonly Dictionary<string, object> objects = new Dictionary<string, object>();
-
     public void Register(string name, object objectToBind, bool isAsync = false, BindingOptions options = null)
     {
-      objects[name] = objectToBind;
     }
   }
 
@@ -214,8 +205,6 @@ namespace CefSharp
 
   public class CefSettings
   {
-    readonly List<CefCustomScheme> schemes = new List<CefCustomScheme>();
-
     public LogSeverity LogSeverity { get; set; }
     public string LogFile { get; set; }
     public bool CommandLineArgsDisabled { get; set; }
@@ -227,7 +216,6 @@ namespace CefSharp
 
     public void RegisterScheme(CefCustomScheme scheme)
     {
-      schemes.Add(scheme);
     }
   }
 
@@ -250,16 +238,8 @@ namespace CefSharp
     /// </summary>
     public const string ChromiumVersion = "0.0.0.0";
 
-    public static CefSettings Settings { get; private set; }
-
-    /// <summary>
-    /// Keeps the settings; false when the process has already initialized.
-    /// </summary>
     public static bool Initialize(CefSettings settings)
     {
-      if (Settings != null)
-        return false;
-      Settings = settings;
       return true;
     }
 
@@ -289,24 +269,10 @@ namespace CefSharp.Handler
 
 namespace CefSharp.SchemeHandler
 {
-  /// <summary>
-  /// Answers a scheme's requests with the files of a folder; defaultPage when no file is named.
-  /// </summary>
   public class FolderSchemeHandlerFactory : ISchemeHandlerFactory
   {
     public FolderSchemeHandlerFactory(string rootFolder, string schemeName, string hostName, string defaultPage, FileShare resourceFileShare)
     {
-      RootFolder = rootFolder;
-      SchemeName = schemeName;
-      HostName = hostName;
-      DefaultPage = defaultPage;
-      ResourceFileShare = resourceFileShare;
     }
-
-    public string RootFolder { get; }
-    public string SchemeName { get; }
-    public string HostName { get; }
-    public string DefaultPage { get; }
-    public FileShare ResourceFileShare { get; }
   }
 }

@@ -1,5 +1,5 @@
-// Stand-in for CefSharp's WPF control (see CefSharp.cs): it holds its handlers, its address and
-// the objects bound for scripts, and shows nothing, as no Chromium browser is created behind it.
+// Stand-in for CefSharp's WPF control (see CefSharp.cs): it shows nothing, as no Chromium browser
+// is created behind it.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,9 +16,6 @@ namespace CefSharp.Wpf
 
     public JavascriptObjectRepository JavascriptObjectRepository { get; } = new JavascriptObjectRepository();
 
-    /// <summary>
-    /// The address of the page; Load sets it.
-    /// </summary>
     public string Address { get; set; }
 
     /// <summary>
@@ -33,7 +30,6 @@ namespace CefSharp.Wpf
 
     public void Load(string url)
     {
-      Address = url;
     }
 
     public void Reload()
