@@ -14,13 +14,7 @@ namespace Dazzle.Model
     public ListState State
     {
       get { return state; }
-      set
-      {
-        if (state == value)
-          return;
-        state = value;
-        NotifyPropertyChanged();
-      }
+      set { SetProperty(ref state, value); }
     }
   }
 }

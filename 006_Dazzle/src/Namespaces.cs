@@ -63,10 +63,6 @@ namespace Dazzle.Sharefile.Model
 {
 }
 
-namespace Dazzle.BaseClassLibrary.IO
-{
-}
-
 namespace Dazzle.Sharefile
 {
 }
