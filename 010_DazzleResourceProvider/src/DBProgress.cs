@@ -76,7 +76,7 @@ namespace Dazzle.ResourceProvider
 
         public ProgressErrorType ErrorType
         {
-            get { return ProgressErrorType.None; }
+            get { return ProgressErrorType.NoError; }
         }
 
         public void CancelAllErrors() { }
