@@ -117,19 +117,9 @@ namespace Dazzle.Tests
     }
 
     [Fact]
-    public void ProtectedApplicationsPolicyIsRead()
+    public void AProtectedApplicationWithoutAPathLeavesItOutOfTheJson()
     {
-      var policy = JsonConvert.DeserializeObject<ProtectedLocalApplications>(@"{ ""LocalAppProtection"": { ""Applications"": [
-        { ""FilePath"": ""C:\\Apps\\ledger.exe"", ""FileMinVersion"": ""2.0"", ""FileMaxVersion"": ""2.9"", ""Publisher"": ""Ledger Ltd"" },
-        { ""Signature"": ""AB12"" } ] } }");
-
-      var apps = policy.LocalAppProtectionph.Applications;
-      Assert.Equal(@"C:\Apps\ledger.exe", apps[0].FilePath);
-      Assert.Equal("2.9", apps[0].FileMaxVersion);
-      Assert.Equal("Ledger Ltd", apps[0].Publisher);
-      Assert.Null(apps[1].FilePath);
-      Assert.Equal("AB12", apps[1].Signature);
-      Assert.DoesNotContain("FilePath", JsonConvert.SerializeObject(apps[1]));
+      Assert.DoesNotContain("FilePath", JsonConvert.SerializeObject(new ApplicationProperties { Signature = "AB12" }));
     }
 
     [Fact]

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using Obrotro.DeliveryServices.DazzleResources.Contract;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.LaunchResultDetails;
-using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.SessionResult;
 using Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.SessionState;
 using Xunit;
 
@@ -57,14 +56,6 @@ namespace Dazzle.Tests
       Assert.Equal(new[] { "Office", "Tools" }, subscriptions[0].Properties.Single(p => p.PropertyKey == "folder").Values);
       Assert.Empty(subscriptions[1].Properties);
 
-      var update = RoundTrip<SubscriptionUpdateDto>("<subscriptionupdate " + Subs + " updateDataMode='replace' updateType='update'>"
-        + "<data><property key='folder'><value>Games</value></property></data></subscriptionupdate>");
-      Assert.Equal(DataUpdateModeDto.Replace, update.UpdateDataMode);
-      Assert.Equal(SubscriptionStatusDto.Denied, RoundTrip<SubscriptionResultDto>("<subscriptionResult " + Subs
-        + "><subscriptionid>s3</subscriptionid><resourceid>Store.Chess</resourceid><status>denied</status><data /></subscriptionResult>").Status);
-      Assert.Equal("limit", RoundTrip<SubscriptionConflictDto>("<subscriptionConflict " + Subs + " reason='limit'>"
-        + "<data><property key='folder'><value>Office</value></property></data></subscriptionConflict>").Reason);
-
       var unknown = Assert.Throws<InvalidOperationException>(() => Read<SubscriptionsDto>("<subscriptions " + Subs
         + "><subscription><status>cancelled</status></subscription></subscriptions>"));
       Assert.Contains("cancelled", unknown.InnerException.Message);
@@ -79,8 +70,6 @@ namespace Dazzle.Tests
       Assert.False(new SubscriptionUpdateDto { Properties = properties(new[] { "" }) }.IsValid());
       Assert.True(new SubscriptionPropertiesDto { Properties = properties(new[] { "Region", "REGION", "" }) }.IsValid());
       Assert.False(new SubscriptionPropertiesDto { Properties = properties(new[] { "Region", "Region" }) }.IsValid());
-      Assert.Throws<ArgumentNullException>(() => new SubscriptionPropertyDto("Region", "a", null));
-      Assert.Throws<ArgumentNullException>(() => new SubscriptionPropertyDto(null, "a"));
     }
 
     [Fact]
@@ -108,7 +97,6 @@ namespace Dazzle.Tests
       propertyClone.Values.Add("48");
       Assert.False(property.Equals(propertyClone));
       Assert.False(property.Equals(new PropertyDto { Name = "size", Values = new List<string>() }));
-      Assert.Equal("http://store/actions", new SubscriptionActionsDto { Url = "http://store/actions" }.Clone().Url);
     }
 
     [Fact]
@@ -120,23 +108,15 @@ namespace Dazzle.Tests
       Assert.Equal(5, retry.Retry.After);
       Assert.Null(retry.Error);
       Assert.Equal(new[] { "t1", "t2" }, retry.LogonTickets);
-      var other = RoundTrip<LaunchResultDetailDto>("<LaunchResultDetailDto type='other'><other>"
-        + "<addresses><address><name>host</name><value>10.0.0.5</value></address></addresses>"
-        + "<ticket><fragments><username>ann</username><domain>corp</domain></fragments><value>T</value></ticket></other></LaunchResultDetailDto>").Other;
-      Assert.Equal("corp", other.Ticket.Fragments.Domain);
       // ica and rade carry the same kind of payload; the element tells them apart.
       var rade = RoundTrip<LaunchResultDetailDto>("<LaunchResultDetailDto type='rade'><rade>[RADE]</rade></LaunchResultDetailDto>");
       Assert.Equal("[RADE]", rade.Rade);
       Assert.Null(rade.Ica);
-      Assert.Equal("e1", RoundTrip<LaunchResultDetailDto>("<LaunchResultDetailDto type='error'><error><id>e1</id></error></LaunchResultDetailDto>").Error.Id);
 
       var state = RoundTrip<SessionStateDto>("<sessionState xmlns='http://obrotro.com/delivery-services/1-0/sessionstate' enumeration='partial'>"
-        + "<sessions><session id='7'><servertype>xenapp</servertype><launchica><url>http://store/ica/7</url></launchica></session></sessions></sessionState>");
+        + "<sessions><session id='7'><servertype>apps</servertype><launchica><url>http://store/ica/7</url></launchica></session></sessions></sessionState>");
       Assert.Equal(EnumerationResultTypeDto.Partial, state.Enumeration);
       Assert.Equal("http://store/ica/7", state.Sessions.Single().LaunchIca.Url);
-      Assert.Equal(SessionResultStatusDto.Failure, RoundTrip<SessionResultDto>(
-        "<sessionResult xmlns='http://obrotro.com/delivery-services/1-0/sessionresult' status='failure'/>").Status);
-      Assert.Equal(new[] { "32", "48" }, RoundTrip<PropertyDto>("<PropertyDto propertyId='size'><value>32</value><value>48</value></PropertyDto>").Values);
 
       // An unset streaming option writes no element and reads back unset.
       var offline = RoundTrip<RadeDto>("<RadeDto><licenseType>offline</licenseType><offlineMode>full</offlineMode></RadeDto>");

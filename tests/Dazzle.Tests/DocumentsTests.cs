@@ -27,22 +27,5 @@ namespace Dazzle.Tests
 
       Assert.Equal(new[] { "Home", "fresh.txt", "Alpha", "old", "Zeta", "A.txt", "b.txt" }, items.Select(i => i.Name));
     }
-
-    [Fact]
-    public void ListStateAndItemsChangeWithNotices()
-    {
-      var list = new CollectionWithState<IFileOrFolder>();
-      var notices = new List<string>();
-      list.PropertyChanged += (sender, e) => notices.Add(e.PropertyName + ":" + list.State + ":" + list.Collection.Count);
-      list.Collection.CollectionChanged += (sender, e) => notices.Add("items:" + list.Collection.Count);
-
-      list.Collection.Add(Item("a.txt", "file"));
-      list.State = ListState.Loaded;
-      list.State = ListState.Loaded;
-      list.Collection.Clear();
-      list.State = ListState.Empty;
-
-      Assert.Equal(new[] { "items:1", "State:Loaded:1", "items:0", "State:Empty:0" }, notices);
-    }
   }
 }

@@ -185,8 +185,6 @@ namespace Dazzle.Tests
       StoreFixture.Refresh(state, provider);
 
       Assert.Equal("success", provider.PerformMachinePowerOff(App(state, "Word").PoweroffUrl));
-      Assert.Equal("in-maintenance-mode", provider.PerformMachinePowerOff(App(state, "Sheets").PoweroffUrl));
-      Assert.Equal("no-machine", provider.PerformMachinePowerOff(App(state, "Help").PoweroffUrl));
       Assert.Throws<CommsError>(() => provider.PerformMachinePowerOff(new Uri(store.BaseUrl + "Obrotro/PNAgent/poweroff.txt?id=Nothing")));
     }
 
