@@ -92,18 +92,19 @@ namespace Dazzle.AppMonitor.WpfUi
         }
 
         /// <summary>
-        /// The first store factory that takes the address checks it with its server; a store it
-        /// accepts is added, made the current one and refreshed. AddAccountFlowFinished tells
-        /// that the flow ended, LoginFailed that the address was refused.
+        /// The store factories check the address with its server in turn (a server's address
+        /// stands for its config.xml); the store of the first that accepts it is added, made the
+        /// current one and refreshed. AddAccountFlowFinished tells that the flow ended,
+        /// LoginFailed that the address was refused.
         /// </summary>
         private async Task AddEnteredStore()
         {
             var state = (GlobalState)Controller.State;
             var url = address.Text.Trim();
-            var factory = state.ProviderFactories.FirstOrDefault(f => f.ValidateURLFormat(url));
             string validatedUrl = null;
-            var status = factory == null ? ValidateURLStatus.FormatError
-                : await Task.Run(() => factory.ValidateURLEnteredByUser(url, out validatedUrl));
+            var status = ValidateURLStatus.FormatError;
+            var factory = await Task.Run(() => state.ProviderFactories.FirstOrDefault(
+                f => (status = f.ValidateURLEnteredByUser(url, out validatedUrl)) == ValidateURLStatus.Success));
             var provider = status == ValidateURLStatus.Success
                 ? state.AddProvider(factory, new Uri(validatedUrl).Host, validatedUrl, false) : null;
             if (provider == null)
