@@ -26,6 +26,33 @@ namespace Dazzle.AppMonitor {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Add.
+        /// </summary>
+        public static string Add {
+            get {
+                return ResourceManager.GetString("Add", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add store.
+        /// </summary>
+        public static string AddStore {
+            get {
+                return ResourceManager.GetString("AddStore", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel.
+        /// </summary>
+        public static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Your stores and apps now come with Workspace for Windows, the new app of your stores.
         /// </summary>
         public static string Description {
@@ -94,6 +121,24 @@ namespace Dazzle.AppMonitor {
         public static string StartMenuShortcutName {
             get {
                 return ResourceManager.GetString("StartMenuShortcutName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Store address:.
+        /// </summary>
+        public static string StoreAddress {
+            get {
+                return ResourceManager.GetString("StoreAddress", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The store at this address cannot be added: {0}.
+        /// </summary>
+        public static string StoreCannotBeAdded {
+            get {
+                return ResourceManager.GetString("StoreCannotBeAdded", resourceCulture);
             }
         }
     }

@@ -34,19 +34,19 @@ namespace Dazzle.AppMonitor.WpfUi
             stores.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("Providers") { Source = Controller.State });
             stores.SelectionChanged += (sender, e) => Controller.ChangeProvider(stores.SelectedItem as IProvider);
 
-            var add = new Button { Content = "Add", IsDefault = true, Margin = new Thickness(0, 4, 4, 0) };
+            var add = new Button { Content = AMResource.Add, IsDefault = true, Margin = new Thickness(0, 4, 4, 0) };
             add.Click += async (sender, e) => await AddEnteredStore();
-            var cancel = new Button { Content = "Cancel", Margin = new Thickness(0, 4, 4, 0) };
+            var cancel = new Button { Content = AMResource.Cancel, Margin = new Thickness(0, 4, 4, 0) };
             cancel.Click += (sender, e) => FinishAddStore("AddAccountFlowFinished");
             var buttons = new StackPanel { Orientation = Orientation.Horizontal };
             buttons.Children.Add(add);
             buttons.Children.Add(cancel);
-            addStorePanel.Children.Add(new TextBlock { Text = "Store address:" });
+            addStorePanel.Children.Add(new TextBlock { Text = AMResource.StoreAddress });
             addStorePanel.Children.Add(address);
             addStorePanel.Children.Add(buttons);
             addStorePanel.Children.Add(addStoreError);
 
-            var addStore = new Button { Content = "Add store", Margin = new Thickness(4) };
+            var addStore = new Button { Content = AMResource.AddStore, Margin = new Thickness(4) };
             addStore.Click += (sender, e) => AddStore(false);
             var left = new DockPanel();
             DockPanel.SetDock(addStore, Dock.Bottom);
@@ -109,7 +109,7 @@ namespace Dazzle.AppMonitor.WpfUi
                 ? state.AddProvider(factory, new Uri(validatedUrl).Host, validatedUrl, false) : null;
             if (provider == null)
             {
-                addStoreError.Text = "The store at this address cannot be added: " + status;
+                addStoreError.Text = string.Format(AMResource.StoreCannotBeAdded, status);
                 FinishAddStore("LoginFailed");
                 return;
             }
