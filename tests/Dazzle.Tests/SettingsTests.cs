@@ -84,8 +84,19 @@ namespace Dazzle.Tests
       Assert.True(StorePolicyRules.IsDeletable(Store("True", isPrimary: true)));
       using (new Settings().Set("ConfiguredByMerchandisingServer", 1))
         Assert.False(StorePolicyRules.IsDeletable(Store("True", isPrimary: true)));
+      const string canAddStore = "{\"Command\":\"CanAddStore\"}";
+      var server = new SettingsIpcServer(new StoreOperations(new ConfigUtilsStub()));
       using (new Settings().Set("AllowAddStore", "none"))
+      {
         Assert.False(StorePolicyRules.IsDeletable(Store("False")));
+        Assert.Equal("false", server.ProcessRequest(canAddStore).Data);
+      }
+      // A value that names no setting means enabled.
+      using (new Settings().Set("AllowAddStore", "Sometimes"))
+      {
+        Assert.True(StorePolicyRules.IsDeletable(Store("False")));
+        Assert.Equal("true", server.ProcessRequest(canAddStore).Data);
+      }
 
       var enforced = Store("False");
       enforced.NameEnforcedByAdmin = "true";

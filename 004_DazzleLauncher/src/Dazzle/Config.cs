@@ -146,7 +146,7 @@ namespace Dazzle
 
     public static bool DisableCacheOfResourceList => Flag();
 
-    public static AllowAddStore AllowAddStore => (AllowAddStore)Enum.Parse(typeof(AllowAddStore), Text("enabled"));
+    public static AllowAddStore AllowAddStore => Enum.TryParse(Text("enabled"), out AllowAddStore value) ? value : AllowAddStore.enabled;
 
     /// <summary>
     /// Whether the Merchandising Server configures the stores, so that the stores it added stay.
@@ -186,7 +186,7 @@ namespace Dazzle
       on,
     }
 
-    public static PwaSupportCapability PwaSupport => (PwaSupportCapability)Enum.Parse(typeof(PwaSupportCapability), Text("off"));
+    public static PwaSupportCapability PwaSupport => Enum.TryParse(Text("off"), out PwaSupportCapability value) ? value : PwaSupportCapability.off;
 
     /// <summary>
     /// The program's folder, with the browser's helper program and the web modules.
