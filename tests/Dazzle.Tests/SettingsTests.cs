@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Dazzle.AppMonitor.Control;
 using Dazzle.AppMonitor.Helper;
 using Dazzle.AppMonitor.WpfUi.Windows.EditFarms;
@@ -34,6 +37,12 @@ namespace Dazzle.Tests
     {
       var server = new SettingsIpcServer(new Operations());
       server.Start();
+      // A second server of the pipe (a second UI start) cannot make it, and tries again after a pause.
+      var second = new SettingsIpcServer(new Operations());
+      var trace = new StringWriter();
+      var listener = new TextWriterTraceListener(trace);
+      Trace.Listeners.Add(listener);
+      second.Start();
       try
       {
         using (var pipe = new NamedPipeClientStream(".", "SspToSettingsNamedPipe-3F7A2B1C-8D4E-4F90-A5B6-C7D8E9F01234", PipeDirection.InOut))
@@ -45,11 +54,15 @@ namespace Dazzle.Tests
           Assert.True(response.Success);
           Assert.Equal("Sales", JsonConvert.DeserializeObject<List<StoreInfo>>(response.Data)[0].Name);
         }
+        Thread.Sleep(1500);
       }
       finally
       {
+        second.Stop();
+        Trace.Listeners.Remove(listener);
         server.Stop();
       }
+      Assert.InRange(Regex.Matches(trace.ToString(), "connection failed").Count, 1, 3);
     }
 
     [Fact]

@@ -71,6 +71,8 @@ namespace Dazzle.BaseClassLibrary.Ipc
                 catch (Exception ex)
                 {
                     Tracer.Misc.Error(ex, "IpcServer {0}: connection failed.", _pipeName);
+                    // A pipe that cannot be made (another instance serves it) is tried again a second later.
+                    await Task.Delay(1000);
                 }
             }
         }
