@@ -2,11 +2,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Dazzle.AppMonitor.Control;
 using Dazzle.AppMonitor.Helper;
 using Dazzle.AppMonitor.WpfUi.Windows.EditFarms;
+using Dazzle.Install;
 using Dazzle.Model;
 using Dazzle.PNAgent;
 using Newtonsoft.Json;
@@ -80,6 +82,43 @@ namespace Dazzle.Tests
       Assert.Equal("UpdateStore failed: DuplicateName", server.ProcessRequest(update).ErrorMessage);
       operations.UpdateResult = StoreUpdateResult.Success;
       Assert.True(server.ProcessRequest(update).Success);
+    }
+
+    /// <summary>
+    /// The pipe's EnableStore (StoreOperations, which holds Controller.State, so Windows only)
+    /// disables each subscribed app of the store (flag, Start-menu entries, local unsubscribe) and
+    /// on enabling puts it back (flag, Start-menu entries from its installed-program entry).
+    /// </summary>
+    [Fact]
+    public void AppsOfADisabledStoreComeBackWhenItIsEnabled()
+    {
+      using (var store = new StoreFixture())
+      {
+        var state = store.Start(addStore: true);
+        StoreFixture.Refresh(state, state.Providers.Single());
+        var apps = state.Resources.Where(r => r.FriendlyName == "Word" || r.FriendlyName == "Sheets").Cast<PNAResource>().ToList();
+        foreach (var app in apps)
+        {
+          app.PendingPlaylist = @"Office\" + app.FriendlyName;
+          app.Install(true, false);
+          app.SetFlag(SubscriptionState.LocallyUnsubscribed);
+          InstallAPI.DisableFTA(app);
+          SubscriptionsController.UnsubscribeLocallyInBackground(app);
+          Assert.True(app.State.IsLogicallySubscribed() && !app.State.IsUnSubscribing());
+        }
+        var trace = new StringWriter();
+        var listener = new TextWriterTraceListener(trace);
+        Trace.Listeners.Add(listener);
+        foreach (var app in apps)
+        {
+          app.ClearFlag(SubscriptionState.LocallyUnsubscribed);
+          InstallAPI.EnableFTA(app);
+        }
+        Trace.Listeners.Remove(listener);
+        // Here no shell makes the entries, so each is traced.
+        foreach (var app in apps)
+          Assert.Matches(app.FriendlyName + @"\.lnk to .* -launch .* -ObrotroID " + app.RID + " not made", trace.ToString());
+      }
     }
 
     static ConfigUiStore Store(string configuredBy, bool isPrimary = false)

@@ -11,10 +11,14 @@ namespace Dazzle.AppMonitor.Control
         /// <summary>
         /// Unsubscribes from the app on this machine only, without telling its store: on a worker
         /// thread its Start-menu entries and installed-program entry are removed, then the app is
-        /// marked not subscribed on the UI thread.
+        /// marked not subscribed on the UI thread. An app of a disabled store (LocallyUnsubscribed)
+        /// keeps its subscription and installed-program entry, from which enabling the store makes
+        /// its Start-menu entries again.
         /// </summary>
         public static void UnsubscribeLocallyInBackground(IResource resource)
         {
+            if (resource.State.HasAnyFlag(SubscriptionState.LocallyUnsubscribed))
+                return;
             resource.MarkRequestedUnsubscription();
             Task.Run(() =>
             {
