@@ -11,6 +11,7 @@ using Dazzle.AppMonitor.WpfUi.Windows.EditFarms;
 using Dazzle.Install;
 using Dazzle.Model;
 using Dazzle.PNAgent;
+using Microsoft.Win32;
 using Newtonsoft.Json;
 using Shared.Settings;
 using Xunit;
@@ -85,9 +86,9 @@ namespace Dazzle.Tests
     }
 
     /// <summary>
-    /// The pipe's EnableStore (StoreOperations, which holds Controller.State, so Windows only)
-    /// disables each subscribed app of the store (flag, Start-menu entries, local unsubscribe) and
-    /// on enabling puts it back (flag, Start-menu entries from its installed-program entry).
+    /// The pipe's EnableStore runs in StoreOperations, which holds Controller.State (Windows only);
+    /// here run its steps for each subscribed app: disabling (flag, Start-menu entries, local
+    /// unsubscribe), then enabling (flag, Start-menu entries from the installed-program entry).
     /// </summary>
     [Fact]
     public void AppsOfADisabledStoreComeBackWhenItIsEnabled()
@@ -118,6 +119,17 @@ namespace Dazzle.Tests
         // Here no shell makes the entries, so each is traced.
         foreach (var app in apps)
           Assert.Matches(app.FriendlyName + @"\.lnk to .* -launch .* -ObrotroID " + app.RID + " not made", trace.ToString());
+
+        // RemoveStore disables the store first: its apps go, even one still flagged by a disabling.
+        var first = apps[0];
+        var entry = first.LocalRegistryKey;
+        first.SetFlag(SubscriptionState.LocallyUnsubscribed);
+        first.Provider.EnabledUserOverride = false;
+        SubscriptionsController.UnsubscribeLocallyInBackground(first);
+        for (int i = 0; i < 100 && first.State.IsLogicallySubscribed(); i++)
+          Thread.Sleep(50);
+        Assert.False(first.State.IsLogicallySubscribed());
+        Assert.Null(Registry.CurrentUser.OpenSubKey(entry));
       }
     }
 
