@@ -545,7 +545,7 @@ namespace Dazzle.AppMonitor.Control
                 // through the callback, using the provider's own ID.
                 if (string.IsNullOrWhiteSpace(store.ServiceRecordID))
                 {
-                    Action enableAccount = () => { Receiver.EnableAccount(store.SourceProvider.ServiceRecordId, true); };
+                    Action enableAccount = () => { Receiver.EnableAccount(store.SourceProvider.ServiceRecordId ?? store.Id, true); };
 
                     Controller.Refresh(RefreshMode.GlobalRefreshOnRefreshButtonOnly, CredUIMode.None, enableAccount, UserIntent.AddAccount, store.SourceProvider);
                 }
@@ -592,9 +592,9 @@ namespace Dazzle.AppMonitor.Control
                     SubscriptionsController.UnsubscribeLocallyInBackground(r);
                 }
 
-                // Disabling uses store.ServiceRecordID directly, even when it is empty, unlike
-                // EnableStore.
-                Receiver.EnableAccount(store.ServiceRecordID, false);
+                // Disabling needs no refresh, unlike EnableStore; a store without a service record
+                // was registered under its own ID.
+                Receiver.EnableAccount(store.ServiceRecordID ?? store.Id, false);
                 store.SourceProvider.EnabledUserOverride = false;
 
             });
