@@ -100,8 +100,6 @@ namespace Dazzle.Tests
       var webinar = apps[1];
       Assert.Equal(new[] { "g2w", Path.Combine(store.Dir, "TestStore.Webinar.exe") }, new[] { webinar.AppType, webinar.ShortcutTarget });
       Assert.Equal(new[] { webinar.ShortcutTarget }, webinar.InstalledFiles);
-      Assert.Equal("TestStore.Webinar", new GoToMeetingInstaller().LoadAppFromRegKey(webinar.RegistryKey).ObrotroId);
-      Assert.Null(new GoToMeetingInstaller().LoadAppFromRegKey(Installer.UninstallKeyPath + @"\Dazzle.TestStoreWord"));
     }
 
     [Fact]

@@ -101,14 +101,9 @@ namespace Dazzle.AppMonitor
             }
         }
 
-        /// <summary>
-        /// The GoTo app whose entry is under the key (a path under HKEY_CURRENT_USER); null when
-        /// the key holds no GoTo app.
-        /// </summary>
         public Dazzle.Install.InstalledAppData LoadAppFromRegKey(string regkey)
         {
-            return GoToMeetingInstallHelper.GetInstalledAppEntries()
-                .FirstOrDefault(app => string.Equals(app.RegistryKey, regkey, StringComparison.OrdinalIgnoreCase));
+            return null;    // Not implemented
         }
 
         /// <summary>

@@ -26,7 +26,5 @@ namespace Dazzle.Install
         bool Uninstall(string RID);
 
         IList<InstalledAppData> GetInstalledAppData();
-
-        InstalledAppData LoadAppFromRegKey(string regkey);
     }
 }
