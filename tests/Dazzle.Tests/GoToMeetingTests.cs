@@ -162,9 +162,14 @@ namespace Dazzle.Tests
     [Fact]
     public void SubscribingToAGoToAppMakesItsLauncherAndEntries()
     {
+      var launchers = Path.Combine(store.Dir, "Local Store", "Launchers");
+      store.Settings.Set("AnthemLocalStoreDirectory", Path.GetDirectoryName(launchers));
       var meeting = App("Meeting");
-      Assert.Equal(InstallerJob.Status.Success, meeting.Install(false, false));
+      meeting.ObrotroOnlinePromptMode = ObrotroOnlinePromptMode.NoPrompt;
+      Assert.Equal(InstallerJob.Status.Success, meeting.Install(true, false));
       Assert.True(meeting.State.IsLogicallySubscribed());
+      Assert.Equal(new[] { "Meeting" }, meeting.Playlists);
+      Assert.Equal(new[] { "Meeting" }, store.Start().GetResourceById(meeting.RID).Playlists);
 
       string launchString;
       using (var entry = Registry.CurrentUser.OpenSubKey(meeting.LocalRegistryKey))
@@ -173,7 +178,7 @@ namespace Dazzle.Tests
         launchString = (string)entry.GetValue("LaunchString");
       }
       var command = Utils.Tokenize(launchString);
-      Assert.Equal(Path.Combine(store.Dir, "Launchers", "Meeting.exe"), command[0]);
+      Assert.Equal(Path.Combine(launchers, "Meeting.exe"), command[0]);
       Assert.True(File.Exists(command[0]));
 
       // The launcher runs Dazzle.exe -launch -g2m -cmdline, which starts the client with the rest.
@@ -193,6 +198,7 @@ namespace Dazzle.Tests
 
       InstallAPI.Uninstall(meeting);
       Assert.False(File.Exists(command[0]));
+      Assert.Null(Registry.CurrentUser.OpenSubKey(InstallUtils.LauncherKeyPath + @"\Meeting"));
       Assert.Null(Registry.CurrentUser.OpenSubKey(meeting.LocalRegistryKey));
     }
   }

@@ -139,8 +139,8 @@ namespace Dazzle
     public static string StartMenuRootUnderPrograms => Text("Dazzle");
 
     /// <summary>
-    /// Whether no launcher programs are made, so that apps that need one (GoToMeeting) are not
-    /// installed.
+    /// Whether no launcher programs are made: the GoToMeeting installer then claims no app, so
+    /// GoToMeeting apps are installed like any other (an entry that runs this program, no launcher).
     /// </summary>
     public static bool DisableStubCreation => Flag();
 

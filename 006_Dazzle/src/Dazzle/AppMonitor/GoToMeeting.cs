@@ -143,7 +143,7 @@ namespace Dazzle.AppMonitor
 
         private bool PromptUserIfRequired()
         {
-            if (promptMode == ObrotroOnlinePromptMode.FromStartmenu)
+            if (promptMode == ObrotroOnlinePromptMode.FromStartmenu || promptMode == ObrotroOnlinePromptMode.NoPrompt)
                 return true;
 
             bool promptResult = false;
@@ -257,6 +257,10 @@ namespace Dazzle.AppMonitor
             // from the resource leaving the subscribed state.
             if (!progress.Cancelled)
                 AttemptDownloadOfGoToMeetingClient(progress, installExe);
+
+            // A failed or cancelled download leaves no installer behind either.
+            if (progress.Cancelled || progress.ErrorType != ProgressErrorType.NoError)
+                DeleteInstaller(installExe);
 
             if (progress.Cancelled)
                 return InstallerJob.Status.Cancel;
@@ -452,11 +456,11 @@ namespace Dazzle.AppMonitor
             // add the registry key for AppsAndFeatures/RemovePrograms/Arp
             try
             {
-                // Records the stub path plus arguments as the command line. ShowOnDesktop and
+                // Records the quoted stub path plus arguments as the command line. ShowOnDesktop and
                 // thumbprint become empty strings when there is no resource.
                 job.AddRemoveProgramsRegistryKey =
                     AddNewApplication(job.CtxId, product, stubExe, job.StartMenuEntry.Icon.Filename, job.ProgramName, job.DisplayOrder,
-                        stubExe + " " + commandLine, (job.Resource != null) ? job.Resource.ShowOnDesktop.ToString() : "",
+                        Utils.ToArgList(new[] { stubExe }) + " " + commandLine, (job.Resource != null) ? job.Resource.ShowOnDesktop.ToString() : "",
                         (job.Resource != null) ? job.Resource.GetThumbprint() : "");
             }
             catch (Exception e)

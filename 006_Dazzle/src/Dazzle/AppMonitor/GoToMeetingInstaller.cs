@@ -248,6 +248,9 @@ namespace Dazzle.AppMonitor
             foreach (var fname in installedAppData.InstalledFiles)
             {
                 File.Delete(fname);
+                // The launcher's record goes with it.
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(
+                    Dazzle.Install.Env.InstallUtils.LauncherKeyPath + "\\" + Path.GetFileNameWithoutExtension(fname), false);
             }
         }
 

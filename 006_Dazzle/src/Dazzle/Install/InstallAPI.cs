@@ -30,6 +30,8 @@ namespace Dazzle.Install
                 var playlist = job.ProgramName != null ? Playlist.Create(job.StartMenuEntry.PathUnderProgramsMenu, job.ProgramName)
                     : resource != null && resource.PendingPlaylist != null ? resource.PendingPlaylist : job.Resource.FriendlyName;
                 var name = Playlist.GetName(playlist);
+                if (resource != null)
+                    resource.PendingPlaylist = playlist;    // the store resource records where the app went
 
                 var installer = AppInstallerFor(job);
                 if (installer != null)
@@ -37,7 +39,11 @@ namespace Dazzle.Install
                     job.ProgramName = name;
                     job.StartMenuEntry.StartMenuName = name;
                     job.StartMenuEntry.PathUnderProgramsMenu = Playlist.GetDirectory(playlist);
-                    return installer.Install(job);
+                    var status = installer.Install(job);
+                    if (job.AddRemoveProgramsRegistryKey != null)
+                        using (var key = Registry.CurrentUser.OpenSubKey(job.AddRemoveProgramsRegistryKey, true))
+                            key.SetValue("Playlist", playlist);
+                    return status;
                 }
 
                 var arguments = "-launch " + Utils.ToArgList(LaunchArguments(job));

@@ -292,7 +292,7 @@ namespace Dazzle.Remedy
                     string launchParam;
                     bool isIcaFileTobeSaved = false;
                     bool isCallFromStorebrowse = false;
-                    Program.ProcessCommandLine(Controller.State, tokens, resource.LaunchCommandLine, true, out cmdLine, out launchInfos, out provider, out obrotroId, out launchParam);
+                    Program.ProcessCommandLine(Controller.State, tokens.Skip(Array.IndexOf(tokens, "-launch") + 1).ToList(), resource.LaunchCommandLine, true, out cmdLine, out launchInfos, out provider, out obrotroId, out launchParam);
 
                     var launchContext = new LaunchContext
                     {

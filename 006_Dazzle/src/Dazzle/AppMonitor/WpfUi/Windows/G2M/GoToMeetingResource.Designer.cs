@@ -116,7 +116,7 @@ namespace Dazzle.AppMonitor.WpfUi.Windows.G2M {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You must GoToMeeting to join an online meeting. Would you like this to be configured now?.
+        ///   Looks up a localized string similar to You must have GoToMeeting to join an online meeting. Would you like this to be configured now?.
         /// </summary>
         public static string MustHaveGoToMeeting {
             get {
@@ -125,7 +125,7 @@ namespace Dazzle.AppMonitor.WpfUi.Windows.G2M {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You must GoToTraining to join an online meeting. Would you like this to be configured now?.
+        ///   Looks up a localized string similar to You must have GoToTraining to join an online meeting. Would you like this to be configured now?.
         /// </summary>
         public static string MustHaveGoToTraining {
             get {
@@ -134,7 +134,7 @@ namespace Dazzle.AppMonitor.WpfUi.Windows.G2M {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You must GoToWebinar to join or host an online webinar. Would you like this to be configured now?.
+        ///   Looks up a localized string similar to You must have GoToWebinar to join or host an online webinar. Would you like this to be configured now?.
         /// </summary>
         public static string MustHaveGoToWebinar {
             get {
