@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using Dazzle.AppMonitor;
 using Dazzle.Install;
@@ -200,6 +201,24 @@ namespace Dazzle.Tests
       Assert.False(File.Exists(command[0]));
       Assert.Null(Registry.CurrentUser.OpenSubKey(InstallUtils.LauncherKeyPath + @"\Meeting"));
       Assert.Null(Registry.CurrentUser.OpenSubKey(meeting.LocalRegistryKey));
+
+      // Without the client, subscribing downloads it; a failed download leaves no installer file.
+      Registry.CurrentUser.DeleteSubKeyTree(ClientKey);
+      var proxy = WebRequest.DefaultWebProxy;
+      WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");    // refuses, so the download fails offline
+      var installers = System.IO.Directory.GetFiles(Path.GetTempPath(), "*.exe");
+      try
+      {
+        Assert.Equal(InstallerJob.Status.Pending, meeting.Install(true, false));
+        for (int i = 0; i < 100 && meeting.Progress.ErrorType != ProgressErrorType.Generic; i++)
+          Thread.Sleep(100);
+        Assert.Equal(ProgressErrorType.Generic, meeting.Progress.ErrorType);
+        Assert.Equal(installers, System.IO.Directory.GetFiles(Path.GetTempPath(), "*.exe"));
+      }
+      finally
+      {
+        WebRequest.DefaultWebProxy = proxy;
+      }
     }
   }
 }
