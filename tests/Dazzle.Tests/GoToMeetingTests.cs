@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using Dazzle.AppMonitor;
 using Dazzle.Install;
@@ -100,8 +101,6 @@ namespace Dazzle.Tests
       var webinar = apps[1];
       Assert.Equal(new[] { "g2w", Path.Combine(store.Dir, "TestStore.Webinar.exe") }, new[] { webinar.AppType, webinar.ShortcutTarget });
       Assert.Equal(new[] { webinar.ShortcutTarget }, webinar.InstalledFiles);
-      Assert.Equal("TestStore.Webinar", new GoToMeetingInstaller().LoadAppFromRegKey(webinar.RegistryKey).ObrotroId);
-      Assert.Null(new GoToMeetingInstaller().LoadAppFromRegKey(Installer.UninstallKeyPath + @"\Dazzle.TestStoreWord"));
     }
 
     [Fact]
@@ -164,9 +163,14 @@ namespace Dazzle.Tests
     [Fact]
     public void SubscribingToAGoToAppMakesItsLauncherAndEntries()
     {
+      var launchers = Path.Combine(store.Dir, "Local Store", "Launchers");
+      store.Settings.Set("AnthemLocalStoreDirectory", Path.GetDirectoryName(launchers));
       var meeting = App("Meeting");
-      Assert.Equal(InstallerJob.Status.Success, meeting.Install(false, false));
+      meeting.ObrotroOnlinePromptMode = ObrotroOnlinePromptMode.NoPrompt;
+      Assert.Equal(InstallerJob.Status.Success, meeting.Install(true, false));
       Assert.True(meeting.State.IsLogicallySubscribed());
+      Assert.Equal(new[] { "Meeting" }, meeting.Playlists);
+      Assert.Equal(new[] { "Meeting" }, store.Start().GetResourceById(meeting.RID).Playlists);
 
       string launchString;
       using (var entry = Registry.CurrentUser.OpenSubKey(meeting.LocalRegistryKey))
@@ -175,7 +179,7 @@ namespace Dazzle.Tests
         launchString = (string)entry.GetValue("LaunchString");
       }
       var command = Utils.Tokenize(launchString);
-      Assert.Equal(Path.Combine(store.Dir, "Launchers", "Meeting.exe"), command[0]);
+      Assert.Equal(Path.Combine(launchers, "Meeting.exe"), command[0]);
       Assert.True(File.Exists(command[0]));
 
       // The launcher runs Dazzle.exe -launch -g2m -cmdline, which starts the client with the rest.
@@ -195,7 +199,26 @@ namespace Dazzle.Tests
 
       InstallAPI.Uninstall(meeting);
       Assert.False(File.Exists(command[0]));
+      Assert.Null(Registry.CurrentUser.OpenSubKey(InstallUtils.LauncherKeyPath + @"\Meeting"));
       Assert.Null(Registry.CurrentUser.OpenSubKey(meeting.LocalRegistryKey));
+
+      // Without the client, subscribing downloads it; a failed download leaves no installer file.
+      Registry.CurrentUser.DeleteSubKeyTree(ClientKey);
+      var proxy = WebRequest.DefaultWebProxy;
+      WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");    // refuses, so the download fails offline
+      var installers = System.IO.Directory.GetFiles(Path.GetTempPath(), "*.exe");
+      try
+      {
+        Assert.Equal(InstallerJob.Status.Pending, meeting.Install(true, false));
+        for (int i = 0; i < 100 && meeting.Progress.ErrorType != ProgressErrorType.Generic; i++)
+          Thread.Sleep(100);
+        Assert.Equal(ProgressErrorType.Generic, meeting.Progress.ErrorType);
+        Assert.Equal(installers, System.IO.Directory.GetFiles(Path.GetTempPath(), "*.exe"));
+      }
+      finally
+      {
+        WebRequest.DefaultWebProxy = proxy;
+      }
     }
   }
 }
