@@ -389,10 +389,11 @@ namespace Dazzle.AppMonitor
 
         private void WaitUntilDownloadFinishedOrCancelledOrError(GoToMeetingProgress progress)
         {
-            // wait for completion (or cancel or error).
-            while (!progress.Cancelled && !progress.Downloaded && progress.ErrorType == ProgressErrorType.NoError)
+            // wait for completion (or cancel or error). The test is made under the lock, so a
+            // change that pulses between the test and the wait is not missed.
+            lock (this)
             {
-                lock (this)
+                while (!progress.Cancelled && !progress.Downloaded && progress.ErrorType == ProgressErrorType.NoError)
                 {
                     Monitor.Wait(this);
                 }
