@@ -28,10 +28,9 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 			using (var readLocker = new ReadLocker(readerWriterLock))
 			{
 				readLocker.EnterReadLock();
-				// The lock is released on return, before the caller walks the enumerator.
-				// Iteration is not covered by the lock and fails if a writer changes the
-				// dictionary meanwhile.
-				return dictionary.GetEnumerator();
+				// The caller walks a copy taken under the lock, so a writer meanwhile changes
+				// nothing that it reads.
+				return dictionary.ToList().GetEnumerator();
 			}
 		}
 
@@ -40,7 +39,7 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 			using (var readLocker = new ReadLocker(readerWriterLock))
 			{
 				readLocker.EnterReadLock();
-				return dictionary.GetEnumerator();
+				return dictionary.ToList().GetEnumerator();
 			}
 		}
 
@@ -94,8 +93,8 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 				{
 					throw new TimeoutException();
 				}
-				// Removes by key only; the value in the pair is not compared.
-				return dictionary.Remove(item.Key);
+				// Removes the pair only when the key holds that value.
+				return ((ICollection<KeyValuePair<TKey, TValue>>)dictionary).Remove(item);
 			}
 		}
 
@@ -188,8 +187,8 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 				using (var locker = new ReadLocker(readerWriterLock))
 				{
 					locker.EnterReadLock();
-					// Returns the live key collection; reading it later happens outside the lock.
-					return dictionary.Keys;
+					// Returns a copy of the keys, as they are read later, outside the lock.
+					return dictionary.Keys.ToList();
 				}
 			}
 		}
@@ -201,8 +200,8 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 				using (var locker = new ReadLocker(readerWriterLock))
 				{
 					locker.EnterReadLock();
-					// Returns the live value collection, which later reads see outside the lock.
-					return dictionary.Values;
+					// Returns a copy of the values, as they are read later, outside the lock.
+					return dictionary.Values.ToList();
 				}
 			}
 		}

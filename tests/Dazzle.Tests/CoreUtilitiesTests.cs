@@ -84,6 +84,18 @@ namespace Dazzle.Tests
       Assert.True(d.Remove(7));
       Assert.False(d.ContainsKey(7));
       Assert.Throws<ArgumentException>(() => d.Add(8, 0));
+      // A pair goes only with its own value.
+      Assert.False(d.Remove(new KeyValuePair<int, int>(8, 0)));
+      Assert.True(d.ContainsKey(8));
+
+      // What a reader walks is a copy, so writes made meanwhile do not break it.
+      foreach (var pair in d)
+        d.Add(pair.Key + 1000, pair.Value);
+      foreach (var key in d.Keys)
+        d.Add(key + 10000, 0);
+      foreach (var value in d.Values)
+        d[d.Count + 100000] = value;
+      Assert.Equal(199 * 8, d.Count);
     }
 
     [Fact]
