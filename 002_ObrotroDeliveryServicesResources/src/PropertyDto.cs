@@ -112,9 +112,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
 
             for (int i = 0; i < collection1Count; i++)
             {
-                // Each element of the first list gets Equals called on it, so a null entry in the
-                // first list throws.
-                if (!collection1[i].Equals(collection2[i]))
+                // Null entries are equal only to null entries.
+                if (!EqualsOrBothNull(collection1[i], collection2[i]))
                 {
                     return false;
                 }
@@ -124,14 +123,14 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
         }
 
         /// <summary>
-        /// Hashes the Values list reference, not its contents, so two instances that Equals reports
-        /// as equal can hash differently.
+        /// Hashes the name and the number of values, which instances that Equals reports as equal
+        /// share.
         /// </summary>
         public override int GetHashCode()
         {
             unchecked
             {
-                return ((Name != null ? Name.GetHashCode() : 0)*397) ^ (Values != null ? Values.GetHashCode() : 0);
+                return ((Name != null ? Name.GetHashCode() : 0)*397) ^ (Values != null ? Values.Count : 0);
             }
         }
     }

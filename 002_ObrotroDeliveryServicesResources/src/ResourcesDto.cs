@@ -81,6 +81,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
 
             // Goes back to the element from its attributes; ReadStartElement needs this position.
             reader.MoveToElement();
+            // An empty element (<resources/>) is read whole by ReadStartElement and has no end tag.
+            bool isEmpty = reader.IsEmptyElement;
             reader.ReadStartElement(ResourcesElement, ResourcesNamespace);
 
             // Replaces any resources added by the constructor or earlier calls.
@@ -97,8 +99,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects
                 resource.ReadXml(reader);
             }
 
-            // Skipped once the reader has reached the end of input.
-            if (reader.NodeType != XmlNodeType.None)
+            // Skipped for an empty element, and once the reader has reached the end of input.
+            if (!isEmpty && reader.NodeType != XmlNodeType.None)
             {
                 reader.ReadEndElement();
             }

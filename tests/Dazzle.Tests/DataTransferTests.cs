@@ -94,6 +94,7 @@ namespace Dazzle.Tests
       var property = new PropertyDto { Name = "size", Values = new List<string> { "32" } };
       var propertyClone = (PropertyDto)property.Clone();
       Assert.True(property.Equals(propertyClone));
+      Assert.True(new HashSet<PropertyDto> { property }.Contains(propertyClone));
       propertyClone.Values.Add("48");
       Assert.False(property.Equals(propertyClone));
       Assert.False(property.Equals(new PropertyDto { Name = "size", Values = new List<string>() }));
@@ -117,6 +118,8 @@ namespace Dazzle.Tests
         + "<sessions><session id='7'><servertype>apps</servertype><launchica><url>http://store/ica/7</url></launchica></session></sessions></sessionState>");
       Assert.Equal(EnumerationResultTypeDto.Partial, state.Enumeration);
       Assert.Equal("http://store/ica/7", state.Sessions.Single().LaunchIca.Url);
+      // A session whose launch address is not known yet copies as it is.
+      Assert.Null(((LaunchIcaDto)new LaunchIcaDto().Clone()).Url);
 
       // An unset streaming option writes no element and reads back unset.
       var offline = RoundTrip<RadeDto>("<RadeDto><licenseType>offline</licenseType><offlineMode>full</offlineMode></RadeDto>");

@@ -87,12 +87,8 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.
 
             foreach (ElementHandlerInfo h in component.GetElementHandlers())
             {
-                // The handler is added to the list before the duplicate checks, so if one fails it
-                // stays listed without a lookup entry.
-                elementHandlers.Add(h);
-
                 // Element names must be unique per namespace, and property names across all
-                // element handlers.
+                // element handlers; the handler is listed only once both checks pass.
                 if (!elementToHandlerLookup.AddValueForCompoundKey(h.NameSpace, h.ElementName, h))
                 {
                     throw new Exception(string.Format("Duplicate handler for element '{0}' in namespace '{1}'", h.ElementName, h.NameSpace));
@@ -103,13 +99,12 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.
                     throw new Exception(string.Format("Duplicate handler for property name '{0}'", h.PropertyName));
                 }
 
+                elementHandlers.Add(h);
                 propertyToElementHandlerLookup.Add(h.PropertyName, h);
             }
 
             foreach (AttributeHandlerInfo h in component.GetAttributeHandlers())
             {
-                attributeHandlers.Add(h);
-
                 // Attributes follow the same uniqueness rules as elements, in a separate
                 // namespace.
                 if (!attributeToHandlerLookup.AddValueForCompoundKey(h.NameSpace, h.AttributeName, h))
@@ -122,6 +117,7 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.
                     throw new Exception(string.Format("Duplicate handler for property name '{0}'", h.PropertyName));
                 }
 
+                attributeHandlers.Add(h);
                 propertyToAttributeHandlerLookup.Add(h.PropertyName, h);
             }
 

@@ -34,9 +34,10 @@ namespace Obrotro.DeliveryServices.ResourcesCommon.Contract.DataTransferObjects.
 
         public object Clone()
         {
+            // The field is copied, so a url that was never set stays unset in the clone.
             return new LaunchIcaDto
                        {
-                           Url = Url
+                           url = url
                        };
         }
 
