@@ -289,9 +289,10 @@ namespace Dazzle.Model
     public static void MarkNotSubscribed(this IResource resource)
     {
       var state = resource.State;
-      // Removing, update flags and provider flags are kept; only the subscribe-related bits are
-      // cleared.
+      // The subscribe-related bits and Removing are cleared, so an unsubscribe ends here; update
+      // flags and provider flags are kept.
       state &= ~(SubscriptionState.LogicallyGot | SubscriptionState.Adding |
+                 SubscriptionState.Removing |
                  SubscriptionState.RequestCancel |
                  SubscriptionState.NoPlugin);
       resource.State = state;

@@ -59,11 +59,11 @@ namespace Dazzle.Model
         }
         else if (serverSubscribed == lastKnownLocalSubscribedState)
         {
-          // A backup that was subscribed without a plugin is always re-added to the server, even
-          // if the local side dropped it.
+          // A backup that was subscribed without a plugin means the local side lost the app for
+          // want of a plugin, not by the user, so it follows the server, which still has it.
           if (lastKnownHasNoPlugin)
 		  {
-            return SyncAction.AddToServer;
+            return MatchServerState(serverState);
 		  }
           else
 		  {

@@ -36,7 +36,8 @@ namespace Dazzle.Tests
       // The backup agrees with the local side, so the server changed.
       Assert.Equal(SyncAction.AddToHost, SyncLogic.ResolveRequiredSync(none, subscribed, none));
       Assert.Equal(SyncAction.RemoveFromHost, SyncLogic.ResolveRequiredSync(got, notSubscribed, got));
-      Assert.Equal(SyncAction.AddToServer, SyncLogic.ResolveRequiredSync(none, subscribed, got | SubscriptionState.NoPlugin));
+      // An app lost here for want of a plugin comes back from the server.
+      Assert.Equal(SyncAction.AddToHost, SyncLogic.ResolveRequiredSync(none, subscribed, got | SubscriptionState.NoPlugin));
       // A transition waits; a revoked app waits for the server.
       Assert.Equal(SyncAction.NoChange, SyncLogic.ResolveRequiredSync(got | SubscriptionState.Adding, notSubscribed, none));
       Assert.Equal(SyncAction.NoChange, SyncLogic.ResolveRequiredSync(got, ServerSubscriptionState.Revoked, got));
@@ -99,6 +100,7 @@ namespace Dazzle.Tests
       Assert.True(r.State.IsUnSubscribing() && r.State.IsATranssitionState());
       r.MarkNotSubscribed();
       Assert.False(r.State.IsLogicallySubscribed());
+      Assert.True(r.State.CanSubscribe());
       r.MarkRequestedSubscription();
       r.MarkSubscriptionFailed();
       Assert.False(r.State.IsLogicallySubscribedOrSubscribing());

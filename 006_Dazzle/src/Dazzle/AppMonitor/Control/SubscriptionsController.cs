@@ -34,7 +34,6 @@ namespace Dazzle.AppMonitor.Control
                 Controller.SafeWpfDispatcherInvoke(() =>
                 {
                     resource.MarkNotSubscribed();
-                    resource.ClearFlag(SubscriptionState.Removing);
                     resource.LocalRegistryKey = null;
                 });
             });
