@@ -212,6 +212,7 @@ namespace Dazzle.Launcher
                             }
                         }
                     }
+                    p?.Dispose();
 
                     return true;
                 }
@@ -269,7 +270,8 @@ namespace Dazzle.Launcher
                 String[] kvp = s.Split('=');
                 if ((kvp.Length == 2) && (kvp[0].Trim().ToLower() == "charset"))
                 {
-                    ret = Encoding.GetEncoding(kvp[1].Trim());
+                    // The charset may be quoted, as in charset="utf-8".
+                    ret = Encoding.GetEncoding(kvp[1].Trim().Trim('"'));
                     break;
                 }
             }

@@ -153,7 +153,7 @@ namespace Dazzle.Launcher
 
                     try
                     {
-                        Process.Start(Config.ObrotroRadeProg, arg);
+                        Process.Start(Config.ObrotroRadeProg, arg)?.Dispose();
                     }
                     catch(Exception ex)
                     {
@@ -316,7 +316,7 @@ namespace Dazzle.Launcher
             }
 
             // The path is quoted because the temp directory may contain spaces.
-            Process.Start(Config.ObrotroRadeProg, "\"" + tmp + "\"");            
+            Process.Start(Config.ObrotroRadeProg, "\"" + tmp + "\"")?.Dispose();            
         }
     }
 }
