@@ -753,7 +753,7 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
             return clientTypes.Contains("rade")
                     && this.RadeLicenseType != null && RadeLicenseType == "offline"
                     && this.RadeOfflineMode != null && RadeOfflineMode != "none"
-                    && base.ShowAsOfflineInUI;
+                    && !Config.TreatOfflineAppsAsOnline;
         }
     }
 
@@ -893,7 +893,11 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
                 Utils.UpdateUserAgent(r);
                 using (WebResponse x = r.GetResponse())
                 {
-                    img = Image.FromStream(x.GetResponseStream());
+                    // The image reads its stream for as long as it is used, so it is given a copy
+                    // that outlives the response.
+                    var copy = new MemoryStream();
+                    x.GetResponseStream().CopyTo(copy);
+                    img = Image.FromStream(copy);
                 }
             }
         }
@@ -906,6 +910,7 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
         CacheImage((Details)PNADetails.Icon16, img);
         CacheImage((Details)PNADetails.Icon32, img);
         CacheImage((Details)PNADetails.Icon48, img);
+        img.Dispose();
 
         return true;
     }

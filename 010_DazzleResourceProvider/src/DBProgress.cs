@@ -20,6 +20,8 @@ namespace Dazzle.ResourceProvider
             // changes re-evaluate State, but the setters raise events only when a value actually
             // changes.
             r.PropertyChanged += new PropertyChangedEventHandler(r_PropertyChanged);
+            // Starts from the resource's present state.
+            r_PropertyChanged(r, null);
         }        
 
         void r_PropertyChanged(object sender, PropertyChangedEventArgs e)

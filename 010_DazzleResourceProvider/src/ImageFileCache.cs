@@ -139,9 +139,8 @@ namespace Dazzle.ResourceProvider
                 }
                 if (File.Exists(filenamePNG))
                 {
-                    // The old file is deleted before the save. If the save then fails, the path is
-                    // still returned, but the file may no longer exist and the cache entry is not
-                    // updated.
+                    // The old file is deleted before the save. If the save then fails, the key is
+                    // dropped, so no missing file is handed out.
                     File.Delete(filenamePNG);
                 }
                 using (var file = File.Create(filenamePNG))
@@ -154,8 +153,10 @@ namespace Dazzle.ResourceProvider
             {
                 Tracer.Icon.UninterestingError(e, "Failed to overwrite bitmap");
             }
-            // We might not be able to save the new file, so return the old one
-            return filenamePNG;
+            // Nothing was saved and the old file may be gone, so the key is dropped and no path
+            // is returned.
+            cache.Remove(key);
+            return null;
         }
 
         public static string Put(string key, byte[] pngData)
@@ -187,8 +188,10 @@ namespace Dazzle.ResourceProvider
             {
                 Tracer.Icon.UninterestingError(e, "Failed to overwrite bitmap");
             }
-            // We might not be able to save the new file, so return the old one
-            return filenamePNG;
+            // Nothing was saved and the old file may be gone, so the key is dropped and no path
+            // is returned.
+            cache.Remove(key);
+            return null;
         }
 
         /// <summary>

@@ -43,14 +43,16 @@ namespace Dazzle.ResourceProvider {
     }
 
     /// <summary>
-    /// Rounds up: '0' and '2' give '1', '0' and '1' give '1', so the result can equal c2.
+    /// Rounds up: '0' and '2' give '1', '0' and '1' give '1', so the result can equal c2. A c2 past
+    /// every symbol, such as Infinity's '|', counts as the place after the last one.
     /// </summary>
     private static char MidChar(char c1, char c2) {
       int i1 = Symbols.IndexOf(c1);
       int i2 = Symbols.IndexOf(c2);
+      if (i2 < 0) i2 = Symbols.Length;
       int diff = (i2 - i1 + 1) / 2;
       int mi = diff + i1;
-      char r = Symbols[mi];
+      char r = mi < Symbols.Length ? Symbols[mi] : c2;
       return r;
     }
 

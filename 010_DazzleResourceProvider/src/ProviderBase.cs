@@ -189,10 +189,11 @@ namespace Dazzle.ResourceProvider
                 {
                     CacheResourceToXml(root, rr);
                 }
-                // The file is deleted before saving; on any error the catch logs it, so a cache
-                // that could not be written leaves no file behind.
-                File.Delete(fn);
+                // The folder is made first (at the first start it is not there yet), then the old file
+                // is deleted before saving; on any error the catch logs it, so a cache that could not
+                // be written leaves no file behind.
                 Directory.CreateDirectory(Utils.DirectoryNameFromFilePath(fn));
+                File.Delete(fn);
                 doc.Save(fn);
             }
             catch (Exception ex)

@@ -148,9 +148,9 @@ namespace Dazzle.ResourceProvider
             }
         }
 
-        // True iff this application always shows in the UI as offline.  This allows us
-        // to emulate offline-only apps when Config.TreatOfflineAppsAsOnline is set.
-        protected virtual bool ShowAsOfflineInUI { get { return !Config.TreatOfflineAppsAsOnline; } }
+        // True iff this application always shows in the UI as offline.  Only a store's
+        // offline apps do, unless Config.TreatOfflineAppsAsOnline is set.
+        protected virtual bool ShowAsOfflineInUI { get { return false; } }
 
         // Defaults to true if the app is OKed and the Rade binary is available
         // Subclasses can override the value (sticky).

@@ -34,6 +34,10 @@ namespace Dazzle.Tests
         markers.Insert(at + 1, between);
       }
 
+      // Infinity follows every marker, so a marker fits between it and the last one.
+      var beforeInfinity = OrderMarker.Between(markers.Last(), OrderMarker.Infinity);
+      Assert.True(markers.Last().CompareTo(beforeInfinity) < 0 && beforeInfinity.CompareTo(OrderMarker.Infinity) < 0, beforeInfinity.Text);
+
       // Nothing fits between markers that differ only by trailing zeros; the call still returns.
       Assert.Equal("1", OrderMarker.Between(new OrderMarker("1"), new OrderMarker("10")).Text);
       Assert.Equal("5", OrderMarker.Between(new OrderMarker("5"), new OrderMarker("5")).Text);
@@ -101,6 +105,7 @@ namespace Dazzle.Tests
       var newer = new LocalResource(null, "Store.Word", SubscriptionState.Null, "Word 2", "Editor", image, "", new string[0], null);
       local.MergeFromNewerVersion(newer);
       Assert.Equal("Word 2", local.FriendlyName);
+      Assert.Equal("Word 2", local.StoreToolTip);
       Assert.Equal(SubscriptionState.Null, local.State);
       Assert.Equal(new OrderMarker("5"), local.DisplayOrder);
       Assert.Equal(copy, local.ImageFile48);

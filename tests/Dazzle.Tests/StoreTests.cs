@@ -79,6 +79,8 @@ namespace Dazzle.Tests
       Assert.Equal(ObrotroOnlinePromptMode.FreeTrial, word.ObrotroOnlinePromptMode);
       Assert.Equal(new[] { @"Office\Editors", "Favorites" }, word.PublishedCategories);
       Assert.Equal(new[] { "rade", "ica30" }, App(state, "Sheets").clientTypes);
+      // Only an app that runs offline says so.
+      Assert.StartsWith("Sheets - ", App(state, "Sheets").StoreToolTip);
       Assert.Equal(new[] { "Favorites", "Office", @"Office\Editors" }, provider.Categories);
       Assert.Equal(LastRefreshStatus.Success, provider.LastRefreshStatus);
       Assert.True(File.Exists(Path.Combine(store.Dir, provider.ID + "_Cache.xml")));
