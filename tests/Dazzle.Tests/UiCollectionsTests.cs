@@ -28,20 +28,21 @@ namespace Dazzle.Tests
         var first = state.AddProvider(PNAProviderFactory.Static, "Test Store", store.ConfigUrl, false);
         StoreFixture.Refresh(state, first);
         var second = state.AddProvider(PNAProviderFactory.Static, "Test Store", store.BaseUrl + "Obrotro/PNAgent/other.xml", false);
+        // Only what no other store lists comes and goes: "Office" stays while either store has it.
         second.Categories.Add("Office");
         second.Categories.Add("Tools");
         Assert.Equal(new[] { "Favorites", "Office", @"Office\Editors", "Tools" }, all.Categories);
-
-        // "Office" stays while the first store still has it.
+        state.Providers.Remove(first);
+        state.Providers.Add(first);
         second.Categories.Remove("Office");
         first.Delete();
         Assert.Equal(new[] { "Tools" }, all.Categories);
-        Assert.Equal(new[] { "Add:", "Add:Favorites", "Add:Office", @"Add:Office\Editors", "Add:", "Add:Office", "Add:Tools",
-          "Remove:", @"Remove:Favorites,Office,Office\Editors" }, events);
+        Assert.Equal(new[] { "Add:", "Add:Favorites", "Add:Office", @"Add:Office\Editors", "Add:", "Add:", "Add:Tools",
+          @"Remove:Favorites,Office\Editors", @"Add:Favorites,Office\Editors", "Remove:", @"Remove:Favorites,Office,Office\Editors" }, events);
 
         all.Dispose();
         second.Categories.Add("Games");
-        Assert.Equal(9, events.Count);
+        Assert.Equal(11, events.Count);
       }
     }
 

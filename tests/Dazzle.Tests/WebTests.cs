@@ -63,9 +63,9 @@ namespace Dazzle.Tests
       var icons = Path.Combine(Config.AnthemInstallDirectory, "JumplistFilesIcons");
 
       Assert.Equal(Path.Combine(icons, "word.ico"), JumplistStartmenuIcons.IconPathForRecentFiles(@"C:\Docs\report.docx"));
-      // An extension of two groups takes the later one; extensions are matched as written.
+      // An extension of two groups takes the later one; extensions are matched in any case.
       Assert.Equal(Path.Combine(icons, "text.ico"), JumplistStartmenuIcons.IconPathForRecentFiles("notes.xml"));
-      Assert.Equal(Path.Combine(icons, "unknown.ico"), JumplistStartmenuIcons.IconPathForRecentFiles("scan.PDF"));
+      Assert.Equal(Path.Combine(icons, "pdf.ico"), JumplistStartmenuIcons.IconPathForRecentFiles("scan.PDF"));
       Assert.Equal(Path.Combine(icons, "folder.ico"), JumplistStartmenuIcons.IconPathForRecentFiles(@"C:\Docs\Reports"));
       Assert.Equal("", JumplistStartmenuIcons.IconPathForRecentFiles("bad\0name.txt"));
     }

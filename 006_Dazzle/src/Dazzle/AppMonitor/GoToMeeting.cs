@@ -71,6 +71,9 @@ namespace Dazzle.AppMonitor
             ObrotroOnlinePromptMode realPromptMode = job.IsInitialSubscribe ? (promptMode ?? DefaultPromptMode) : ObrotroOnlinePromptMode.FromStartmenu;
             var helper = new GoToMeetingInstallHelper(product, realPromptMode);
             var result = helper.DoG2MInstall(job);
+            // Only a pending install waits for its app to be selected; any other end lets it go.
+            if (result != InstallerJob.Status.Pending && job.Resource != null)
+                job.Resource.PropertyChanged -= helper.Resource_PropertyChanged;
             FixUpProgressToMatchJobStatus(job, result);
             return result;
         }
@@ -375,6 +378,7 @@ namespace Dazzle.AppMonitor
                         progress.ErrorType = ProgressErrorType.DownloadFailed;
                     }
                 }
+                webClient.Dispose();
             };
             webClient.DownloadFileAsync(new Uri(url), destinationFilename);
         }
@@ -413,6 +417,7 @@ namespace Dazzle.AppMonitor
                 Process installProcess = Process.Start(startInfo);
                 Tracer.G2M.Trace("Wait for process to exit id={0}", installProcess.Id);
                 installProcess.WaitForExit();
+                installProcess.Dispose();
                 Tracer.G2M.Trace("Install process has exited");
             }
         }

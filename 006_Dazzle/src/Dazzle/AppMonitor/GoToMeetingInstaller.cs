@@ -274,8 +274,9 @@ namespace Dazzle.AppMonitor
                 {
                     // We don't check the exit code of this.
                     // The uninstaller program doesn't allow us to detect errors.
-                    Process.Start(new ProcessStartInfo(uninstaller.Filename, // which executable to run
-                                                       uninstaller.GetArgumentString())).WaitForExit();
+                    using (var process = Process.Start(new ProcessStartInfo(uninstaller.Filename, // which executable to run
+                                                       uninstaller.GetArgumentString())))
+                        process.WaitForExit();
                 }
             }
             catch (Exception e)

@@ -49,8 +49,8 @@ namespace Dazzle.AppMonitor
     public class JumplistStartmenuIcons
     {
         /// <summary>
-        /// Maps an icon name to the extensions that use it. Lookups are case-sensitive and include
-        /// the leading dot, so ".PDF" matches nothing. ".xml" appears under both "code_file" and
+        /// Maps an icon name to the extensions that use it. Lookups include the leading dot and are
+        /// made in lower case, so ".PDF" finds "pdf". ".xml" appears under both "code_file" and
         /// "text", and ".rtf" under both "text" and "word"; the last matching entry in enumeration
         /// order wins.
         /// </summary>
@@ -406,9 +406,9 @@ namespace Dazzle.AppMonitor
         {
             var iconNamePrefix = Regex.Replace(resource.FriendlyName, @"\s", "").ToLower();
 
-            // Directory.GetFiles throws if the icon directory does not exist yet, even though it
-            // is created further down.
-            foreach (var tempFile in Directory.GetFiles(Config.IconDirectory))
+            // Before the first icon there is no icon directory to look in; it is created further
+            // down.
+            foreach (var tempFile in Directory.Exists(Config.IconDirectory) ? Directory.GetFiles(Config.IconDirectory) : new string[0])
             {
                 if (Path.GetFileNameWithoutExtension(tempFile).Split('_')[0].ToLower().Equals(iconNamePrefix))
                 {
@@ -453,7 +453,7 @@ namespace Dazzle.AppMonitor
             {
                 // Unused apart from throwing on an invalid path, which lands in the catch.
                 var fileInfo = new FileInfo(fileName);
-                var fileExtension = Path.GetExtension(fileName);
+                var fileExtension = Path.GetExtension(fileName).ToLowerInvariant();
                 if (!string.IsNullOrWhiteSpace(fileExtension))
                 {
                     var iconNameUsed = string.Empty;

@@ -106,8 +106,10 @@ namespace Dazzle.AppMonitor
                 // The state must be set before any shortcut is built, because CreateArguments
                 // reads the current provider from it.
                 UpdateCWAState(Control.Controller.State);
-                // A null list from SetAllActions throws here inside the task and is not caught by
-                // the per-action handler.
+                // A payload without a usable actions list, traced by SetAllActions, makes no
+                // shortcuts.
+                if (workspaceActions == null)
+                    return;
                 foreach (WorkspaceActions action in workspaceActions)
                 {
                     // Each action is tried on its own, so one bad name or icon skips only that

@@ -160,23 +160,23 @@ namespace Dazzle.Remedy
                             else
                             {
                                 Tracer.Misc.Error("RestartCwaAndLaunchResource IPC call failed for transactionId={0}", transactionId);
+                                HandleRemediationFailure("GeneralRestartCWAError", resource, transactionId);
                             }
                         }
                         catch (Exception ex)
                         {
                             Tracer.Misc.Error(ex, "Exception during RestartCwaAndLaunchResource IPC call for transactionId={0}", transactionId);
+                            HandleRemediationFailure("GeneralRestartCWAError", resource, transactionId);
                         }
                     });
                 }
                 else
                 {
                     Tracer.Misc.Error("Resource not found for RestartCwa remedy. TransactionId={0}, resourceName={1}", transactionId, resourceName);
+                    // Only a restart that cannot be made or that fails is reported as
+                    // GeneralRestartCWAError.
+                    HandleRemediationFailure("GeneralRestartCWAError", resource, transactionId);
                 }
-             
-
-                // Reached whenever the restart is queued or the resource is missing, and reported
-                // as GeneralRestartCWAError.
-                HandleRemediationFailure("GeneralRestartCWAError", resource, transactionId);
             }
             catch (Exception ex)
             {

@@ -34,7 +34,7 @@ namespace Dazzle.AppMonitor.CLSync
             fileSystem = fs;
         }
 
-        public void SaveFile(string username, string storeId, string key, string file)
+        public bool SaveFile(string username, string storeId, string key, string file)
         {
             // Decided from the key, before the path is built, so reads and writes of the same key
             // agree on encryption.
@@ -43,7 +43,7 @@ namespace Dazzle.AppMonitor.CLSync
             try
             {
                 // Both checks run before any directory is created or anything is written; a
-                // failure is logged and the save is silently dropped.
+                // failure is logged and the save returns false.
                 ValidateFilePath(storeUrlFilePath);
                 EnsureWithinRootFolder(storeUrlFilePath);
                 if (isProtected)
@@ -52,11 +52,13 @@ namespace Dazzle.AppMonitor.CLSync
                 }
                 CreateDirectoryIfNotExist(storeUrlFilePath);
                 fileSystem.File.WriteAllText(storeUrlFilePath, file);
+                return true;
             }
             catch (Exception e)
             {
                 Tracer.ConnectionLeasing.Error(e, "LocalFileStorage::SaveFile failed", storeUrlFilePath);
             }
+            return false;
         }
 
         public string GetFile(string username, string storeId, string key)
@@ -112,7 +114,7 @@ namespace Dazzle.AppMonitor.CLSync
             return new string[] { };
         }
 
-        public void DeleteFile(string username, string storeId, string key)
+        public bool DeleteFile(string username, string storeId, string key)
         {
             string storeUrlFilePath = GetCLFolderPath(username, storeId, key);
             try
@@ -124,14 +126,16 @@ namespace Dazzle.AppMonitor.CLSync
                 {
                     fileSystem.File.Delete(storeUrlFilePath);
                 }
+                return true;
             }
             catch (Exception e)
             {
                 Tracer.ConnectionLeasing.Error(e, "LocalFileStorage::DeleteFile failed");
             }
+            return false;
         }
 
-        public void DeleteFolder(string username, string storeId, string key)
+        public bool DeleteFolder(string username, string storeId, string key)
         {
             string storeUrlDirectoryPath = GetCLFolderPath(username, storeId, key);
             try
@@ -141,11 +145,13 @@ namespace Dazzle.AppMonitor.CLSync
                 {
                     fileSystem.Directory.Delete(storeUrlDirectoryPath, true);
                 }
+                return true;
             }
             catch (Exception e)
             {
                 Tracer.ConnectionLeasing.Error(e, "LocalFileStorage::DeleteFolder failed");
             }
+            return false;
         }
 
         public GetMetadataReplyV1 GetMetadata(string username, string storeId, string key)
@@ -179,7 +185,7 @@ namespace Dazzle.AppMonitor.CLSync
             return null;
         }
 
-        public void DeleteMetadata(string username, string storeId, string key)
+        public bool DeleteMetadata(string username, string storeId, string key)
         {
             string metaDataPath = GetCLFolderPath(username, storeId, MetaDataKey);
             try
@@ -197,14 +203,16 @@ namespace Dazzle.AppMonitor.CLSync
                     }
                     fileSystem.File.WriteAllText(metaDataPath, JsonConvert.SerializeObject(metaData));
                 }
+                return true;
             }
             catch (Exception e)
             {
                 Tracer.ConnectionLeasing.Error(e, "LocalFileStorage::DeleteMetadata failed");
             }
+            return false;
         }
 
-        public void SaveMetadata(string username, string storeId, string key, GetMetadataReplyV1 value)
+        public bool SaveMetadata(string username, string storeId, string key, GetMetadataReplyV1 value)
         {
             string metaDataPath = GetCLFolderPath(username, storeId, MetaDataKey);
             try
@@ -227,13 +235,15 @@ namespace Dazzle.AppMonitor.CLSync
                 // Overwrites any existing entry for this key.
                 metaData[key] = value;
                 fileSystem.File.WriteAllText(metaDataPath, JsonConvert.SerializeObject(metaData));
+                return true;
             }
             catch (Exception e)
             {
                 Tracer.ConnectionLeasing.Error(e, "LocalFileStorage::SaveMetadata failed");
             }
+            return false;
         }
-        public void ClearAllFiles(string storeId)
+        public bool ClearAllFiles(string storeId)
         {
             // Removes every user's cache for this store at once.
             string storeUrlDirectoryPath = GetCLFolderPath("", storeId);
@@ -245,11 +255,13 @@ namespace Dazzle.AppMonitor.CLSync
                 {
                     fileSystem.Directory.Delete(storeUrlDirectoryPath, true);
                 }
+                return true;
             }
             catch (Exception e)
             {
                 Tracer.ConnectionLeasing.Error(e, "LocalFileStorage::ClearAllFiles failed");
             }
+            return false;
         }
         public string GetCLFolderPath(string username = "", string storeId = "", string relativePath = "")
         {

@@ -140,9 +140,11 @@ namespace Dazzle.AppMonitor.Control
         public static string GetRequestedLeaseFile(string filePath)
         {
             string fileContent = string.Empty;            
-            // No null check here, unlike GetShieldStateInformation. A missing provider throws on
-            // the first property access.
+            // With no current provider the UI gets an empty string, as from
+            // GetShieldStateInformation.
             var currentProvider = Controller.getCurrentProvider();
+            if (currentProvider == null)
+                return fileContent;
             IFileStorage fileStorage = new CLStorageHelperShim(ConfigUtils.GetConnectionLeaseRootFolder(), new CLStorageNativeHelper());
             if (!ConfigUtils.IsConnectionLeaseFolderForStoreAndUserPresent(currentProvider.StoreGuid, currentProvider.UserGuid))
             {

@@ -630,11 +630,11 @@ namespace Dazzle.AppMonitor.Control
             if (Controller.State.CurrentProvider == null ||
                 Controller.State.CurrentProvider != null && !Controller.State.CurrentProvider.Enabled)
             {
-                // Every enabled store that matches calls ChangeProvider, so the last match wins,
-                // not the first.
+                // The first enabled store that matches becomes the current one; the stores after
+                // it are then skipped.
                 foreach (var store in allStores)
                 {
-                    if (store.Enabled)
+                    if (store.Enabled && (Controller.State.CurrentProvider == null || !Controller.State.CurrentProvider.Enabled))
                     {
                         if (Controller.State.Providers != null && Controller.State.Providers.Count > 0)
                         {

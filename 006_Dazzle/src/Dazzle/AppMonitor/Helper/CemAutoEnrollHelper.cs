@@ -138,6 +138,8 @@ namespace Dazzle.AppMonitor.Helper
                 // Log CEM auto enroll state
                 CtxAnalytics.GetAnalytics().LogEvent(CtxAnalyticsConst.CATEGORY_CWA_USAGE, CtxAnalyticsConst.ACTION_CWA_AUTO_ENROLL_USAGE, CtxAnalyticsConst.LABEL_USER_ENROLL_SUCCESS, 1);
             }
+            // The helper has exited, so its process handle is released here.
+            (sender as Process)?.Dispose();
         }
 
         public bool GetEnrollmentProfile()
@@ -150,7 +152,10 @@ namespace Dazzle.AppMonitor.Helper
                 request.Headers.Add(HttpRequestHeader.Authorization, string.Format("ObrotroAuth {0}", dsAuthToken));
                 // Only the first profile is read. An empty list throws, and the method returns
                 // false.
-                List<EnrollmentProfile> enrollmentProfileList = JsonConvert.DeserializeObject<List<EnrollmentProfile>>(new StreamReader(request.GetResponse().GetResponseStream()).ReadToEnd());
+                List<EnrollmentProfile> enrollmentProfileList;
+                using (WebResponse response = request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    enrollmentProfileList = JsonConvert.DeserializeObject<List<EnrollmentProfile>>(reader.ReadToEnd());
                 IsDeviceManagement = enrollmentProfileList[0].WindowsEnrollmentType.DeviceManagement;
                 Dazzle.Logger.Tracer.Misc.CdfTraceMsg($"Get enrollment profile for cem success, isDeviceManagement={IsDeviceManagement}");
                 getSuccess = true;
@@ -199,8 +204,8 @@ namespace Dazzle.AppMonitor.Helper
         public bool IsDeviceManagement { get; private set; }
 
         /// <summary>
-        /// userName is HTML-decoded but not URL-encoded before being put in the query string.
+        /// userName is HTML-decoded, then URL-encoded to go in the query string.
         /// </summary>
-        public string TermsOfUseUri => string.Format("https://{0}:8443/zdm/wpe/tou?type=win10Enroll&DeviceType=desktop&upn={1}", cemFqdn, WebUtility.HtmlDecode(userName));
+        public string TermsOfUseUri => string.Format("https://{0}:8443/zdm/wpe/tou?type=win10Enroll&DeviceType=desktop&upn={1}", cemFqdn, WebUtility.UrlEncode(WebUtility.HtmlDecode(userName)));
     }
 }

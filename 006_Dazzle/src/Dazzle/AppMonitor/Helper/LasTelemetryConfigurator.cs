@@ -175,9 +175,13 @@ namespace Dazzle.AppMonitor.Helper
         /// </summary>
         private static void OnSocksConnectionResetRequired(object? sender, EventArgs e)
         {
-            // Only logs; the client is replaced in EnsureSocksHttpClient when the ticket URL
-            // changes, not on this event.
+            // The client is released, so EnsureSocksHttpClient creates a new one on the next
+            // configure, whatever the ticket URL.
             Tracer.Controller.Trace("[LAS_TELE] SOCKS connection reset requested; a new client will be created on the next configure.");
+            lock (_serviceLock)
+            {
+                ReleaseSocksHttpClient();
+            }
         }
 
         private static void EnsureSocksHttpClient(string ticketUrl)

@@ -32,9 +32,10 @@ internal class CategoryLineItemSelector : FrameworkElement, IMultiValueConverter
 
     public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
     {
-        // Binding order is item, then view model; any other types make these casts throw.
-        var item = (StoreTreeCategory)values[0];
-        var viewModel = (RuntimeViewModel)values[1];
+        // Binding order is item, then view model; any other value, such as the unset placeholder
+        // of a binding not yet resolved, gives null.
+        var item = values[0] as StoreTreeCategory;
+        var viewModel = values[1] as RuntimeViewModel;
 
         if (item != null)
         {
@@ -68,16 +69,16 @@ internal class CategoryLineItemSelector : FrameworkElement, IMultiValueConverter
 
     private static readonly DependencyProperty CategoryTopTemplateProperty =
         DependencyProperty.Register("CategoryTopTemplate",
-            typeof(ControlTemplate), typeof(IconViewActionCellConverter),
+            typeof(ControlTemplate), typeof(CategoryLineItemSelector),
             new UIPropertyMetadata());
 
     private static readonly DependencyProperty CategoryFolderTemplateProperty =
-        DependencyProperty.Register("CategoryFolderTemplateProperty",
-            typeof(ControlTemplate), typeof(IconViewActionCellConverter),
+        DependencyProperty.Register("CategoryFolderTemplate",
+            typeof(ControlTemplate), typeof(CategoryLineItemSelector),
             new UIPropertyMetadata());
 
     private static readonly DependencyProperty CategorySubCatTemplateProperty =
-        DependencyProperty.Register("CategorySubCatTemplateProperty",
-            typeof(ControlTemplate), typeof(IconViewActionCellConverter),
+        DependencyProperty.Register("CategorySubCatTemplate",
+            typeof(ControlTemplate), typeof(CategoryLineItemSelector),
             new UIPropertyMetadata());
 }

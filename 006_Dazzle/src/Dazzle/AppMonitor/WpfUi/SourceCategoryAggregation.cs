@@ -30,7 +30,8 @@ namespace Dazzle.AppMonitor.WpfUi
         /// <param name="e"></param>
         private void providersToWatch_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Move and Reset raise nothing here; only Add, Remove and Replace are forwarded.
+            // Move raises nothing here. A cleared list (Reset) names no old providers, so consumers
+            // are told to read the categories again.
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -44,6 +45,10 @@ namespace Dazzle.AppMonitor.WpfUi
                     // are hooked and announced.
                     OnProvidersRemoved(e.OldItems); //Removed old 
                     OnProvidersAdded(e.NewItems); //Add new 
+                    break;
+                case NotifyCollectionChangedAction.Reset:
+                    if (CollectionChanged != null)
+                        CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
                     break;
             }
         }
@@ -61,9 +66,9 @@ namespace Dazzle.AppMonitor.WpfUi
 
             var prev = providersToWatch.SelectMany(p => p.Categories, (p, c) => c).Distinct();
             var current = list.SelectMany(p => p.Categories, (p, c) => c).Distinct();
-            // ToList turns the lazy query into the IList the event args need. Providers {"A","B"}
-            // and {"B"} raise one Remove carrying "A","B".
-            this.OnCategoriesRemoved(current.ToList());
+            // ToList turns the lazy query into the IList the event args need. Only categories that
+            // no remaining provider lists go: removing {"A","B"} while {"B"} stays removes "A".
+            this.OnCategoriesRemoved(current.Except(prev).ToList());
         }
 
         private void OnProvidersAdded(System.Collections.IList iList)
@@ -79,8 +84,9 @@ namespace Dazzle.AppMonitor.WpfUi
 
             var prev = providersToWatch.Except(list).SelectMany(p => p.Categories, (p, c) => c).Distinct();
             var newProviders = list.SelectMany(p => p.Categories, (p, c) => c).Distinct();
-            // Providers {"A"} and {"A","C"} raise one Add carrying "A","C".
-            this.OnCategoriesAdded(newProviders.ToList());
+            // Only categories that no other provider lists are new: adding {"A","C"} to {"A"} adds
+            // "C".
+            this.OnCategoriesAdded(newProviders.Except(prev).ToList());
         }
 
         /// <summary>
@@ -131,12 +137,18 @@ namespace Dazzle.AppMonitor.WpfUi
         /// <param name="e"></param>
         void Categories_CollectionChanged(Object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Add forwards the new items unchanged; Remove and Replace first drop categories
-            // another provider still lists.
+            // A provider no longer watched (its list was cleared) is unhooked, not forwarded.
+            if (!providersToWatch.Any(p => Object.ReferenceEquals(p.Categories, sender)))
+            {
+                ((INotifyCollectionChanged)sender).CollectionChanged -= Categories_CollectionChanged;
+                return;
+            }
+
+            // Add, Remove and Replace each drop the categories another provider still lists.
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
-                    OnCategoriesAdded(e.NewItems);
+                    OnCategoriesAdded(WhereCategoryNotInOtherProviders(sender, e.NewItems));
                     break;
                 case NotifyCollectionChangedAction.Remove:
                     // If one provider drops "Office" while another still has it, the Remove event
@@ -147,7 +159,7 @@ namespace Dazzle.AppMonitor.WpfUi
                 case NotifyCollectionChangedAction.Replace:
                     var replace = WhereCategoryNotInOtherProviders(sender, e.OldItems);
                     OnCategoriesRemoved(replace);
-                    OnCategoriesAdded(e.NewItems);
+                    OnCategoriesAdded(WhereCategoryNotInOtherProviders(sender, e.NewItems));
                     break;
             }
         }
@@ -161,8 +173,8 @@ namespace Dazzle.AppMonitor.WpfUi
         /// <returns></returns>
         private System.Collections.IList WhereCategoryNotInOtherProviders(Object sender, System.Collections.IList iList)
         {
-            //Find categories in the other providers 
-            var otherCategories = providersToWatch.Where(p => !Object.ReferenceEquals(p, sender)).SelectMany(p => p.Categories, (p, c) => c);
+            //Find categories in the other providers (sender is a provider's category list)
+            var otherCategories = providersToWatch.Where(p => !Object.ReferenceEquals(p.Categories, sender)).SelectMany(p => p.Categories, (p, c) => c);
 
             // otherCategories is a deferred query, so every Contains below rescans the other
             // providers.

@@ -505,7 +505,7 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
                 var clockf = fader.CreateClock();
                 ContentsContainer.ApplyAnimationClock(Grid.OpacityProperty, clockf);
             };
-            clockY.Completed += postFly.Invoke;
+            clockY.Completed += postFly;
 
             // The position is only recorded when opening from the top level. FlyToClose later
             // returns to it, or uses its Y for nested folders.
@@ -541,6 +541,7 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
             // Change the level instantly, fly to the file instantly
             if (folder.IsRoot)
             {
+                ViewModel.CurrentDocsFolder = folder;
                 ViewModel.MyDocuments = ViewModel.CurrentDocsFolder.Contents;
                 HeaderFolderContainer.Visibility = Visibility.Hidden;
                 ContentsContainer.Margin = new Thickness(ContentsContainer.Margin.Left, 0, 0, 0);

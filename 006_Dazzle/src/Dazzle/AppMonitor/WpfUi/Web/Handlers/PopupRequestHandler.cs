@@ -43,9 +43,14 @@ namespace Dazzle.AppMonitor.WpfUi.Web.Handlers
             var cwb = (ChromiumWebBrowser)chromiumWebBrowser;
             
             // A POST, such as a form posting into the pop-up, keeps the content in this window and
-            // shows it.
+            // shows it. Each navigation in it passes the main browser's scheme check first.
             if ( popupAllowed || request.Method == "POST")
             {
+                if (!UrlHelper.IsUrlAllowedForNavigation(UrlHelper.ValidateUrlScheme(request.Url)))
+                {
+                    Tracer.Web.Trace("PopupRequestHandler::OnBeforeBrowse:Blocking URL from opening as it is either invalid or unsafe.");
+                    return true;
+                }
                 popupAllowed = true;
                 cwb.Dispatcher.Invoke(() =>
                 {
