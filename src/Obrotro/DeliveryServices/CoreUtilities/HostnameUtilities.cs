@@ -76,15 +76,13 @@ namespace Obrotro.DeliveryServices.CoreUtilities
 
 		private static bool IsValidDnsHost(string host)
 		{
-			var isValid = !string.IsNullOrEmpty(host) && dnsHostPattern.IsMatch(host);
-			return isValid;
+			return !string.IsNullOrEmpty(host) && dnsHostPattern.IsMatch(host);
 		}
 
 		private static bool IsValidIpAddress(string host)
 		{
 			IPAddress result;
-			var isValid = IPAddress.TryParse(host, out result);
-			return isValid;
+			return IPAddress.TryParse(host, out result);
 		}
 
 		private static bool TryParsePort(string portString, out int? port)
