@@ -53,8 +53,7 @@ namespace Dazzle.Model
     {
       if (playlistDirectory == null) throw new ArgumentNullException("playlistDirectory");
 
-      var pl = playlistDirectory;
-      if (pl == Path.DirectorySeparatorChar.ToString() || pl == Path.AltDirectorySeparatorChar.ToString())
+      if (playlistDirectory == Path.DirectorySeparatorChar.ToString() || playlistDirectory == Path.AltDirectorySeparatorChar.ToString())
         return true;
 
       return playlistDirectory.Trim() == "";

@@ -179,25 +179,22 @@ namespace Dazzle.Model
 
     public static bool IsApprovedOrPending(this ServerSubscriptionState state)
     {
-      bool ret = state == ServerSubscriptionState.Approved ||
+      return state == ServerSubscriptionState.Approved ||
         state == ServerSubscriptionState.Pending;
-      return ret;
     }
 
     public static bool IsDeniedOrRevoked(this ServerSubscriptionState state)
     {
-      bool ret = state == ServerSubscriptionState.Denied ||
+      return state == ServerSubscriptionState.Denied ||
                  state == ServerSubscriptionState.Revoked;
-      return ret;
     }
 
     public static bool IsApprovedPendingDeniedOrRevoked(this ServerSubscriptionState state)
     {
-      bool ret = state == ServerSubscriptionState.Approved 
+      return state == ServerSubscriptionState.Approved 
                  || state == ServerSubscriptionState.Denied 
                  || state == ServerSubscriptionState.Revoked
                  || state == ServerSubscriptionState.Pending;
-      return ret;
     }
 
     public static bool IsLaunchable(this ServerSubscriptionState state)
@@ -250,8 +247,7 @@ namespace Dazzle.Model
       const SubscriptionState FLAGS = SubscriptionState.LogicallyGot | SubscriptionState.Adding | SubscriptionState.Removing;
       // Shown if any local subscribe flag is set, or if the server has an approval decision or one
       // is pending, even Denied or Revoked.
-      bool val = resource.State.HasAnyFlag(FLAGS) | resource.ServerState.IsApprovedPendingDeniedOrRevoked();
-      return val;
+      return resource.State.HasAnyFlag(FLAGS) | resource.ServerState.IsApprovedPendingDeniedOrRevoked();
     }
 
     public static void MarkRequestedSubscription(this IResource resource)
@@ -282,20 +278,17 @@ namespace Dazzle.Model
     public static void MarkRequestedUnsubscription(this IResource resource)
     {
       // Sets Removing and drops any pending cancel; LogicallyGot stays until the removal finishes.
-      var state = (resource.State | SubscriptionState.Removing) & ~SubscriptionState.RequestCancel;
-      resource.State = state;
+      resource.State = (resource.State | SubscriptionState.Removing) & ~SubscriptionState.RequestCancel;
     }
 
     public static void MarkNotSubscribed(this IResource resource)
     {
-      var state = resource.State;
       // The subscribe-related bits and Removing are cleared, so an unsubscribe ends here; update
       // flags and provider flags are kept.
-      state &= ~(SubscriptionState.LogicallyGot | SubscriptionState.Adding |
+      resource.State &= ~(SubscriptionState.LogicallyGot | SubscriptionState.Adding |
                  SubscriptionState.Removing |
                  SubscriptionState.RequestCancel |
                  SubscriptionState.NoPlugin);
-      resource.State = state;
     }
 
     public static void MarkSubscriptionSucceeded(this IResource resource, bool downloadRequired)
