@@ -531,13 +531,13 @@ namespace Dazzle.ResourceProvider
                     var section = doc.CreateElement("network");
                     root.AppendChild(section);
                     foreach (var r in network)
-                        ((IDbDump)r).DbDumpChild(section, "");
+                        r.DbDumpChild(section, "");
                 }
                 {
                     var section = doc.CreateElement("localOrphans");
                     root.AppendChild(section);
                     foreach (var r in localOrphans)
-                        ((IDbDump)r).DbDumpChild(section, "");
+                        r.DbDumpChild(section, "");
                 }
                 TraceModule.Trace(TraceKind.Log, doc, "PreMerge");
             }

@@ -697,7 +697,7 @@ namespace Dazzle.ResourceProvider
 
                 if (Progress != null)
                 {
-                    ((IDbDump)Progress).DbDumpChild(e, options + ",!presource");
+                    Progress.DbDumpChild(e, options + ",!presource");
                 }
 
                 Utils.AppendChild(e, "SubscriptionResponseReason").InnerText = SubscriptionResponseReason;
