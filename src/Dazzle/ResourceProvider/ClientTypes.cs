@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Text;
 
 namespace Dazzle.ResourceProvider
@@ -70,8 +69,7 @@ namespace Dazzle.ResourceProvider
         /// </summary>
         public IList<string> ToInstallerClientTypes(bool supportOffline)
         {
-            ReadOnlyCollection<string> readonlyList = this.AsReadOnly();
-            List<string> types = new List<string>(readonlyList);
+            List<string> types = new List<string>(this);
             for (int i = 0; i < types.Count; i++)
             {
                 if (types[i] == Rade)

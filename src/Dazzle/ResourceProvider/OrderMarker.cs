@@ -52,8 +52,7 @@ namespace Dazzle.ResourceProvider {
       if (i2 < 0) i2 = Symbols.Length;
       int diff = (i2 - i1 + 1) / 2;
       int mi = diff + i1;
-      char r = mi < Symbols.Length ? Symbols[mi] : c2;
-      return r;
+      return mi < Symbols.Length ? Symbols[mi] : c2;
     }
 
     /// <summary>

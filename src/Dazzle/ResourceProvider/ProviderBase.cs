@@ -488,11 +488,10 @@ namespace Dazzle.ResourceProvider
                     // an earlier network result stays in place.
                     if (networkMode == RefreshMode.Network) LastRefreshStatus = LastRefreshStatus.Success;
                 }
-                var rlist = merged;
                 Action cont =
                     delegate
                     {
-                        RefreshResources_Continuation(rlist);
+                        RefreshResources_Continuation(merged);
                     };
                 // merging back the resources
                 if (mstate.Dispatcher == null) cont();
