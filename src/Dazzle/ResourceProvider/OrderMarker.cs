@@ -184,7 +184,7 @@ namespace Dazzle.ResourceProvider {
       return CompareTo(obj as OrderMarker);
     }
 
-    public static OrderMarker Zero => new OrderMarker('0'.ToString());
+    public static OrderMarker Zero => new OrderMarker(zerochar.ToString());
 
     public OrderMarker Next => new OrderMarker(GenNext(value));
 
