@@ -488,11 +488,10 @@ namespace Dazzle.ResourceProvider
                     // an earlier network result stays in place.
                     if (networkMode == RefreshMode.Network) LastRefreshStatus = LastRefreshStatus.Success;
                 }
-                var rlist = merged;
                 Action cont =
                     delegate
                     {
-                        RefreshResources_Continuation(rlist);
+                        RefreshResources_Continuation(merged);
                     };
                 // merging back the resources
                 if (mstate.Dispatcher == null) cont();
@@ -531,13 +530,13 @@ namespace Dazzle.ResourceProvider
                     var section = doc.CreateElement("network");
                     root.AppendChild(section);
                     foreach (var r in network)
-                        ((IDbDump)r).DbDumpChild(section, "");
+                        r.DbDumpChild(section, "");
                 }
                 {
                     var section = doc.CreateElement("localOrphans");
                     root.AppendChild(section);
                     foreach (var r in localOrphans)
-                        ((IDbDump)r).DbDumpChild(section, "");
+                        r.DbDumpChild(section, "");
                 }
                 TraceModule.Trace(TraceKind.Log, doc, "PreMerge");
             }
