@@ -1,11 +1,9 @@
 using Dazzle.AppMonitor.Control;
-using Dazzle.AppMonitor.WpfUi.Utility;
 using Dazzle.BaseClassLibrary.ImageProcessing;
 using Dazzle.BaseClassLibrary.Net;
 using Dazzle.DeliveryServicesClient;
 using Dazzle.Install;
 using Dazzle.Model;
-using Dazzle.ServiceModel.RPC;
 using Microsoft.WindowsAPICodePack.Shell;
 using Newtonsoft.Json;
 using System;

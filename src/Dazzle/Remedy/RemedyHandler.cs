@@ -10,7 +10,6 @@ using Dazzle.BaseClassLibrary.SessionLaunchEvent;
 using Dazzle.Launcher.Models;
 using Dazzle.Logger;
 using Dazzle.Model;
-using Dazzle.Resources;
 
 
 using Dazzle.BaseClassLibrary.Shims;
