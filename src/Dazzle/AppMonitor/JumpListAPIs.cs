@@ -4,7 +4,6 @@ using Dazzle.BaseClassLibrary.Net;
 using Dazzle.DeliveryServicesClient;
 using Dazzle.Install;
 using Dazzle.Model;
-using Microsoft.WindowsAPICodePack.Shell;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
