@@ -11,19 +11,19 @@ namespace Dazzle.AppMonitor
         public static bool IsRequireObrotroOnlinePrompt(this IResource resource)
         {
             var showPrompt = false;
-            var r1 = resource as DeliveryServicesClient.Resource;
-            if (r1 != null)
+            var receiverResource = resource as DeliveryServicesClient.Resource;
+            if (receiverResource != null)
             {
                 showPrompt = GoToMeetingInstaller.IsObrotroOnlineClientType(
-                    r1.ClientTypes.ToExtensionClientTypes(r1.SupportsOfflineUse));
+                    receiverResource.ClientTypes.ToExtensionClientTypes(receiverResource.SupportsOfflineUse));
             }
             // If a resource matched both types, this later check would replace the result of the
             // earlier one.
-            var r2 = resource as PNAgent.PNAResource;
-            if (r2 != null)
+            var pnaResource = resource as PNAgent.PNAResource;
+            if (pnaResource != null)
             {
                 showPrompt = GoToMeetingInstaller.IsObrotroOnlineClientType(
-                    r2.clientTypes.ToExtensionClientTypes(r2.SupportsOfflineUse));
+                    pnaResource.clientTypes.ToExtensionClientTypes(pnaResource.SupportsOfflineUse));
             }
             if (showPrompt)
             {

@@ -60,9 +60,9 @@ namespace Dazzle.AppMonitor
                 {
                     Directory.Delete(StartMenuProgramsPathActions, recursive: true);
                 }
-                catch (Exception innerException)
+                catch (Exception e)
                 {
-                    Dazzle.Logger.Tracer.StartmenuActions.Error("Failed to clear start menu actions : " + innerException.Message);
+                    Dazzle.Logger.Tracer.StartmenuActions.Error("Failed to clear start menu actions : " + e.Message);
                 }
             }
         }
