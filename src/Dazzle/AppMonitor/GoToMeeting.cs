@@ -358,7 +358,7 @@ namespace Dazzle.AppMonitor
                         Tracer.G2M.Trace("Download complete - validate file");
                         // The file must pass both the signature check and IsObrotroOnline.
                         // Otherwise it is never run and counts as a failed download.
-                        if (CheckFileSignatureAndRewriteEventArgsIfRequired(destinationFilename))
+                        if (CheckFileSignature(destinationFilename))
                         {
                             progress.Downloaded = true;
                         }
@@ -383,7 +383,7 @@ namespace Dazzle.AppMonitor
             webClient.DownloadFileAsync(new Uri(url), destinationFilename);
         }
 
-        static bool CheckFileSignatureAndRewriteEventArgsIfRequired(string installExe)
+        static bool CheckFileSignature(string installExe)
         {
             FileSignatureVerifier signer = FileSignatureVerifier.GetFileSignatureVerifier(installExe);
             var valid = signer.IsValidSignature();
