@@ -289,18 +289,16 @@ namespace Dazzle.Remedy
                     IProvider provider;
                     string obrotroId;
                     string launchParam;
-                    bool isIcaFileTobeSaved = false;
-                    bool isCallFromStorebrowse = false;
                     Program.ProcessCommandLine(Controller.State, tokens.Skip(Array.IndexOf(tokens, "-launch") + 1).ToList(), resource.LaunchCommandLine, true, out cmdLine, out launchInfos, out provider, out obrotroId, out launchParam);
 
                     var launchContext = new LaunchContext
                     {
                         ObrotroId = obrotroId,
                         AppCommandLine = cmdLine,
-                        IsIcaFileTobeSaved = isIcaFileTobeSaved,
+                        IsIcaFileTobeSaved = false,
                         StrJasonLaunchParam = string.Empty,
                         TransactionId = transactionId,
-                        IsCallFromStorebrowse = isCallFromStorebrowse,
+                        IsCallFromStorebrowse = false,
                         TriggerFromPersistentICAHandler = false
                     };
                     AnalyticsEventSender.Instance.SendLaunchFailureEventsToCAS(launchResults, Controller.State.CurrentProvider, launchContext, resource);
