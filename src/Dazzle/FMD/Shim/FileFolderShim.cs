@@ -491,23 +491,23 @@ namespace Dazzle.FMD.Shim
                     Int32.TryParse(iconPath.Substring(commaIndex + 1), out iconIndex);
                 }
 
-                IntPtr smallIconPtr = new IntPtr(0);
                 IntPtr largeIconPtr = new IntPtr(0);
-                int numberOfIconsExtracted = NativeMethods.ExtractIconEx(modulePath, iconIndex, ref smallIconPtr, ref largeIconPtr, 1);
-                // No icon extracted, or no small handle, also means falling back to the bundled
+                IntPtr smallIconPtr = new IntPtr(0);
+                int numberOfIconsExtracted = NativeMethods.ExtractIconEx(modulePath, iconIndex, ref largeIconPtr, ref smallIconPtr, 1);
+                // No icon extracted, or no large handle, also means falling back to the bundled
                 // image.
-                if (numberOfIconsExtracted <= 0 || smallIconPtr == new IntPtr(0))
+                if (numberOfIconsExtracted <= 0 || largeIconPtr == new IntPtr(0))
                 {
                     return null;
                 }
 
-                // The image is built from the small icon before both native handles are released.
+                // The image is built from the large icon before both native handles are released.
                 BitmapSource image = Imaging.CreateBitmapSourceFromHIcon(
-                    smallIconPtr,
+                    largeIconPtr,
                     Int32Rect.Empty,
                     BitmapSizeOptions.FromEmptyOptions());
-                NativeMethods.DestroyIcon(smallIconPtr);
                 NativeMethods.DestroyIcon(largeIconPtr);
+                NativeMethods.DestroyIcon(smallIconPtr);
                 return image;
             }
             catch (Exception e)
