@@ -491,12 +491,12 @@ namespace Dazzle.FMD.Shim
                     Int32.TryParse(iconPath.Substring(commaIndex + 1), out iconIndex);
                 }
 
-                IntPtr largeIconPtr = new IntPtr(0);
-                IntPtr smallIconPtr = new IntPtr(0);
+                IntPtr largeIconPtr = IntPtr.Zero;
+                IntPtr smallIconPtr = IntPtr.Zero;
                 int numberOfIconsExtracted = NativeMethods.ExtractIconEx(modulePath, iconIndex, ref largeIconPtr, ref smallIconPtr, 1);
                 // No icon extracted, or no large handle, also means falling back to the bundled
                 // image.
-                if (numberOfIconsExtracted <= 0 || largeIconPtr == new IntPtr(0))
+                if (numberOfIconsExtracted <= 0 || largeIconPtr == IntPtr.Zero)
                 {
                     return null;
                 }
