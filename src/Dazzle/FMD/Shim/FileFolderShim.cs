@@ -658,7 +658,7 @@ namespace Dazzle.FMD.Shim
             {
                 // Only an empty string means success. Any other result, including null, is traced
                 // and leaves both local and remote state untouched.
-                string error = (string)m_fmdProxy.DeleteFile(Id);
+                string error = m_fmdProxy.DeleteFile(Id);
                 if (error != "")
                 {
                     Trace.WriteLine("DeleteFile returned error: " + error);
