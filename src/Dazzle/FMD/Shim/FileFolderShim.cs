@@ -405,48 +405,48 @@ namespace Dazzle.FMD.Shim
                 {
                     // The name is lowercased first so the extension matches the lowercase lists.
                     // Only the last extension is used, so "a.tar.gz" gives ".gz".
-                    string lowerName = Path.GetExtension(Name.ToLowerInvariant());
-                    if (String.IsNullOrEmpty(lowerName))
+                    string lowerExtension = Path.GetExtension(Name.ToLowerInvariant());
+                    if (String.IsNullOrEmpty(lowerExtension))
                     {
                         return "..\\images\\defaultDoc.png";
                     }
-                    if (exeExtensions.Contains(lowerName))
+                    if (exeExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\exe.png";
                     }
-                    if (imgExtensions.Contains(lowerName))
+                    if (imgExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\img.png";
                     }
-                    if (movieExtensions.Contains(lowerName))
+                    if (movieExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\movie.png";
                     }
-                    if (audioExtensions.Contains(lowerName))
+                    if (audioExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\mp3.png";
                     }
-                    if (pdfExtensions.Contains(lowerName))
+                    if (pdfExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\pdf.png";
                     }
-                    if (pptExtensions.Contains(lowerName))
+                    if (pptExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\ppt.png";
                     }
-                    if (txtExtensions.Contains(lowerName))
+                    if (txtExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\txt.png";
                     }
-                    if (wrdExtensions.Contains(lowerName))
+                    if (wrdExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\wrd.png";
                     }
-                    if (xlExtensions.Contains(lowerName))
+                    if (xlExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\xl.png";
                     }
-                    if (zipExtensions.Contains(lowerName))
+                    if (zipExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\zip.png";
                     }
