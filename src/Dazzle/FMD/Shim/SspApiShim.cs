@@ -122,10 +122,10 @@ namespace Dazzle.FMD.Shim
                 if (!File.Exists(path))
                     return null;
 
-                Assembly the = Assembly.LoadFrom(path);
+                Assembly assembly = Assembly.LoadFrom(path);
                 // Passing true makes GetType throw when the type is absent, and the catch below
                 // turns that into a null result.
-                Type type = the.GetType("FMDCore.SspApi", true);
+                Type type = assembly.GetType("FMDCore.SspApi", true);
 
                 // Requires a public parameterless constructor. If there is none, ci is null and
                 // the Invoke call throws, which the catch also handles.
