@@ -112,8 +112,8 @@ namespace Dazzle.FMD.Shim
                 // message-box provider type as that Type argument.
                 Type[] mb = new Type[] { typeof(string), typeof(Window), typeof(Type) };
                 Type[] mbs = new Type[] { typeof(string), typeof(bool), typeof(Window), typeof(Type) };
-                Type[] mbss = new Type[] { typeof(string), typeof(string), typeof(bool), typeof(bool), typeof(bool) };
-                Type[] mbsbs = new Type[] { typeof(string), typeof(string), typeof(bool), typeof(string) };
+                Type[] ssbbb = new Type[] { typeof(string), typeof(string), typeof(bool), typeof(bool), typeof(bool) };
+                Type[] ssbs = new Type[] { typeof(string), typeof(string), typeof(bool), typeof(string) };
 
                 Type dict = typeof(IDictionary<string, object>);
                 Type dicts = typeof(IList<IDictionary<string, object>>);
@@ -155,7 +155,7 @@ namespace Dazzle.FMD.Shim
                 // mismatched method is traced in a single pass.
                 bool ok = true;
                 ok &= GetMethod(type, "OpenConnection", s, typeof(string), out openConnection);
-                ok &= GetMethod(type, "InitAccountFromAccessUrl", mbsbs, typeof(string), out initAccountFromUrl);
+                ok &= GetMethod(type, "InitAccountFromAccessUrl", ssbs, typeof(string), out initAccountFromUrl);
                 ok &= GetMethod(type, "GetBeltFolders", Type.EmptyTypes, dicts, out getBeltFolders);
                 ok &= GetMethod(type, "GetBladeFolders", b, dicts, out getBladeFolders);
                 ok &= GetMethod(type, "GetFolderContents", s, dicts, out getFolderContents);
@@ -165,7 +165,7 @@ namespace Dazzle.FMD.Shim
                 ok &= GetMethod(type, "Send", mbs, typeof(string), out send);
                 ok &= GetMethod(type, "CopyLink", bs, typeof(string), out copyLink);
                 ok &= GetMethod(type, "ManageShare", mb, typeof(string), out manageShare);
-                ok &= GetMethod(type, "Subscribe", mbss, typeof(string), out subscribe);
+                ok &= GetMethod(type, "Subscribe", ssbbb, typeof(string), out subscribe);
                 ok &= GetMethod(type, "Unsubscribe", bs, typeof(string), out unsubscribe);
                 ok &= GetMethod(type, "LaunchFile", ss, typeof(string), out launchFile);
                 ok &= GetMethod(type, "Download", s, typeof(string), out download);
