@@ -396,12 +396,3 @@ namespace Dazzle.PNAgent
         }
     }
 }
-
-// PNAgent.cs opens these namespaces; the program has no type of its own in them.
-namespace Dazzle.Model.Credentials
-{
-}
-
-namespace Dazzle.Model.Util
-{
-}
