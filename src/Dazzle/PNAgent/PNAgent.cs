@@ -669,12 +669,12 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
         get { return this.fileTypes; }
     }
 
-    internal void set_FriendlyName(String value)
+    internal void SetFriendlyName(String value)
     {
         FriendlyName = value;
     }
 
-    internal void set_Description(string description)
+    internal void SetDescription(string description)
     {
         Description = description;
     }

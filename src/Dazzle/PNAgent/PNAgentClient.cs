@@ -198,9 +198,9 @@ namespace Dazzle.PNAgent
             {
                 var r = new PNAResource(this);
                 r.IdWithinFarm = app.GetAttribute("id");
-                r.set_FriendlyName(Text(app, "Name"));
+                r.SetFriendlyName(Text(app, "Name"));
                 var parsed = descriptionParser.ParseDescription(Text(app, "Description"));
-                r.set_Description(parsed.Description);
+                r.SetDescription(parsed.Description);
                 r.Keywords = parsed.Keywords;
                 List<string> promptMode;
                 parsed.Properties.TryGetValue(ObrotroOnlinePromptModeParser.OBROTRO_ONLINE_PROMPT_MODE_PROPERTY_KEY, out promptMode);
