@@ -58,8 +58,8 @@ public class PNAProviderFactory : IProviderFactory
     /// <returns></returns>
     public IProvider Load(IGlobalState mstate, RegistryKey key) 
     {
-        object providr_type = key.GetValue("type", null);
-        if (providr_type != null && providr_type is String && (String)providr_type == PROVIDER_TYPE) 
+        object providerType = key.GetValue("type", null);
+        if (providerType != null && providerType is String && (String)providerType == PROVIDER_TYPE) 
         {
             return PNAgentClient.LoadPNAgentClient(mstate, key);
         }
