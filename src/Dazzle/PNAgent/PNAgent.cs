@@ -162,8 +162,6 @@ public class PNAProviderFactory : IProviderFactory
                 if (config == null) return ValidateURLStatus.FormatError;
                 actualUrlValidated = config.ToString();
 
-                string scheme = config.Scheme.ToLower();
-
                 try
                 {
                     string configXML = Utils.TimedWebClientDownloadString(config, Config.ServerTimeoutShort);
