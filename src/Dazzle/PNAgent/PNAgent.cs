@@ -10,10 +10,8 @@ using System.Security.Cryptography.X509Certificates;
 using Dazzle;
 using Dazzle.Model;
 using Dazzle.Model.Authentication;
-using Dazzle.Model.Credentials;
 using Dazzle.ResourceProvider;
 using Dazzle.Install;
-using Dazzle.Model.Util;
 using Microsoft.Win32;
 using Dazzle.PNAgent.Icons;
 using Dazzle.DB;
@@ -60,8 +58,8 @@ public class PNAProviderFactory : IProviderFactory
     /// <returns></returns>
     public IProvider Load(IGlobalState mstate, RegistryKey key) 
     {
-        object providr_type = key.GetValue("type", null);
-        if (providr_type != null && providr_type is String && (String)providr_type == PROVIDER_TYPE) 
+        object providerType = key.GetValue("type", null);
+        if (providerType != null && providerType is String && (String)providerType == PROVIDER_TYPE) 
         {
             return PNAgentClient.LoadPNAgentClient(mstate, key);
         }
@@ -163,8 +161,6 @@ public class PNAProviderFactory : IProviderFactory
                 Uri config = ConvertToPNAUrl(configURL);
                 if (config == null) return ValidateURLStatus.FormatError;
                 actualUrlValidated = config.ToString();
-
-                string scheme = config.Scheme.ToLower();
 
                 try
                 {
@@ -671,12 +667,12 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
         get { return this.fileTypes; }
     }
 
-    internal void set_FriendlyName(String value)
+    internal void SetFriendlyName(String value)
     {
         FriendlyName = value;
     }
 
-    internal void set_Description(string description)
+    internal void SetDescription(string description)
     {
         Description = description;
     }

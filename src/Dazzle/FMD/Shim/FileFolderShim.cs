@@ -405,48 +405,48 @@ namespace Dazzle.FMD.Shim
                 {
                     // The name is lowercased first so the extension matches the lowercase lists.
                     // Only the last extension is used, so "a.tar.gz" gives ".gz".
-                    string lowerName = Path.GetExtension(Name.ToLowerInvariant());
-                    if (String.IsNullOrEmpty(lowerName))
+                    string lowerExtension = Path.GetExtension(Name.ToLowerInvariant());
+                    if (String.IsNullOrEmpty(lowerExtension))
                     {
                         return "..\\images\\defaultDoc.png";
                     }
-                    if (exeExtensions.Contains(lowerName))
+                    if (exeExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\exe.png";
                     }
-                    if (imgExtensions.Contains(lowerName))
+                    if (imgExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\img.png";
                     }
-                    if (movieExtensions.Contains(lowerName))
+                    if (movieExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\movie.png";
                     }
-                    if (audioExtensions.Contains(lowerName))
+                    if (audioExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\mp3.png";
                     }
-                    if (pdfExtensions.Contains(lowerName))
+                    if (pdfExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\pdf.png";
                     }
-                    if (pptExtensions.Contains(lowerName))
+                    if (pptExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\ppt.png";
                     }
-                    if (txtExtensions.Contains(lowerName))
+                    if (txtExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\txt.png";
                     }
-                    if (wrdExtensions.Contains(lowerName))
+                    if (wrdExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\wrd.png";
                     }
-                    if (xlExtensions.Contains(lowerName))
+                    if (xlExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\xl.png";
                     }
-                    if (zipExtensions.Contains(lowerName))
+                    if (zipExtensions.Contains(lowerExtension))
                     {
                         return "..\\images\\zip.png";
                     }
@@ -491,23 +491,23 @@ namespace Dazzle.FMD.Shim
                     Int32.TryParse(iconPath.Substring(commaIndex + 1), out iconIndex);
                 }
 
-                IntPtr smallIconPtr = new IntPtr(0);
-                IntPtr largeIconPtr = new IntPtr(0);
-                int numberOfIconsExtracted = NativeMethods.ExtractIconEx(modulePath, iconIndex, ref smallIconPtr, ref largeIconPtr, 1);
-                // No icon extracted, or no small handle, also means falling back to the bundled
+                IntPtr largeIconPtr = IntPtr.Zero;
+                IntPtr smallIconPtr = IntPtr.Zero;
+                int numberOfIconsExtracted = NativeMethods.ExtractIconEx(modulePath, iconIndex, ref largeIconPtr, ref smallIconPtr, 1);
+                // No icon extracted, or no large handle, also means falling back to the bundled
                 // image.
-                if (numberOfIconsExtracted <= 0 || smallIconPtr == new IntPtr(0))
+                if (numberOfIconsExtracted <= 0 || largeIconPtr == IntPtr.Zero)
                 {
                     return null;
                 }
 
-                // The image is built from the small icon before both native handles are released.
+                // The image is built from the large icon before both native handles are released.
                 BitmapSource image = Imaging.CreateBitmapSourceFromHIcon(
-                    smallIconPtr,
+                    largeIconPtr,
                     Int32Rect.Empty,
                     BitmapSizeOptions.FromEmptyOptions());
-                NativeMethods.DestroyIcon(smallIconPtr);
                 NativeMethods.DestroyIcon(largeIconPtr);
+                NativeMethods.DestroyIcon(smallIconPtr);
                 return image;
             }
             catch (Exception e)
@@ -658,7 +658,7 @@ namespace Dazzle.FMD.Shim
             {
                 // Only an empty string means success. Any other result, including null, is traced
                 // and leaves both local and remote state untouched.
-                string error = (string)m_fmdProxy.DeleteFile(Id);
+                string error = m_fmdProxy.DeleteFile(Id);
                 if (error != "")
                 {
                     Trace.WriteLine("DeleteFile returned error: " + error);
