@@ -58,8 +58,7 @@ namespace Dazzle.Launcher
       IICAProvider icastore = store as IICAProvider;
       if (icastore == null)
       {
-        string message = string.Format("Provider is not an ICA Provider");
-        DB.Tracer.Launch.CallCompletedWithError(message);
+        DB.Tracer.Launch.CallCompletedWithError("Provider is not an ICA Provider");
         return LaunchResult.Error;
       }
 
@@ -86,7 +85,7 @@ namespace Dazzle.Launcher
         launchProgressUI.Show();
 
         string filedata, url;
-        DB.Tracer.Launch.Trace(DB.TraceKind.Verbose, "Get ica file for '{0}'", (object)obrotroId);
+        DB.Tracer.Launch.Trace(DB.TraceKind.Verbose, "Get ica file for '{0}'", obrotroId);
         try
         {
           filedata = GetICAFileRetryLoop(icastore, resourceId, launchProgressUI, out url);
@@ -176,8 +175,7 @@ namespace Dazzle.Launcher
         // attempt to get a new file
         try
         {
-          var icafile = icastore.GetICAFile(resourceId, retryException.retryKey, true, out url);
-          return icafile;
+          return icastore.GetICAFile(resourceId, retryException.retryKey, true, out url);
         }
         // we are handling a retry
         catch (RetryException retry)

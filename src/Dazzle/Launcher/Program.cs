@@ -666,10 +666,9 @@ namespace Dazzle.Launcher
 
             internal override LaunchResult DoLaunch(IProvider store, IGlobalState state, string obrotroId, string appCommandLine, ReconnectAction icaReconnectAction)
             {
-                string id = Id;
                 if (store != null)
                 {
-                    return RadeLaunch.LaunchOnline(store, id, obrotroId, appCommandLine);
+                    return RadeLaunch.LaunchOnline(store, Id, obrotroId, appCommandLine);
                 }
                 return LaunchResult.CouldNotFindStore;
             }
@@ -681,20 +680,19 @@ namespace Dazzle.Launcher
 
             internal override LaunchResult DoLaunch(IProvider store, IGlobalState state, string obrotroId, string appCommandLine, ReconnectAction icaReconnectAction)
             {
-                var id = Id;
                 //
                 // Downgrade to online
                 //
                 if (Config.TreatOfflineAppsAsOnline)
                 {
                     Tracer.Launch.Trace("Downgrade OfflineRade to OnlineRade");
-                    string id2 = ResourceUtils.IdWithinProviderFromRID(id);
+                    string id2 = ResourceUtils.IdWithinProviderFromRID(Id);
                     if (store != null)
                         return RadeLaunch.LaunchOnline(store, id2, obrotroId, appCommandLine);
 
                     return LaunchResult.CouldNotFindStore;
                 }
-                return RadeLaunch.LaunchOffline(id, appCommandLine);
+                return RadeLaunch.LaunchOffline(Id, appCommandLine);
             }
         }
 
