@@ -45,12 +45,12 @@ namespace Dazzle.Launcher
 
     public static ExecutableData GetUninstallProgram()
     {
-      var uninstallString = GetUinstallString();
+      var uninstallString = GetUninstallString();
       if (uninstallString != null) return ParseUninstallString(uninstallString);
       return null;
     }
 
-    private static string GetUinstallString()
+    private static string GetUninstallString()
     {
       using (RegistryKey key = Registry.CurrentUser.OpenSubKey(GO_TO_MEETING_INSTALL_REGISTRY_KEY))
       {

@@ -224,9 +224,9 @@ namespace Dazzle.Launcher
         {
             if (state != null && obrotroId != null)
             {
-                var rr = state.GetResourceById(obrotroId);
-                if (rr != null) rr.IsLaunching = true;
-                return rr;
+                var resource = state.GetResourceById(obrotroId);
+                if (resource != null) resource.IsLaunching = true;
+                return resource;
             }
             return null;
         }
@@ -621,9 +621,9 @@ namespace Dazzle.Launcher
             return true;
         }
 
-        private static void ShowUsageErrorMessage(string p)
+        private static void ShowUsageErrorMessage(string parameter)
         {
-            Tracer.Launch.Error("A usage error occured when launching this app. The issue was with parameter {0}", p);
+            Tracer.Launch.Error("A usage error occured when launching this app. The issue was with parameter {0}", parameter);
 
             MessageBoxProvider.ShowTopMost(CommonResource.LaunchFailedInternalError, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
@@ -686,9 +686,9 @@ namespace Dazzle.Launcher
                 if (Config.TreatOfflineAppsAsOnline)
                 {
                     Tracer.Launch.Trace("Downgrade OfflineRade to OnlineRade");
-                    string id2 = ResourceUtils.IdWithinProviderFromRID(Id);
+                    string idWithinProvider = ResourceUtils.IdWithinProviderFromRID(Id);
                     if (store != null)
-                        return RadeLaunch.LaunchOnline(store, id2, obrotroId, appCommandLine);
+                        return RadeLaunch.LaunchOnline(store, idWithinProvider, obrotroId, appCommandLine);
 
                     return LaunchResult.CouldNotFindStore;
                 }
