@@ -50,7 +50,7 @@ namespace Dazzle.Launcher
                     return LaunchResult.MissingSoftware;
                 }
 
-                // Only a package in the Ready state may be launched; any other status is reported
+                // Only a package in the GotLocalPackage state may be launched; any other status is reported
                 // as NotDownloaded.
                 if (RadeDeployDownloader.Instance
                     .GetPackageStatusForLaunch(offlineid) != PackageStatus.GotLocalPackage)
