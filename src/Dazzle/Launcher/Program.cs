@@ -7,19 +7,15 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows;
-using Dazzle.Configuration;
 using Dazzle.DB;
 using Dazzle.Launcher;
 using Dazzle.Model;
 using Dazzle.ResourceProvider;
-using Dazzle.Setup;
 using Dazzle.Install.Env;
-using Dazzle.Model.MozAxListener;
 using Microsoft.Win32;
 using PluginManager;
 using Dazzle.CustomMessageBox;
 using Dazzle.Install;
-using Dazzle.Exchange;
 using Dazzle.LaunchUtils;
 using Dazzle.DeliveryServicesClient;
 using DeliveryServices = Dazzle.DeliveryServicesClient.DeliveryServices;
@@ -228,9 +224,9 @@ namespace Dazzle.Launcher
         {
             if (state != null && obrotroId != null)
             {
-                var rr = state.GetResourceById(obrotroId);
-                if (rr != null) rr.IsLaunching = true;
-                return rr;
+                var resource = state.GetResourceById(obrotroId);
+                if (resource != null) resource.IsLaunching = true;
+                return resource;
             }
             return null;
         }
@@ -625,9 +621,9 @@ namespace Dazzle.Launcher
             return true;
         }
 
-        private static void ShowUsageErrorMessage(string p)
+        private static void ShowUsageErrorMessage(string parameter)
         {
-            Tracer.Launch.Error("A usage error occured when launching this app. The issue was with parameter {0}", p);
+            Tracer.Launch.Error("A usage error occured when launching this app. The issue was with parameter {0}", parameter);
 
             MessageBoxProvider.ShowTopMost(CommonResource.LaunchFailedInternalError, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
@@ -670,10 +666,9 @@ namespace Dazzle.Launcher
 
             internal override LaunchResult DoLaunch(IProvider store, IGlobalState state, string obrotroId, string appCommandLine, ReconnectAction icaReconnectAction)
             {
-                string id = Id;
                 if (store != null)
                 {
-                    return RadeLaunch.LaunchOnline(store, id, obrotroId, appCommandLine);
+                    return RadeLaunch.LaunchOnline(store, Id, obrotroId, appCommandLine);
                 }
                 return LaunchResult.CouldNotFindStore;
             }
@@ -685,20 +680,19 @@ namespace Dazzle.Launcher
 
             internal override LaunchResult DoLaunch(IProvider store, IGlobalState state, string obrotroId, string appCommandLine, ReconnectAction icaReconnectAction)
             {
-                var id = Id;
                 //
                 // Downgrade to online
                 //
                 if (Config.TreatOfflineAppsAsOnline)
                 {
                     Tracer.Launch.Trace("Downgrade OfflineRade to OnlineRade");
-                    string id2 = ResourceUtils.IdWithinProviderFromRID(id);
+                    string idWithinProvider = ResourceUtils.IdWithinProviderFromRID(Id);
                     if (store != null)
-                        return RadeLaunch.LaunchOnline(store, id2, obrotroId, appCommandLine);
+                        return RadeLaunch.LaunchOnline(store, idWithinProvider, obrotroId, appCommandLine);
 
                     return LaunchResult.CouldNotFindStore;
                 }
-                return RadeLaunch.LaunchOffline(id, appCommandLine);
+                return RadeLaunch.LaunchOffline(Id, appCommandLine);
             }
         }
 
