@@ -8,7 +8,6 @@ using Dazzle.BaseClassLibrary.IO;
 using Dazzle.Install;
 using Dazzle.Launcher;
 using Dazzle.Model;
-using Dazzle.Sharefile;
 using File = System.IO.File;
 using Path = System.IO.Path;
 

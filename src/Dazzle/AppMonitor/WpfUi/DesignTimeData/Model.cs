@@ -1,5 +1,4 @@
 using Dazzle.AppMonitor;
-using Dazzle.AppMonitor.WpfUi.ViewModels;
 
 namespace Dazzle.AppMonitor.WpfUi.DesignTimeData
 {

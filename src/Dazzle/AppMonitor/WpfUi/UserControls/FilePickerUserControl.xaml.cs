@@ -1,4 +1,3 @@
-using Dazzle.Helper;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;
 using System.Web;

@@ -2,14 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 
-using designer_mode;
-using Dazzle.AppMonitor.WpfUi.Model;
 using Dazzle.DB;
-using Dazzle.Launcher.Model;
-using ConfigMgrCommunication;
-using LaunchUtils;
-using Dazzle.LaunchHandler;
-using Dazzle.Sharefile.Model;
 using System.Windows.Threading;
 
 namespace Dazzle.AppMonitor.WpfUi.Web

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ConfigMgrCommunication;
 using Dazzle.DB;
 
 namespace Dazzle.AppMonitor.WpfUi.Web

@@ -1,4 +1,3 @@
-using Dazzle.Browsers;
 using Dazzle.BaseClassLibrary;
 using Dazzle.Model;
 using System;

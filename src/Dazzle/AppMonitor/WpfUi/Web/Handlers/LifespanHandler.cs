@@ -1,11 +1,7 @@
 using CefSharp;
 using CefSharp.Wpf;
-using Dazzle.AppMonitor.Helpers;
-using Dazzle.AppMonitor.WpfUi.Popup;
 using Dazzle.AppMonitor.WpfUi.Web.Handlers;
 using Dazzle.DB;
-using PNAClient;
-using SelfService.Popup;
 using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Interop;
