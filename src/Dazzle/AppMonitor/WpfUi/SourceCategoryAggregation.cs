@@ -64,11 +64,11 @@ namespace Dazzle.AppMonitor.WpfUi
                 provider.Categories.CollectionChanged -= Categories_CollectionChanged;
             }
 
-            var prev = providersToWatch.SelectMany(p => p.Categories, (p, c) => c).Distinct();
-            var current = list.SelectMany(p => p.Categories, (p, c) => c).Distinct();
+            var remaining = providersToWatch.SelectMany(p => p.Categories, (p, c) => c).Distinct();
+            var removed = list.SelectMany(p => p.Categories, (p, c) => c).Distinct();
             // ToList turns the lazy query into the IList the event args need. Only categories that
             // no remaining provider lists go: removing {"A","B"} while {"B"} stays removes "A".
-            this.OnCategoriesRemoved(current.Except(prev).ToList());
+            this.OnCategoriesRemoved(removed.Except(remaining).ToList());
         }
 
         private void OnProvidersAdded(System.Collections.IList iList)
@@ -82,11 +82,11 @@ namespace Dazzle.AppMonitor.WpfUi
                 provider.Categories.CollectionChanged += Categories_CollectionChanged;
             }
 
-            var prev = providersToWatch.Except(list).SelectMany(p => p.Categories, (p, c) => c).Distinct();
-            var newProviders = list.SelectMany(p => p.Categories, (p, c) => c).Distinct();
+            var others = providersToWatch.Except(list).SelectMany(p => p.Categories, (p, c) => c).Distinct();
+            var added = list.SelectMany(p => p.Categories, (p, c) => c).Distinct();
             // Only categories that no other provider lists are new: adding {"A","C"} to {"A"} adds
             // "C".
-            this.OnCategoriesAdded(newProviders.Except(prev).ToList());
+            this.OnCategoriesAdded(added.Except(others).ToList());
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
         /// <summary>
         /// Holds the most recently constructed instance.
         /// </summary>
-        public static MyDocsViewControl item;
+        public static MyDocsViewControl instance;
         private bool m_addedLogoClicked = false;
 
         private DispatcherTimer autoScrollTimer = new DispatcherTimer();
@@ -52,7 +52,7 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
 
         public MyDocsViewControl()
         {
-            item = this;
+            instance = this;
 
             InitializeComponent();
             ClearDesignTimeData();
@@ -238,9 +238,9 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
             // (1 - 0.888) / 2 = 0.056 of the height, which is 28 pixels. This matches the margin
             // that DoResize computes.
             double viewportHeight = scroller.ActualHeight;
-            double viewportHeight2 = Math.Floor(viewportHeight / rowHeight) * rowHeight;
-            double remainder = viewportHeight2 / viewportHeight;
-            double newMask = (1 - remainder) / 2.0;
+            double rowsHeight = Math.Floor(viewportHeight / rowHeight) * rowHeight;
+            double rowsFraction = rowsHeight / viewportHeight;
+            double newMask = (1 - rowsFraction) / 2.0;
 
             // Indexes 1 and 4 are stop1 and stop4 because of the order the stops were added above.
             // Reordering those Add calls would move the fade to the wrong stops.
@@ -278,8 +278,8 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
             Thickness original = tilePanel.Margin;
             // Top and bottom margins center a whole number of 148-pixel rows. Example: height 500
             // gives 3 rows (444) and margins of 28 each.
-            double viewportHeight = Math.Floor(newSize.Height / rowHeight) * rowHeight;
-            double newTopBottom = (newSize.Height - viewportHeight) / 2.0;
+            double rowsHeight = Math.Floor(newSize.Height / rowHeight) * rowHeight;
+            double newTopBottom = (newSize.Height - rowsHeight) / 2.0;
             // LayoutUpdated calls this on every layout pass, so an unchanged target returns early
             // rather than restarting the animation. The initial NaN never compares equal, so the
             // first call always applies a margin.
@@ -723,8 +723,8 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
 
         internal void OpenShare(DM.IFileOrFolder share, DM.IFileOrFolder itemToScrollTo)
         {
-            EventHandler clock2Done = null;
-            clock2Done = (_, __) =>
+            EventHandler showShare = null;
+            showShare = (_, __) =>
             {
                 ViewModel.CurrentDocsFolder = share;
                 ViewModel.MyDocuments = share.Contents;
@@ -765,7 +765,7 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
                 clock2.Completed += doneFadeIn;
             };
             // Runs the setup right away; it is not delayed by any clock.
-            clock2Done.Invoke(null, null);
+            showShare.Invoke(null, null);
         }
 
         public void CloseShare()
@@ -972,15 +972,15 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
             }
 
             // calculates the offset
-            var offset = (e.VerticalOffset / (e.ExtentHeight - e.ViewportHeight));
+            var fraction = (e.VerticalOffset / (e.ExtentHeight - e.ViewportHeight));
 
 
-            var offSet = (realScroller.ExtentHeight - realScroller.ViewportHeight) * offset;
+            var targetOffset = (realScroller.ExtentHeight - realScroller.ViewportHeight) * fraction;
             
             // there are weird cases where double.naN is calculated, making the upper 'patched' scrollviewer's scroll dissapear
-            if (realScroller.VerticalOffset != offSet && !double.IsNaN(offSet))
+            if (realScroller.VerticalOffset != targetOffset && !double.IsNaN(targetOffset))
             {
-                realScroller.ScrollToVerticalOffset(offSet);
+                realScroller.ScrollToVerticalOffset(targetOffset);
             }
         }
 

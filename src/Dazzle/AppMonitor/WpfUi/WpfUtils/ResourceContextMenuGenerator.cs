@@ -45,12 +45,12 @@ namespace Dazzle.AppMonitor.WpfUi.WpfUtils
 
         /// <summary>
         /// Adds context menu items (the actions available for the resource) to the given
-        /// resourceItem context menu.
+        /// context menu.
         /// </summary>
-        /// <param name="resourceItem">The context menu to add menu items to</param>
+        /// <param name="contextMenu">The context menu to add menu items to</param>
         /// <param name="resource">The Resource to add menu items based upon</param>
         /// <returns>whether any resources were added to the context menu</returns>
-        private bool AddContextMenuItems(ContextMenu resourceItem, IResource resource)
+        private bool AddContextMenuItems(ContextMenu contextMenu, IResource resource)
         {
             // Both states are read once up front so every branch below judges the same snapshot of
             // the resource.
@@ -62,7 +62,7 @@ namespace Dazzle.AppMonitor.WpfUi.WpfUtils
             // subscribed without a plugin; either state alone is enough.
             if (SubscriptionStateUtils.LocallyInstalledAndEnabled(subscriptionState) || SubscriptionStateUtils.IsSubscribedButNoPlugin(subscriptionState))
             {
-                AddContextMenuStart(resourceItem, resource);
+                AddContextMenuStart(contextMenu, resource);
                 somethingAdded = true;
             }
 
@@ -71,19 +71,19 @@ namespace Dazzle.AppMonitor.WpfUi.WpfUtils
             // separately, so a menu can hold Start plus one of these, giving at most two items.
             if ( resource.CanUnSubscribe )
             {
-                AddContextMenuRemove(resourceItem, resource);
+                AddContextMenuRemove(contextMenu, resource);
                 somethingAdded = true;
             }
             else if (ServerSubscriptionStateUtils.IsApprovedOrPending(serverState))
             {
-                AddContextMenuCancel(resourceItem, resource);
+                AddContextMenuCancel(contextMenu, resource);
                 somethingAdded = true;
             }
             else if (ServerSubscriptionStateUtils.IsDeniedOrRevoked(serverState))
             {
                 // The label reads Remove, but the command is CancelRequest, so denied or revoked
                 // items are cleared through the request-cancelling path rather than UnSubscribe.
-                AddContextMenuCancelCalledRemove(resourceItem, resource);
+                AddContextMenuCancelCalledRemove(contextMenu, resource);
                 somethingAdded = true;
             }
 
