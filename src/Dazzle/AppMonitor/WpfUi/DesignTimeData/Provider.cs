@@ -28,7 +28,7 @@ namespace Dazzle.AppMonitor.WpfUi.DesignTimeData
 
         #endregion
 
-        public void __unused__SelectivelyEnable(IEnumerable<string> categories, bool defaultValue)
+        public void SelectivelyEnable(IEnumerable<string> categories, bool defaultValue)
         {
 
         }

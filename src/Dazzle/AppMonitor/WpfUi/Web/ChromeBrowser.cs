@@ -94,7 +94,7 @@ namespace Dazzle.AppMonitor.WpfUi.Web
         }
 
 
-        public override Visibility _Visibility
+        public override Visibility Visibility
         {
             get
             {

@@ -20,7 +20,7 @@ namespace Dazzle.AppMonitor.WpfUi.Web
 
         public abstract object BindJavaScript { get; set; }
 
-        public abstract Visibility _Visibility { get; set; }
+        public abstract Visibility Visibility { get; set; }
 
         public abstract string Address { get; set; }
 

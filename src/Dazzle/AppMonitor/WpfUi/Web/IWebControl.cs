@@ -44,7 +44,7 @@ namespace Dazzle.AppMonitor.WpfUi.Web
 
         bool IsCurrentUriAboutBlankOrNull();
 
-        bool CancelCloseWindoW();
+        bool CancelCloseWindow();
 
         void CloseWebUIViewBrowser();
 

@@ -12,19 +12,19 @@ namespace Dazzle.AppMonitor.WpfUi.Web.Handlers
     class KeyboardHandler : IKeyboardHandler
     {
         // Virtual key code of the Enter key
-        private const int WM_ENTER = 13;
+        private const int VK_RETURN = 13;
 
         public bool OnKeyEvent(IWebBrowser chromiumWebBrowser, IBrowser browser, KeyType type, int windowsKeyCode, int nativeKeyCode, CefEventFlags modifiers, bool isSystemKey)
         {
             
             // Only RawKeyDown is handled; returning true consumes it, so Chromium does not also
             // process the original key.
-            if (windowsKeyCode == WM_ENTER && type == KeyType.RawKeyDown)
+            if (windowsKeyCode == VK_RETURN && type == KeyType.RawKeyDown)
             {
                 //send the enter key
                 KeyEvent ke = new KeyEvent();
 
-                ke.WindowsKeyCode = WM_ENTER;
+                ke.WindowsKeyCode = VK_RETURN;
                 ke.FocusOnEditableField = true;
                 ke.IsSystemKey = false;
                 ke.Type = KeyEventType.Char;
