@@ -25,10 +25,9 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
       {
         if (!DazzleUserControl.isInDesignMode.HasValue)
         {
-          DependencyProperty isInDesignModeProperty = DesignerProperties.IsInDesignModeProperty;
           // Read once from the registered default and cached in a static, so every instance shares
           // the answer.
-          DazzleUserControl.isInDesignMode = new bool?((bool) DependencyPropertyDescriptor.FromProperty(isInDesignModeProperty, typeof (FrameworkElement)).Metadata.DefaultValue);
+          DazzleUserControl.isInDesignMode = new bool?((bool) DependencyPropertyDescriptor.FromProperty(DesignerProperties.IsInDesignModeProperty, typeof (FrameworkElement)).Metadata.DefaultValue);
         }
         return DazzleUserControl.isInDesignMode.Value;
       }
@@ -42,11 +41,11 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
       }
       set
       {
-        this.SetValue(DazzleUserControl.ViewModelProperty, (object) value);
+        this.SetValue(DazzleUserControl.ViewModelProperty, value);
         // Writing the DataContext as a local value replaces any binding ClearDesignTimeData set,
         // so the screen's data source follows the view model. Setting only ViewModelProperty
         // through SetValue updates the property alone.
-        this.SetValue(FrameworkElement.DataContextProperty, (object) value);
+        this.SetValue(FrameworkElement.DataContextProperty, value);
       }
     }
 

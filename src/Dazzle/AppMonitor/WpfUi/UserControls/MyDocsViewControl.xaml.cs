@@ -336,7 +336,7 @@ namespace Dazzle.AppMonitor.WpfUi.UserControls
                 }
                 else
                 {
-                    OpenFile((DM.IFileOrFolder)elem.DataContext);
+                    OpenFile(doc);
                 }
             }
         }

@@ -130,7 +130,7 @@ namespace Dazzle.AppMonitor.WpfUi.Web
         public override void DownloadHandlerEvent(object obj)
         {
             // Throws InvalidCastException unless obj is a CefDownloadHandler.
-            browser.DownloadHandler = (IDownloadHandler)((CefDownloadHandler)obj);
+            browser.DownloadHandler = (CefDownloadHandler)obj;
         }
 
         public override double Width()
