@@ -150,13 +150,13 @@ namespace Dazzle.AppMonitor.WpfUi.WpfUtils
         /// <param name="resource">The Resource to cancel (called Remove)</param>
         private void AddContextMenuCancelCalledRemove(ContextMenu contextMenu, IResource resource)
         {
-            MenuItem mnuUnSub = new MenuItem()
+            MenuItem mnuRemove = new MenuItem()
             {
                 Header = Dazzle.AppMonitor.WpfUi.WpfAppPickerRes.Resource.ResourceContextMenu_Remove,
                 Command = UiCommands.CancelRequest,
                 CommandParameter = resource
             };
-            AddContextMenuItemToContextMenu(contextMenu, mnuUnSub);
+            AddContextMenuItemToContextMenu(contextMenu, mnuRemove);
         }
 
         /// <summary>
