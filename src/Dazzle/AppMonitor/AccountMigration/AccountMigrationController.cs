@@ -48,11 +48,11 @@ namespace Dazzle.AppMonitor.AccountMigration
         /// <returns></returns>
         public string CheckAndReturnNewWorkspaceUrl(IProvider p)
         {
-            bool? isCloudAccout = p.IsCloudAccount();
+            bool? isCloudAccount = p.IsCloudAccount();
                     
             // A null result (account type unknown) is treated like a cloud account and skips
             // migration; only an explicit false continues.
-            if(isCloudAccout == false)
+            if(isCloudAccount == false)
             {
                 string storeAddress = p.GetStoreURL().Host;
                 if (IsWSMigrationRequired(p, storeAddress))

@@ -43,8 +43,8 @@ namespace Dazzle.AppMonitor.Control
                 }
                 else
                 {
-                    LauncherFileList lfTemp = InstallUtils.CreateLauncherExe(@"Software\Obrotro\Dazzle", "Launcher", Config.AppPickerProg, parms, ExecutableName_NoDotExe, Config.DazzleIconPath, CommonResource.LauncherPublisher);
-                    InstallUtils.AddStartMenuShortcut(Controller.State.DefaultPlayListDirectory, AMResource.StartMenuShortcutName, lfTemp.ExePath, null, null, AMResource.SelectMoreAppsToolTip);
+                    LauncherFileList launcherFiles = InstallUtils.CreateLauncherExe(@"Software\Obrotro\Dazzle", "Launcher", Config.AppPickerProg, parms, ExecutableName_NoDotExe, Config.DazzleIconPath, CommonResource.LauncherPublisher);
+                    InstallUtils.AddStartMenuShortcut(Controller.State.DefaultPlayListDirectory, AMResource.StartMenuShortcutName, launcherFiles.ExePath, null, null, AMResource.SelectMoreAppsToolTip);
                 }
             }
         }

@@ -409,17 +409,17 @@ namespace Dazzle.AppMonitor.Control
                 return;
             }
 
-            foreach (var emm in remainingStores)
+            foreach (var store in remainingStores)
             {
-                if (emm?.SourceProvider != null)
+                if (store?.SourceProvider != null)
                 {
-                    var administador = emm.SourceProvider.ConfiguredByAdministator;
+                    var administrator = store.SourceProvider.ConfiguredByAdministator;
                     // "True" and "MS" are matched case-insensitively. Every other value, including
                     // null, is left unchanged.
-                    if (string.Compare(administador, "True", StringComparison.OrdinalIgnoreCase) == 0 ||
-                        string.Compare(administador, "MS", StringComparison.OrdinalIgnoreCase) == 0)
+                    if (string.Compare(administrator, "True", StringComparison.OrdinalIgnoreCase) == 0 ||
+                        string.Compare(administrator, "MS", StringComparison.OrdinalIgnoreCase) == 0)
                     {
-                        emm.SourceProvider.ConfiguredByAdministator = "False";
+                        store.SourceProvider.ConfiguredByAdministator = "False";
                     }
                 }
             }

@@ -18,13 +18,13 @@ namespace Dazzle.AppMonitor.Control
         /// </summary>
         public static bool IsPreventedFromDeletion(ConfigUiStore store)
         {
-            var emm = store?.SourceProvider;
-            if (emm == null)
+            var provider = store?.SourceProvider;
+            if (provider == null)
             {
                 return false;
             }
 
-            var administrator = emm.ConfiguredByAdministator;
+            var administrator = provider.ConfiguredByAdministator;
 
             // Admin-configured stores (adm, gpfx, cli) are always prevented from deletion
             if (string.Compare(administrator, "adm", StringComparison.OrdinalIgnoreCase) == 0 ||
@@ -58,8 +58,8 @@ namespace Dazzle.AppMonitor.Control
         /// </summary>
         public static bool IsEditSuppressedBySelfServiceFlags(ConfigUiStore store)
         {
-            var emm = store?.SourceProvider;
-            if (emm == null)
+            var provider = store?.SourceProvider;
+            if (provider == null)
             {
                 return false;
             }
@@ -70,7 +70,7 @@ namespace Dazzle.AppMonitor.Control
                 return false;
             }
 
-            var administrator = emm.ConfiguredByAdministator;
+            var administrator = provider.ConfiguredByAdministator;
             // This comparison is ordinal and case-sensitive, so "adm" or "cli" do not lock editing
             // here.
             return administrator == "ADM" || administrator == "CLI" || administrator == "SSPCLI";

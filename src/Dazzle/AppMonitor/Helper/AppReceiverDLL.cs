@@ -348,7 +348,7 @@ namespace Dazzle.AppMonitor.Helper
         [DllImport("ReceiverShim.dll", CallingConvention = CallingConvention.Cdecl)]
         internal static extern bool TrustAccount(
             [MarshalAs(UnmanagedType.LPWStr)]
-            string accIdll,bool option);
+            string accountId,bool option);
 
         /// <summary>
         /// Takes no arguments; its bool return has no U1 attribute and is read as four bytes.

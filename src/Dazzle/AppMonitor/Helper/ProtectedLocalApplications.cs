@@ -9,7 +9,7 @@ namespace Dazzle.AppMonitor.Helper
     public class ProtectedLocalApplications
     {
         [JsonProperty("LocalAppProtection")]
-        public LocalAppProtectionPlaceholder LocalAppProtectionph { get; set; }
+        public LocalAppProtectionPlaceholder LocalAppProtection { get; set; }
     }
 
 
