@@ -99,11 +99,10 @@ namespace Dazzle.AppMonitor.CLSync
                 if (fileSystem.Directory.Exists(storeUrlDirectoryPath))
                 {
                     IEnumerable<string> objects = fileSystem.Directory.EnumerateFileSystemEntries(storeUrlDirectoryPath);
-                    string[] fileNames = objects
+                    return objects
                         .Select(f => Path.GetFileName(f) ?? Path.GetDirectoryName(f))
                         .Where(f => !f.Equals(MetaDataKey))
                         .ToArray();
-                    return fileNames;
                 }
             }
             catch (Exception e)
@@ -175,8 +174,7 @@ namespace Dazzle.AppMonitor.CLSync
                 {
                     return null;
                 }
-                var metaDataForKey = metaData[key];
-                return metaDataForKey;
+                return metaData[key];
             }
             catch (Exception e)
             {
@@ -278,8 +276,7 @@ namespace Dazzle.AppMonitor.CLSync
             // decrypt. Content is converted as ASCII, so any non-ASCII characters are lost before
             // encryption.
             byte[] protectedBytes = ProtectedData.Protect(contentBytes, null, DataProtectionScope.CurrentUser);
-            string protectedContent = Convert.ToBase64String(protectedBytes);
-            return protectedContent;
+            return Convert.ToBase64String(protectedBytes);
         }
 
         public virtual string UnprotectData(string content)
@@ -288,8 +285,7 @@ namespace Dazzle.AppMonitor.CLSync
             // makes this throw, and GetFile then returns null.
             byte[] contentBytes = Convert.FromBase64String(content);
             byte[] unprotectedBytes = ProtectedData.Unprotect(contentBytes, null, DataProtectionScope.CurrentUser);
-            string unprotectedContent = Encoding.ASCII.GetString(unprotectedBytes);
-            return unprotectedContent;
+            return Encoding.ASCII.GetString(unprotectedBytes);
         }
 
         private void EnsureWithinRootFolder(string path)

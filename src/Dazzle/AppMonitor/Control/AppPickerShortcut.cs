@@ -38,8 +38,7 @@ namespace Dazzle.AppMonitor.Control
                 // that shortcut passes none.
                 if (Config.InstallScope == InstallScope.AllUsers)
                 {
-                    var arr = parms.ToArray();
-                    InstallUtils.AddStartMenuShortcut(Controller.State.DefaultPlayListDirectory, AMResource.StartMenuShortcutName, Config.AppPickerProg, String.Join(" ", arr), Config.AppPickerProg, AMResource.SelectMoreAppsToolTip, true);
+                    InstallUtils.AddStartMenuShortcut(Controller.State.DefaultPlayListDirectory, AMResource.StartMenuShortcutName, Config.AppPickerProg, String.Join(" ", parms), Config.AppPickerProg, AMResource.SelectMoreAppsToolTip, true);
                 }
                 else
                 {

@@ -13,8 +13,7 @@ namespace Dazzle.AppMonitor.Helper
 
         public string GetCemSrvFqdn(string primaryStoreId)
         {
-            var regkey = Config.xenMobileServiceHostRegKey;
-            return ConfigUtils.GetValueByStoreId(primaryStoreId, regkey);
+            return ConfigUtils.GetValueByStoreId(primaryStoreId, Config.xenMobileServiceHostRegKey);
         }
     }
 }
