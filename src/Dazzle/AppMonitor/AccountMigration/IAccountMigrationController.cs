@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Dazzle.AppMonitor.Helpers;
 using Dazzle.Model;
 
 namespace Dazzle.AppMonitor.AccountMigration
