@@ -22,7 +22,7 @@ namespace Dazzle.AppMonitor.Helper
             var secureClientLocation = NetworkLocation.Unknown;
             // Decrements before the test, so the body runs exactly twenty times, with retryTimes
             // going from 19 down to 0.
-            while ((retryTimes = retryTimes - 1) >= 0)
+            while (--retryTimes >= 0)
             {
                 try
                 {
