@@ -38,13 +38,12 @@ namespace Dazzle.AppMonitor.Control
                 // that shortcut passes none.
                 if (Config.InstallScope == InstallScope.AllUsers)
                 {
-                    var arr = parms.ToArray();
-                    InstallUtils.AddStartMenuShortcut(Controller.State.DefaultPlayListDirectory, AMResource.StartMenuShortcutName, Config.AppPickerProg, String.Join(" ", arr), Config.AppPickerProg, AMResource.SelectMoreAppsToolTip, true);
+                    InstallUtils.AddStartMenuShortcut(Controller.State.DefaultPlayListDirectory, AMResource.StartMenuShortcutName, Config.AppPickerProg, String.Join(" ", parms), Config.AppPickerProg, AMResource.SelectMoreAppsToolTip, true);
                 }
                 else
                 {
-                    LauncherFileList lfTemp = InstallUtils.CreateLauncherExe(@"Software\Obrotro\Dazzle", "Launcher", Config.AppPickerProg, parms, ExecutableName_NoDotExe, Config.DazzleIconPath, CommonResource.LauncherPublisher);
-                    InstallUtils.AddStartMenuShortcut(Controller.State.DefaultPlayListDirectory, AMResource.StartMenuShortcutName, lfTemp.ExePath, null, null, AMResource.SelectMoreAppsToolTip);
+                    LauncherFileList launcherFiles = InstallUtils.CreateLauncherExe(@"Software\Obrotro\Dazzle", "Launcher", Config.AppPickerProg, parms, ExecutableName_NoDotExe, Config.DazzleIconPath, CommonResource.LauncherPublisher);
+                    InstallUtils.AddStartMenuShortcut(Controller.State.DefaultPlayListDirectory, AMResource.StartMenuShortcutName, launcherFiles.ExePath, null, null, AMResource.SelectMoreAppsToolTip);
                 }
             }
         }
