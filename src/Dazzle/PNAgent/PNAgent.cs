@@ -820,22 +820,22 @@ public class PNAResource : ResourceImageCacheBase, IResource, IResourceViewModel
             job.Resource = this; // for CFAPI publish flow
             job.ClientTypes = this.clientTypes.ToInstallerClientTypes(this.SupportsOfflineUse);
 
-            InstallerJob.Status s1 = InstallAPI.Install(job);
-            if (s1 == InstallerJob.Status.Installed_NoDownload || s1 == InstallerJob.Status.Installed_DownloadRequired || s1 == InstallerJob.Status.SubscribeFailedInstallSucceeded)
+            InstallerJob.Status status = InstallAPI.Install(job);
+            if (status == InstallerJob.Status.Installed_NoDownload || status == InstallerJob.Status.Installed_DownloadRequired || status == InstallerJob.Status.SubscribeFailedInstallSucceeded)
             {
                 base.Playlists.Add(base.PendingPlaylist);
                 base.PendingPlaylist = null;
                 base.LocalRegistryKey = job.AddRemoveProgramsRegistryKey;
 
                 // A download is marked required only when the install says so
-                bool downloadRequired = s1 == InstallerJob.Status.Installed_DownloadRequired;
+                bool downloadRequired = status == InstallerJob.Status.Installed_DownloadRequired;
                 ResourceSubscriptionStateUtils.MarkSubscriptionSucceeded(this, downloadRequired);
             }
             else
             {
                 ResourceSubscriptionStateUtils.MarkSubscriptionFailed(this);
             }
-            return s1;
+            return status;
         }
         catch (Exception)
         {
