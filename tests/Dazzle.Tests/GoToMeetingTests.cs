@@ -59,7 +59,7 @@ namespace Dazzle.Tests
 
     static string[] Recorded(string file)
     {
-      for (int i = 0; i < 100 && !File.Exists(file); i++)
+      for (int i = 0; i < 100 && !(File.Exists(file) && new FileInfo(file).Length > 0); i++)
         Thread.Sleep(100);
       return File.ReadAllLines(file);
     }
@@ -210,7 +210,7 @@ namespace Dazzle.Tests
       try
       {
         Assert.Equal(InstallerJob.Status.Pending, meeting.Install(true, false));
-        for (int i = 0; i < 100 && meeting.Progress.ErrorType != ProgressErrorType.Generic; i++)
+        for (int i = 0; i < 300 && meeting.Progress.ErrorType != ProgressErrorType.Generic; i++)
           Thread.Sleep(100);
         Assert.Equal(ProgressErrorType.Generic, meeting.Progress.ErrorType);
         Assert.Equal(installers, System.IO.Directory.GetFiles(Path.GetTempPath(), "*.exe"));
