@@ -210,7 +210,7 @@ namespace Dazzle.Tests
       try
       {
         Assert.Equal(InstallerJob.Status.Pending, meeting.Install(true, false));
-        for (int i = 0; i < 300 && meeting.Progress.ErrorType != ProgressErrorType.Generic; i++)
+        for (int i = 0; i < 100 && meeting.Progress.ErrorType != ProgressErrorType.Generic; i++)
           Thread.Sleep(100);
         Assert.Equal(ProgressErrorType.Generic, meeting.Progress.ErrorType);
         Assert.Equal(installers, System.IO.Directory.GetFiles(Path.GetTempPath(), "*.exe"));
